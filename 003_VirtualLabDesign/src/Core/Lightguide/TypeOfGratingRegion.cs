@@ -1,0 +1,21 @@
+using VirtualLabAPI.Core;
+using VirtualLabAPI.Core.BasicFunctions;
+using VirtualLabAPI.Core.GeneralAnalyzer;
+using VirtualLabAPI.Core.GeneralAnalyzer.AnalyzerData;
+using VirtualLabAPI.Core.NewStorageAndStates;
+
+namespace VirtualLab.Design.Core.Lightguide
+{
+    /// <summary>
+    /// Names the grating regions of a lightguide; the descriptions give the display text.
+    /// </summary>
+    public enum TypeOfGratingRegion
+    {
+        [EnumDescription("Incoupling Grating")]
+        IncouplingRegion,
+        [EnumDescription("Eye Pupil Expander")]
+        EPERegion,
+        [EnumDescription("Outcoupling Grating")]
+        OutcouplingRegion,
+    }
+}
