@@ -14,33 +14,6 @@ namespace VirtualLab.Design.Core.Lightguide
 {
     public partial class WaveguideDesign
     {
-        public bool ShowRayleighCoefficientCurvesDuringOptimization = false;
-
-        /// <summary>
-        /// Zugriffsresourcen zum Abfangen von Abruchvorgängen
-        /// </summary>
-        private CancellationTokenSource _cancellationTokenSource;
-
-        private double _currentTargetEfficiency;
-
-        private CartesianCoordinateSystem _coordinateSystemSurfaceOutcoupling;
-        private List<VectorB> _listOrderChannelConfigOutCoupling;
-        private List<int> _listOrderNumbersOutCoupling;
-        private bool _designForRealGratingsOutCoupling;
-        private double _refractiveIndexInputOutcoupling;
-
-        #region Arbeitszellen der Designmethoden
-
-        private Lightpath _lpdForDesignProgress;
-        private WaveGuideComponentLPE _waveguideLPEForDesignProgress;
-        private List<MeshDataContainer> _listMDCInAtOutcoupleGrating;
-
-        #endregion Arbeitszellen der Designmethoden
-
-        private MeshDataContainer _mdcSource;
-
-        private GratingRegion _regionOutcoupling;
-
         /// <summary>
         /// Speichert die Indices für die zu optimierenden Gratings (Oberfläche, Region)
         /// </summary>
@@ -51,7 +24,7 @@ namespace VirtualLab.Design.Core.Lightguide
         public PhysicalProperty PropertyModifiedParameter1_Out;
         public string NameOfModifiedParameter2_Out;
         public PhysicalProperty PropertyModifiedParameter2_Out;
-        public string PathForIntermediateDataStorage;
+        public string PathForIntermediateDataStorage = "";
         public bool UseFullFootStepInformationForDesign;
         private string _loggingStringIntermediateInformation;
         private double _refractiveIndexInputEPE;
