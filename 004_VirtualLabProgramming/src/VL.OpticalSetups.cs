@@ -8,20 +8,14 @@ using VirtualLab.Programming;
 using VirtualLabAPI.Core;
 using VirtualLabAPI.Core.Common;
 using VirtualLabAPI.Core.ParameterExtraction;
-using VirtualLabAPI.Core.ParameterOptimization;
 using VirtualLabAPI.Core.ParameterRuns;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.LightPath;
-using VirtualLabAPI.Core.Common.ScriptingTrace;
 using VirtualLabAPI.Core.Propagation;
-using VirtualLabAPI.Core.DataVisualization.PlotView;
 using VirtualLabAPI.Core.BasicFunctions;
-using VirtualLabAPI.Execution;
 using VirtualLabAPI.UI;
 using VirtualLabAPI.UI.ResultVisualization;
-using static VirtualLabAPI.Execution.DocumentActions;
-using VirtualLabAPI.Import.Setup.Macros;
 using VirtualLabAPI.UI.BasicUI;
 using Wyrowski.Infrastructure.Support;
 using GUI = VirtualLab.Programming.VL_GUI;
@@ -272,8 +266,9 @@ namespace VirtualLab.Programming
                                   (result.ActualParameterRunResult is ComplexAmplitudeView) ? ((ComplexAmplitudeView)result.ActualParameterRunResult).ComplexAmplitude as T :
                                   result.ActualParameterRunResult as T).ToList();
             // The flag is copied after ToList has run the query, because the query is deferred and
-            // only assigns the local variable while it is enumerated.
-            areNullEntries = localAreNullEntries;
+            // only assigns the local variable while it is enumerated. Entries that fail the cast to T
+            // are null too, so they set the flag as well.
+            areNullEntries = localAreNullEntries || returnList.Contains(null);
             return returnList;
         }
 

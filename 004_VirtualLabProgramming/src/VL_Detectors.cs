@@ -722,6 +722,7 @@ namespace VirtualLab.Programming
                 }
 
                 lpZernike.UsedInMainWindow = true;
+                lpZernike.EvaluateEy = evaluateEy;
 
                 return extractListOfPhysicalValues(lpZernike.EvaluateDetector(field));
             }
@@ -759,6 +760,7 @@ namespace VirtualLab.Programming
                 lpZernike.PolynomialDegree = (int)Math.Ceiling(MathFunctions.IndexOfTriangleNumber(numberOfCoefficients)) - 1;
 
                 lpZernike.UsedInMainWindow = true;
+                lpZernike.EvaluateEy = evaluateEy;
 
                 return extractListOfPhysicalValues(lpZernike.EvaluateDetector(field));
             }

@@ -4,13 +4,11 @@ using VirtualLabAPI.Core.BasicFunctions;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.FieldRepresentations.FieldSubsets;
 using VirtualLabAPI.Core.Common;
-using VirtualLabAPI.Core.Common.Globals;
+using static VirtualLabAPI.Core.Common.Globals;
 using VirtualLabAPI.Core.Numerics;
-using VirtualLabAPI.Core.ObjectDescription;
 using VirtualLabAPI.Core.SupportFunctions;
 using System.Threading;
 using VirtualLabAPI.UI.DataVisualization;
-using VirtualLabAPI.UI.MenuElements;
 
 namespace VirtualLab.Programming
 {
@@ -164,15 +162,13 @@ namespace VirtualLab.Programming
                 powerPortion = Defaults.PowerPortionFieldSizeEstimation;
             }
 
-            // OptimizeFieldSizeWithTruncation is called on the input field itself and its return
-            // value is discarded. The stored field is therefore the input object after the call,
-            // unlike the single-field overload, which returns the method's result.
+            // Each stored field is the result of OptimizeFieldSizeWithTruncation, as in the
+            // single-field overload; the input fields are left unchanged.
             ComplexAmplitude outputfield;
             HarmonicFieldsSet harmonicFieldsSet = new HarmonicFieldsSet();
             for (int index = 0; index < inputField.Count; index++)
             {
-                outputfield = inputField[index];
-                outputfield.OptimizeFieldSizeWithTruncation(
+                outputfield = inputField[index].OptimizeFieldSizeWithTruncation(
                     useWeightedPower: true,                 // Use weighted power for the calculations
                     powerPortion: powerPortion,             // The remaining power portion.
                     rangeFactor: 1,                         // Multiplies the field size information from the computational domain.

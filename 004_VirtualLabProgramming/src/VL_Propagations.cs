@@ -6,12 +6,9 @@ using System.Linq;
 using VirtualLabAPI.Core.Common;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.Functions;
-using VirtualLabAPI.Servers;
-using VirtualLabAPI.Jobs;
 using VirtualLabAPI.Core.OpticalSystems;
 using VirtualLabAPI.Core.RigorousAnalysis;
 using VirtualLabAPI.Core.FieldRepresentations;
-using VirtualLabAPI.Core.PlaneSetups;
 using VirtualLabAPI.Core.Propagation;
 using VirtualLabAPI.Core.Coating;
 using VirtualLabAPI.Core.SupportFunctions;
@@ -39,7 +36,7 @@ namespace VirtualLab.Programming
             if (inputField.LinearPhaseFunction != new LinearFunction(0, 0, 0))
             {
                 ((ILogMessages)Globals.DataDisplay).LogWarning("The analytic linear phase has been multiplied on the sampled data.");
-                return VL_Fields.SampleLinearPhaseFromDirectionVector(inputField);
+                return VL_Fields.SampleLinearPhaseFromDirectionVector(inputField, InterpolationMethod.Cubic);
             }
             else
                 return inputField;
@@ -909,7 +906,8 @@ namespace VirtualLab.Programming
             var fmm = new FMMPropagationBase(true)
             {
                 SpecifyEvanescentOrders = false,
-                NumberOfEvanescentOrPropagatingOrders = new Vector(Math.Max(minimumDiffractionOrder, maximumDiffractionOrder) * 2, 1)
+                // The order count covers the larger magnitude of both limits, so negative minimum orders are calculated too.
+                NumberOfEvanescentOrPropagatingOrders = new Vector(Math.Max(Math.Abs(minimumDiffractionOrder), Math.Abs(maximumDiffractionOrder)) * 2, 1)
             };
 
             var idealPlaneWaveData = new IdealPlaneWaveData(
@@ -969,7 +967,8 @@ namespace VirtualLab.Programming
             var fmm = new FMMPropagationBase(false)
             {
                 SpecifyEvanescentOrders = false,
-                NumberOfEvanescentOrPropagatingOrders = new Vector(Math.Max(minimumDiffractionOrder.X, maximumDiffractionOrder.X) * 2, Math.Max(minimumDiffractionOrder.Y, maximumDiffractionOrder.Y) * 2)
+                // As in the 1D overload, the larger magnitude of both limits sets the count in each direction.
+                NumberOfEvanescentOrPropagatingOrders = new Vector(Math.Max(Math.Abs(minimumDiffractionOrder.X), Math.Abs(maximumDiffractionOrder.X)) * 2, Math.Max(Math.Abs(minimumDiffractionOrder.Y), Math.Abs(maximumDiffractionOrder.Y)) * 2)
             };
 
             var idealPlaneWaveData = new IdealPlaneWaveData(
@@ -1200,8 +1199,10 @@ namespace VirtualLab.Programming
 
             // This multiplies the local Fresnel matrix onto the rotation-aware scaling matrix from
             // above. The result is then rotated back with the conjugate quaternion, so the
-            // returned matrices are expressed in the simulation coordinate system again.
-            fresnelCoeffReflection = RayTracingSupportFunction.CalculateFieldScalingMatrixIntoOtherCS(localFresnelCoeffReflection * fresnelCoeffReflection, transmittedWaveVector, rotationFromSimulationCSToLocalCS.Conjugate);
+            // returned matrices are expressed in the simulation coordinate system again. The
+            // reflection matrix is rotated back with the reflected wave (local incident direction
+            // with its z part reversed), the transmission matrix with the transmitted wave.
+            fresnelCoeffReflection = RayTracingSupportFunction.CalculateFieldScalingMatrixIntoOtherCS(localFresnelCoeffReflection * fresnelCoeffReflection, new Vector3D(copyOfIncidentDirection.X, copyOfIncidentDirection.Y, -copyOfIncidentDirection.Z), rotationFromSimulationCSToLocalCS.Conjugate);
 
             fresnelCoeffTransmission = RayTracingSupportFunction.CalculateFieldScalingMatrixIntoOtherCS(localFresnelCoeffTransmission * fresnelCoeffTransmission, transmittedWaveVector, rotationFromSimulationCSToLocalCS.Conjugate);
             

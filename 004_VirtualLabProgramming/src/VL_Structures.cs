@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using VirtualLabAPI.Core;
 using VirtualLabAPI.Core.BasicFunctions;
 using VirtualLabAPI.Core.Common;
-using VirtualLabAPI.Core.Constants;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.GeometryDescription;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.OpticalSystems;
 using VirtualLabAPI.Core.TransitionPointLayers;
-using VirtualLabAPI.UI.PropertyBrowser;
 
 namespace VirtualLab.Programming
 {
@@ -38,7 +36,7 @@ namespace VirtualLab.Programming
         /// <param name="reverseLayers">If set to <c>true</c> the interfaces defined in the stack are considered to be
         /// reversely arranged.</param>
         /// <param name="cancellationToken">Cancellation token.</param>
-        public static SampledTransitionPointLayers2D GenerateTransitionPointLayers2DFromStack(
+        public static TransitionPointLayers2D GenerateTransitionPointLayers2DFromStack(
             OpticalStack stackToConvert, HomogeneousMedium mediumInfront, HomogeneousMedium mediumBehind,
             double wavelength, double accuracyTPL = 1, bool reverseLayers = false,
             System.Threading.CancellationToken? cancellationToken = default(System.Threading.CancellationToken?))

@@ -11,6 +11,7 @@ using VirtualLabAPI.UI.VirtualLabExplorer;
 using VirtualLabAPI.Core.OpticalSystems;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.LightPath;
+using BasicFunctions = VirtualLabAPI.Core.BasicFunctions;
 
 namespace VirtualLab.Design.Core.IFTA
 {

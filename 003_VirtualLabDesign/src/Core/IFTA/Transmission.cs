@@ -6,11 +6,7 @@ using VirtualLabAPI.Core;
 using VirtualLabAPI.Core.BasicFunctions;
 using VirtualLabAPI.Core.BasicMath;
 using VirtualLabAPI.Core.FieldRepresentations;
-using VirtualLabAPI.Core.NewStorageAndStates;
 using VirtualLabAPI.Core.Numerics;
-using VirtualLabAPI.Core.Simulation;
-using VirtualLabAPI.Core.SystemData;
-using VirtualLabAPI.Core.SystemData.Visitors;
 
 
 namespace VirtualLab.Design.Core.IFTA

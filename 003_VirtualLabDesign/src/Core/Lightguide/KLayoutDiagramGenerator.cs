@@ -8,6 +8,7 @@ namespace VirtualLab.Design.Core.Lightguide
     using VirtualLabAPI.Core.SupportFunctions;
     using VirtualLabAPI.Core.BasicFunctions;
     using VirtualLabAPI.UI.BasicUI;
+    using VLCopyProtection = VirtualLabAPI.Core.VLCopyProtection;
 
     using System;
     using System.Collections.Generic;
@@ -454,11 +455,11 @@ namespace VirtualLab.Design.Core.Lightguide
             var wavenumberLightGuide = 2 * System.Math.PI * SurroundingMedium.GetRealRefractiveIndex(Wavelength) / Wavelength;
             if (DrawFilledAreaForFOVBox)
             {
-                // The filled box takes numberOfPoints² samples. The step is extension/count, so
-                // the upper edges are never reached. For example, 51 points over 32° give a step
-                // of about 0.63°, and the last sample lies at about +15.4° instead of +16°.
-                double deltaAlpha = FieldOfViewExtension.X / numberOfPoints;
-                double deltaBeta = FieldOfViewExtension.Y / numberOfPoints;
+                // The filled box takes numberOfPoints² samples. The step is extension/(count − 1),
+                // as for the outline, so the last sample lies on the upper edge: 51 points over
+                // 32° end at +16°. (A step of extension/count stopped at about +15.4°.)
+                double deltaAlpha = FieldOfViewExtension.X / (numberOfPoints - 1);
+                double deltaBeta = FieldOfViewExtension.Y / (numberOfPoints - 1);
 
                 // This is the lower-left corner in cartesian angles: minus half the extension,
                 // plus the offset.
@@ -618,8 +619,10 @@ namespace VirtualLab.Design.Core.Lightguide
             // scaled by the surrounding wavenumber.
             double maxFirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Waveguide * wavenumber_Waveguide - kVectorCornerRightDown_kOfSubs.Y * kVectorCornerRightDown_kOfSubs.Y) - kVectorCornerRightDown_kOfSubs.X);
 
-            //Where is k-peak located?
-            VectorD CornerTopRight1 = new VectorD(-0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
+            // The lower-right corner: with the upper-right one below, both right corners bound the
+            // period from below. (Testing the lower-left corner here, as above, left the lower-right
+            // corner of a field of view shifted downwards outside the guide light circle.)
+            VectorD CornerTopRight1 = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
             Vector3D unitVector;
             DirectionConversion.UnitVectorFromCartesianAngles(CornerTopRight1.X, CornerTopRight1.Y, out unitVector);
             var kVectorCornerTopRight_kOfSubs = unitVector * wavenumber_Surrounding;

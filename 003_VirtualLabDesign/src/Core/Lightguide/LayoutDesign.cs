@@ -388,11 +388,11 @@ namespace VirtualLab.Design.Core.Lightguide
             {
                 //create grating period to incouple angle = (0.5 * FieldOfViewExtension.X + FieldOfViewOffset.X, 0.5 * FieldOfViewExtension.Y + FieldOfViewOffset.Y)
                 //and totatl reflect angle at second surface of light guide
-                VectorD angle2 = new VectorD(0.5 * FieldOfViewExtension.X + FieldOfViewOffset.X, 0.5 * FieldOfViewExtension.Y + FieldOfViewOffset.Y);
+                VectorD angleCorner = new VectorD(0.5 * FieldOfViewExtension.X + FieldOfViewOffset.X, 0.5 * FieldOfViewExtension.Y + FieldOfViewOffset.Y);
                 // Only the upper-right corner of the field of view is used to size the period.
                 // Orientation is limited to ±20°, so the grating vector is treated as lying along
                 // x.
-                Vector3D incRay2 = new Vector3D(); DirectionConversion.UnitVectorFromCartesianAngles(angle2.X, angle2.Y, ref incRay2);
+                Vector3D incRay2 = new Vector3D(); DirectionConversion.UnitVectorFromCartesianAngles(angleCorner.X, angleCorner.Y, ref incRay2);
                 incRay2 *= _k0n_surrounding;
                 // The guided direction tilts from the normal by 90° minus atan2(thickness, half
                 // the mode density). With the defaults, 0.5e-3 / 0.0025 = 0.2 and atan(0.2) ≈
@@ -755,9 +755,11 @@ namespace VirtualLab.Design.Core.Lightguide
             top = Math.Max(top, rectNew.Top);
             incouplingRegion.SetGeometricRegion(region);
 
-            // The infinite y period makes this a 1D grating along the oriented x axis. The
-            // IncouplingGratingPeriod property is read here, not the locally computed period.
-            incouplingRegion.Period = new VectorD(IncouplingGratingPeriod, Double.PositiveInfinity);
+            // The infinite y period makes this a 1D grating along the oriented x axis. Its period is
+            // the one the design computed (2π/_gratingVectorIncoupling), which the EPE and outcoupling
+            // periods follow; the IncouplingGratingPeriod property would differ from it when
+            // FixedIncouplingPeriod is false.
+            incouplingRegion.Period = new VectorD(2 * Math.PI / _gratingVectorIncoupling, Double.PositiveInfinity);
             incouplingRegion.OrientationAngle = IncouplingGratingOrientation;
             incouplingRegion.OverallTransmission = 0.5;
             // The energy is split evenly between the +1 order and the 0 order in the open

@@ -1,8 +1,5 @@
 using VirtualLabAPI.Core;
 using VirtualLabAPI.Core.BasicFunctions;
-using VirtualLabAPI.Core.GeneralAnalyzer;
-using VirtualLabAPI.Core.GeneralAnalyzer.AnalyzerData;
-using VirtualLabAPI.Core.NewStorageAndStates;
 
 namespace VirtualLab.Design.Core.Lightguide
 {

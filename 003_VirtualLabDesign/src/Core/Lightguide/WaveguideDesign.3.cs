@@ -290,7 +290,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                                 ";",
                                 VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE).Replace('.', ','),
                                 ";",
-                                this.OptimizeOnlyOneParameterForGratings_EPE ? "" : (VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE).Replace('.', ',') + ";"),
+                                this.OptimizeOnlyOneParameterForGratings_EPE ? ";" : (VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE).Replace('.', ',') + ";"),
                                 (passIndex > 0) ? "N/A" : rayleighMatrixFirstOrder.ToString().Replace(';', '|').Replace('.', ','),
                                 ";",
                                 (passIndex > 0) ? "N/A" : VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorD(angleFirst2, angleFirst1), VirtualLabAPI.Core.Numerics.PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),

@@ -191,9 +191,8 @@ namespace VirtualLab.Design.Core.Lightguide
                 else
                 {
                     dblGratingParameterClosestValue = boolFromOptimizationSetup ? listAvailablePositionsCurrentOptimization[IndexOfMinimum][2] : listAvailablePositionsAndEfficiencyDistribution[IndexOfMinimum][2];
-                    // The parameter range always comes from MinMaxGratingParameter1_Out, whatever
-                    // region type was passed in.
-                    dblLengthRange = MinMaxGratingParameter1_Out.Y - MinMaxGratingParameter1_Out.X;
+                    // The parameter range comes from the ranges of the region type passed in.
+                    dblLengthRange = typeOfGratingRegion == TypeOfGratingRegion.EPERegion ? MinMaxGratingParameter1_EPE.Y - MinMaxGratingParameter1_EPE.X : MinMaxGratingParameter1_Out.Y - MinMaxGratingParameter1_Out.X;
                     // Half-width = distance / ReferenceDistanceForRestrictionValue *
                     // GratingParameterRestrictionValue * parameter range. For example, distance 2,
                     // reference 10, restriction 0.5 and range 200 give 20, so the window is
@@ -227,7 +226,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     // Entry [3] holds the second grating parameter. Stored entries are laid out as
                     // X, Y, parameter 1, parameter 2.
                     double dblGratingParameters2ClosestValue = boolFromOptimizationSetup ? listAvailablePositionsCurrentOptimization[IndexOfMinimum][3] : listAvailablePositionsAndEfficiencyDistribution[IndexOfMinimum][3];
-                    double dblLengthRange1 = MinMaxGratingParameter1_Out.Y - MinMaxGratingParameter1_Out.X;
+                    double dblLengthRange1 = typeOfGratingRegion == TypeOfGratingRegion.EPERegion ? MinMaxGratingParameter1_EPE.Y - MinMaxGratingParameter1_EPE.X : MinMaxGratingParameter1_Out.Y - MinMaxGratingParameter1_Out.X;
                     double dblGP1CurrentValueMin = dblGratingParameters1ClosestValue - dblMinDistance / ReferenceDistanceForRestrictionValue * GratingParameterRestrictionValue
                         * dblLengthRange1;
                     double dblGP1CurrentValueMax = dblGratingParameters1ClosestValue + dblMinDistance / ReferenceDistanceForRestrictionValue * GratingParameterRestrictionValue
@@ -235,7 +234,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     int nIndexMinGP1 = (int)da.IndexOfDataPointAtCoordinate_X(dblGP1CurrentValueMin, true, ref dummy);
                     int nIndexMaxGP1 = (int)da.IndexOfDataPointAtCoordinate_X(dblGP1CurrentValueMax, true, ref dummy);
 
-                    double dblLengthRange2 = MinMaxGratingParameter2_Out.Y - MinMaxGratingParameter2_Out.X;
+                    double dblLengthRange2 = typeOfGratingRegion == TypeOfGratingRegion.EPERegion ? MinMaxGratingParameter2_EPE.Y - MinMaxGratingParameter2_EPE.X : MinMaxGratingParameter2_Out.Y - MinMaxGratingParameter2_Out.X;
                     double dblGP2CurrentValueMin = dblGratingParameters2ClosestValue - dblMinDistance / ReferenceDistanceForRestrictionValue * GratingParameter2RestrictionValue
                         * dblLengthRange2;
                     double dblGP2CurrentValueMax = dblGratingParameters2ClosestValue + dblMinDistance / ReferenceDistanceForRestrictionValue * GratingParameter2RestrictionValue

@@ -3,32 +3,22 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Formatters.Binary;
 using VirtualLabAPI;
 using VirtualLabAPI.Core;
-using VirtualLabAPI.Core.Design;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.GeometryDescription;
 using VirtualLabAPI.Core.LightPath;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.Numerics.Region2D;
 using VirtualLabAPI.Core.Propagation;
-using VirtualLabAPI.Core.Tracing;
-using VirtualLabAPI.ExtensionMethods;
-using VirtualLab.Design.Forms.GratingDesign;
 using System.Windows.Forms;
 using System.Data.OleDb;
 using System.Drawing;
-using VirtualLabAPI.Core.Numerics.ComplexMatrixOperations;
-using VirtualLab.Design.Core.Forms.GratingDesign;
 using VirtualLabAPI.Core.OpticalSystems;
 using VirtualLabAPI.Core.Materials;
 using VirtualLabAPI.Core.Interfaces.Operators.GeometricRegion;
 using VirtualLabAPI.Core.SupportFunctions;
-using VirtualLab.Design.Forms.GeneralSetup;
-using VirtualLabAPI.Core.Classification;
-using VirtualLabAPI.Core.UserDocumentation;
 using C1.Win.C1FlexGrid;
 using VirtualLab.Programming;
 using System.Linq;
-using VirtualLabAPI.Programming;
 
 namespace VirtualLab.Design.Core.Lightguide
 {

@@ -5,16 +5,13 @@ using System.Linq;
 using VirtualLabAPI.Core;
 using VirtualLabAPI.Core.Typing;
 using VirtualLabAPI.Core.Numerics;
-using VirtualLabAPI.Core.Spectrum;
-using VirtualLabAPI.Core.Numerics.Optimization;
+using Region2D = VirtualLabAPI.Core.Numerics.Region2D;
 using VirtualLabAPI.Core.GeometryDescription;
 using VirtualLabAPI.Core.LightPath;
 using VirtualLabAPI.Core.BasicFunctions;
 using VirtualLabAPI.Core.Modules;
 using VirtualLabAPI.Core.RigorousAnalysis;
 using VirtualLabAPI.Core.SupportFunctions;
-using VirtualLabAPI.UI.PropertyBrowser;
-using VirtualLabAPI.Core.Register;
 using VirtualLabAPI.Core.ParameterExtraction;
 
 namespace VirtualLab.Design.Core.Lightguide
@@ -190,16 +187,16 @@ namespace VirtualLab.Design.Core.Lightguide
             VectorD centerPosition = boundingBoxOfRegion.Center;
             SamplingParameters sparam = new SamplingParameters();
             sparam.SamplingPoints = SamplingPointsEquidistiantDistributionEffOrGrating;
-            if (sparam.SamplingDistanceX % 2 == 0)
+            if (sparam.SamplingPoints.X % 2 == 0)
             {
-                sparam.SamplingDistanceX++;
+                sparam.SamplingPoints = new Vector(sparam.SamplingPoints.X + 1, sparam.SamplingPoints.Y);
             }
-            if (sparam.SamplingDistanceY % 2 == 0)
+            if (sparam.SamplingPoints.Y % 2 == 0)
             {
-                sparam.SamplingDistanceY++;
+                sparam.SamplingPoints = new Vector(sparam.SamplingPoints.X, sparam.SamplingPoints.Y + 1);
             }
             // The sampling distance is the bounding box size divided by the number of points. For
-            // example, a 10 mm wide box with 100 points gives 0.1 mm per pixel in X.
+            // example, a 10 mm wide box with 100 points (made odd: 101) gives about 0.099 mm per pixel in X.
             sparam.SamplingDistance = new VectorD(boundingBoxOfRegion.Width, boundingBoxOfRegion.Height) / (VectorD)sparam.SamplingPoints;
 
             // One field is used when real gratings are designed with only one optimized parameter.

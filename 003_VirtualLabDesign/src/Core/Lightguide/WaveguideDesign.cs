@@ -5,36 +5,16 @@ using VirtualLabAPI.Core.GeometryDescription;
 using VirtualLabAPI.Core.LightPath;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.Numerics.Region2D;
-using VirtualLabAPI.UI.VL_API_Data_Types;
 using VirtualLabAPI.Core.VLCopyProtection;
 using VirtualLabAPI.Core.ParameterExtraction;
 using VirtualLabAPI.Core.Common;
 using System.Threading;
 using System.ComponentModel;
-using VirtualLabAPI.Core.Attributes;
-using VirtualLabAPI.Core.MetaData;
-using VirtualLabAPI.Core.CoreUI.BasicUI;
-using VirtualLabAPI.Core.CoreUI.BasicUI.Editors.OpticalElement;
-using VirtualLabAPI.Core.Optimization;
-using VirtualLabAPI.UI.Optimization;
 using VirtualLab.Programming;
-using VirtualLabAPI.Core.OpticalElement.ParameterDataTypes;
-using VirtualLabAPI.Core.MerittFctList;
-using VirtualLabAPI.UI.MeritFctList;
-using VirtualLabAPI.Core.RayTracingUI;
-using VirtualLabAPI.Core.MaterialCatalog;
 using VirtualLabAPI.Core.OpticalSystems;
-using VirtualLabAPI.Core.Extensions;
 using VirtualLabAPI.Core.FieldRepresentations;
-using VirtualLabAPI.Core.FileData;
-using VirtualLabAPI.Core.LightGuidesFundamentals;
-using VirtualLabAPI.Core.OpticalElement.Lightguide;
 using VirtualLabAPI.Core.Propagation;
 using VirtualLabAPI.UI.LightPath;
-using VirtualLabAPI.UI.LightPath.ViewerPackages.MeshDataContainerView;
-using VirtualLabAPI.UI.MeritFactorList;
-using VirtualLabAPI.Core.OpticalElement;
-using VirtualLabAPI.Core.MeritFactorList;
 
 namespace VirtualLab.Design.Core.Lightguide
 {
@@ -544,28 +524,25 @@ namespace VirtualLab.Design.Core.Lightguide
             //Intermediate (debug) table
             string filePath = "";
             // The header has three rows: column names, the coordinate system of each column, and
-            // the component notation. A second grating-parameter column is added only when both
-            // gratings optimize two parameters, and the coordinate-system and notation rows get an
-            // extra separator under the same condition so they stay aligned with the names.
+            // the component notation. The second grating-parameter column is always present (rows of
+            // a grating with one parameter leave it empty), and the coordinate-system and notation
+            // rows get an extra separator for it so they stay aligned with the names.
             if (!PathForIntermediateDataStorage.Equals(""))
             {
                 filePath = System.IO.Path.Combine(PathForIntermediateDataStorage, "IntermediateData_WaveguideDesign_" + VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(inputDirCartesianVectorRad) + ".csv");
                 _loggingStringIntermediateInformation = "";
 
                 _loggingStringIntermediateInformation += "Interaction" + separationCharacter + "Position" + separationCharacter + "Direction_in" + separationCharacter + "E_in" + separationCharacter + "Efficiency_in" + separationCharacter + "Grating Parameter 1" + separationCharacter;
-                if (!OptimizeOnlyOneParameterForGratings_EPE && !OptimizeOnlyOneParameterForGratings_Out)
-                    _loggingStringIntermediateInformation += "GratingParameter 2" + separationCharacter;
+                _loggingStringIntermediateInformation += "GratingParameter 2" + separationCharacter;
                 _loggingStringIntermediateInformation += "Rayleigh Matrix (Working Order)" + separationCharacter + "Direction_out (Working Order)" + separationCharacter + "E_out (Working Order)" + separationCharacter + "Efficiency_out(Working Order)" + separationCharacter + "Desired Efficiency_out (Working Order)" + separationCharacter + "Rayleigh Matrix (0th Order)" + separationCharacter + "Direction_out (0th Order)" + separationCharacter + "E_out (0th Order)" + separationCharacter + "Efficiency_out(0th Order)" + separationCharacter + "Desired Efficiency_out (0th Order)" + "\r\n";
 
                 _loggingStringIntermediateInformation += ";" + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + separationCharacter;
-                if (!OptimizeOnlyOneParameterForGratings_EPE && !OptimizeOnlyOneParameterForGratings_Out)
-                    _loggingStringIntermediateInformation += separationCharacter;
+                _loggingStringIntermediateInformation += separationCharacter;
                 _loggingStringIntermediateInformation += "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter;
                 _loggingStringIntermediateInformation += ";" + "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + "\r\n";
 
                 _loggingStringIntermediateInformation += ";" + "(x|y)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + separationCharacter;
-                if (!OptimizeOnlyOneParameterForGratings_EPE && !OptimizeOnlyOneParameterForGratings_Out)
-                    _loggingStringIntermediateInformation += separationCharacter;
+                _loggingStringIntermediateInformation += separationCharacter;
                 _loggingStringIntermediateInformation += "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter;
                 _loggingStringIntermediateInformation += ";" + "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + "\r\n";
             }

@@ -9,7 +9,6 @@ using VirtualLabAPI.Core.Common;
 using VirtualLabAPI.Core.Materials;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.OpticalSystems;
-using VirtualLabAPI.Extensibility.Errors;
 using VirtualLabAPI.UI.BasicUI;
 using VirtualLabAPI.UI.Calculators;
 using VirtualLabAPI.UI.Catalogs;

@@ -1,0 +1,121 @@
+using System;
+using VirtualLabAPI.Core.Functions;
+using VirtualLabAPI.Core.Numerics;
+using Xunit;
+
+namespace VirtualLab.Tests
+{
+    /// <summary>Job S1: the Ince-Gaussian function of 002 and the Ince polynomials behind it.</summary>
+    public class InceGaussianTests
+    {
+        const double Waist = 1e-3, Wavelength = 632.8e-9;
+
+        static InceGaussianFunction Create(bool even, int p, int m, double ellipticity = 2, double waistDistance = 0)
+        {
+            return new InceGaussianFunction(Waist, waistDistance, Wavelength, ellipticity, even, p, m);
+        }
+
+        [Fact]
+        public void EvenModeP0M0IsTheGaussianAndOtherModesHaveNodes()
+        {
+            var gauss = Create(true, 0, 0);
+            gauss.SetCachingVariables();
+            double center = gauss.GetValueWithoutWavefront(0, 0).Norm();
+            foreach (var (x, y) in new[] { (0.5e-3, 0.0), (0.3e-3, -0.7e-3), (-1.2e-3, 0.4e-3) })
+                Assert.Equal(Math.Exp(-2 * (x * x + y * y) / (Waist * Waist)), gauss.GetValueWithoutWavefront(x, y).Norm() / center, 9);
+
+            // The odd mode vanishes on the x axis (η = 0 or π, and ξ = 0 between the foci), but not off it.
+            var odd = Create(false, 3, 3);
+            odd.SetCachingVariables();
+            double offAxis = odd.GetValueWithoutWavefront(0.4e-3, 0.4e-3).Norm();
+            Assert.True(offAxis > 0);
+            Assert.True(odd.GetValueWithoutWavefront(0.4e-3, 0).Norm() < 1e-20 * offAxis);
+            Assert.True(odd.GetValueWithoutWavefront(-1.7e-3, 0).Norm() < 1e-20 * offAxis);
+
+            // Away from the waist the phase is curved, and its derivative is the gradient of the phase.
+            var shifted = Create(true, 2, 2, 2, 1.5);
+            shifted.SetCachingVariables();
+            double h = 1e-7, x0 = 3e-4, y0 = -2e-4;
+            VectorD derivative = shifted.GetWavefrontPhaseDerivative(new VectorD(x0, y0));
+            Assert.Equal((shifted.GetWavefrontPhase(x0 + h, y0) - shifted.GetWavefrontPhase(x0 - h, y0)) / (2 * h), derivative.X, 3);
+            Assert.Equal((shifted.GetWavefrontPhase(x0, y0 + h) - shifted.GetWavefrontPhase(x0, y0 - h)) / (2 * h), derivative.Y, 3);
+
+            var copy = (InceGaussianFunction)shifted.Clone();
+            Assert.True(copy.Equals(shifted, EqualityIntent.Exact));
+            Assert.False(copy.Equals(Create(true, 2, 0, 2, 1.5), EqualityIntent.Exact));
+            copy.SetCachingVariables();
+            Assert.Equal(shifted.GetValueWithoutWavefront(x0, y0), copy.GetValueWithoutWavefront(x0, y0));
+        }
+
+        [Theory]
+        [InlineData(true, 0, 0)]
+        [InlineData(true, 1, 1)]
+        [InlineData(true, 4, 0)]
+        [InlineData(true, 5, 3)]
+        [InlineData(false, 1, 1)]
+        [InlineData(false, 2, 2)]
+        [InlineData(false, 6, 4)]
+        public void ValidOrderAndDegreeAreAccepted(bool even, int p, int m)
+        {
+            var function = Create(even, p, m);
+            function.SetCachingVariables();
+            Complex value = function.GetValueWithoutWavefront(0.3e-3, 0.2e-3);
+            Assert.False(double.IsNaN(value.Re) || double.IsNaN(value.Im));
+        }
+
+        [Theory]
+        [InlineData(true, 2, 1, "both odd or both even")]
+        [InlineData(false, 3, 2, "both odd or both even")]
+        [InlineData(true, -2, 0, "Wrong range for 'p'")]
+        [InlineData(true, 2, 4, "Wrong range for 'm'")]
+        [InlineData(true, 2, -2, "Wrong range for 'm'")]
+        [InlineData(false, 0, 0, "Wrong range for 'p'")]
+        [InlineData(false, 2, 0, "Wrong range for 'm'")]
+        [InlineData(false, 1, 3, "Wrong range for 'm'")]
+        public void InvalidOrderAndDegreeThrowOnCaching(bool even, int p, int m, string message)
+        {
+            var function = Create(even, p, m);
+            var error = Assert.Throws<ArgumentException>(() => function.SetCachingVariables());
+            Assert.Contains(message, error.Message);
+        }
+
+        /// <summary>The polynomials solve Ince's equation y'' + ε sin(2η) y' + (a − pε cos 2η) y = 0 for one constant a.</summary>
+        [Theory]
+        [InlineData(true, 4, 2)]
+        [InlineData(true, 5, 1)]
+        [InlineData(false, 4, 4)]
+        [InlineData(false, 5, 3)]
+        public void PolynomialsSolveInceEquation(bool even, int p, int m)
+        {
+            double e = 1.7, h = 1e-4;
+            var c = even ? SpecialFunctions.EvenInceCoefficient(p, m, e) : SpecialFunctions.OddInceCoefficient(p, m, e);
+            Func<double, double> y = eta => SpecialFunctions.IncePoly(p, new Complex(eta, 0), c, even).Re;
+            double? a = null;
+            foreach (double eta in new[] { 0.3, 0.9, 1.4, 2.2 })
+            {
+                double d1 = (y(eta + h) - y(eta - h)) / (2 * h), d2 = (y(eta + h) - 2 * y(eta) + y(eta - h)) / (h * h);
+                double aHere = -(d2 + e * Math.Sin(2 * eta) * d1) / y(eta) + p * e * Math.Cos(2 * eta);
+                if (a == null) a = aHere;
+                else Assert.Equal(a.Value, aHere, 3);
+            }
+
+            // For small ellipticity the polynomial tends to cos(mη) or sin(mη).
+            var small = even ? SpecialFunctions.EvenInceCoefficient(p, m, 1e-9) : SpecialFunctions.OddInceCoefficient(p, m, 1e-9);
+            double at = 0.7, expected = even ? Math.Cos(m * at) : Math.Sin(m * at);
+            Assert.Equal(1, SpecialFunctions.IncePoly(p, new Complex(at, 0), small, even).Re / expected, 6);
+        }
+
+        [Fact]
+        public void EllipticCoordinatesMapBack()
+        {
+            double f = 0.8;
+            foreach (var (x, y) in new[] { (0.3, 0.2), (-1.5, 0.4), (0.2, -2.0), (-0.6, -0.1) })
+            {
+                VectorD c = SpecialFunctions.ConvertToEllipticalCoordinatesForIncePolynomials(new VectorD(x, y), f);
+                Assert.True(c.X >= 0);
+                Assert.Equal(x, f * Math.Cosh(c.X) * Math.Cos(c.Y), 12);
+                Assert.Equal(y, f * Math.Sinh(c.X) * Math.Sin(c.Y), 12);
+            }
+        }
+    }
+}
