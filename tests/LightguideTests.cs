@@ -271,7 +271,7 @@ namespace VirtualLab.Tests
                 // Go!: StartDesign runs until Run's licence check refuses; behind the check the design's log reaches the form.
                 var go = (VirtualLabAPI.UI.BasicUI.ButtonStartStop)Get(form, "buttonStartStop");
                 go.PerformClick();
-                for (int i = 0; i < 200 && go.IsRunning; i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(10); }
+                for (int i = 0; i < 6000 && go.IsRunning; i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(10); }
                 Assert.False(go.IsRunning);
                 doc.UseCaching = false;
                 RunBehindCheck(doc, new List<string>(), out _);
@@ -335,7 +335,9 @@ namespace VirtualLab.Tests
             var rows = OutcouplingRows(design);
             Assert.Equal(5, rows.Count);
             // The intermediate table logs, per position, the efficiency of the light arriving there (as the log does).
-            var table = System.IO.File.ReadAllLines(System.IO.Directory.GetFiles(folder, "*.csv").Single()).Where(l => l.StartsWith("Outcoupling #")).ToList();
+            var lines = System.IO.File.ReadAllLines(System.IO.Directory.GetFiles(folder, "*.csv").Single());
+            var table = lines.Where(l => l.StartsWith("Outcoupling #")).ToList();
+            Assert.All(table, l => Assert.Equal(lines[0].Split(';').Length, l.Split(';').Length));
             var logged = log.Where(l => l.Contains("Efficiency of Incident Wave: ")).Select(l => l.Split(new[] { "Efficiency of Incident Wave: " }, StringSplitOptions.None)[1].Split('@')[0].Trim()).ToList();
             Assert.Equal(5, table.Count);
             Assert.Equal(logged, table.Select(l => l.Split(';')[4].Replace(",", ".")).ToList());

@@ -272,7 +272,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                             scatteredFieldZerothOrder *= scalingZerothOrder;
                             // One line per position. Inner semicolons become '|' and dots become
                             // commas, so that fields stay split by ';' and use a decimal comma.
-                            // The optional second-parameter field carries its own ';'. In pass 1
+                            // The second-parameter field carries its own ';' (empty for one parameter). In pass 1
                             // the first-order fields read N/A, and the last field holds the target
                             // itself instead of 1 minus the target.
                             this._loggingStringIntermediateInformation = string.Concat(new object[] {

@@ -1,5 +1,6 @@
 // Stand-in for the host program's global state (VirtualLabAPI.Core.Common.Globals): the message
-// display writes to the console, folders point at this machine's temp and user folders.
+// display writes to the console (a shown document as one line with its size), folders point at this
+// machine's temp and user folders; preference settings, the document history and the main window.
 using System;
 using System.IO;
 using System.Reflection;

@@ -16,7 +16,8 @@ namespace VirtualLabAPI.Core.ExportImport
         /// <summary>
         /// Reads a table of numbers. Rows are the text lines (rowsToImport: 0-based first and last line, both
         /// included; null for all), after skipping numberOfCharactersToSkip characters and cutting off comments.
-        /// Empty lines are skipped. A blank or tab column separator also takes runs of blanks and tabs as one.
+        /// Empty lines are skipped. A blank or tab column separator also takes runs of blanks and tabs as one; a
+        /// separator ending a line is ignored.
         /// Complex values are written as a+bi (or a+bj). The result is indexed [text column, text row];
         /// DataPart2 holds the imaginary parts (null for real values).
         /// possibleCombinations lists the layouts the table can be read as: (2D, gridded, coordinates coded in
@@ -47,7 +48,7 @@ namespace VirtualLabAPI.Core.ExportImport
                     continue;
                 string[] tokens = char.IsWhiteSpace(columnSeparator)
                     ? line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)
-                    : line.Trim().Split(columnSeparator).Select(t => t.Trim()).ToArray();
+                    : line.Trim().TrimEnd(columnSeparator).Split(columnSeparator).Select(t => t.Trim()).ToArray();
                 if (columnsToImport != null)
                     tokens = tokens.Skip(columnsToImport.Value.Item1).Take(columnsToImport.Value.Item2 - columnsToImport.Value.Item1 + 1).ToArray();
                 Complex[] row = tokens.Select(t => ParseValue(t, decimalSeparator, groupSeparator, iLine + 1)).ToArray();
@@ -114,7 +115,7 @@ namespace VirtualLabAPI.Core.ExportImport
         }
 
         /// <summary>Parses a real number or a complex number a+bi (also a-bi, bi, -i, a+bj).</summary>
-        public static Complex ParseValue(string text, string decimalSeparator, string groupSeparator, int lineNumber)
+        static Complex ParseValue(string text, string decimalSeparator, string groupSeparator, int lineNumber)
         {
             string t = text;
             if (!string.IsNullOrEmpty(groupSeparator))

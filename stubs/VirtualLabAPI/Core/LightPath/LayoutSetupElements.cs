@@ -8,16 +8,16 @@ using VirtualLabAPI.Core.OpticalSystems.BasicParameter;
 namespace VirtualLabAPI.Core.OpticalSystems.BasicParameter
 {
     /// <summary>Shape of an aperture.</summary>
-    public enum eApertureShape { Rectangular, Square, Elliptic }
+    public enum eApertureShape { Rectangular, Square }
 }
 
 namespace VirtualLabAPI.Core.LightPath
 {
     /// <summary>Kinds of light path elements.</summary>
-    public enum ElementType { LightSource, Component, Detector, Analyzer }
+    public enum ElementType { LightSource, Component, Detector }
 
-    /// <summary>Kinds of channels of a component: reflected or transmitted, in or out.</summary>
-    public enum ChannelType { ReIn, TrIn, ReOut, TrOut }
+    /// <summary>Kinds of output channels of a component: reflected or transmitted.</summary>
+    public enum ChannelType { ReOut, TrOut }
 
     /// <summary>A link from an output channel of one element to the input of another.</summary>
     [Serializable]

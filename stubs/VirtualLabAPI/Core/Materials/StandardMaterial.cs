@@ -62,7 +62,6 @@ namespace VirtualLabAPI.Core.Materials
             }
         }
 
-        public override string ToString() => Name;
 
         /// <summary>Cauchy formula n = A + B/λ² fitted to the catalogue values nd and νd (d, F and C lines).</summary>
         static StandardMaterial fromAbbeNumber(string name, double nd, double vd, double minimumWavelength, double maximumWavelength)

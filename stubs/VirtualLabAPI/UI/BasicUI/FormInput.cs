@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using VirtualLabAPI.Core.ExportImport;
 using VirtualLabAPI.Core.Numerics;
 
 namespace VirtualLabAPI.UI.BasicUI
@@ -95,7 +94,7 @@ namespace VirtualLabAPI.UI.BasicUI
         }
     }
 
-    /// <summary>Dialog for a complex value (real and imaginary part, or a+bi in the first box).</summary>
+    /// <summary>Dialog for a complex value: real and imaginary part.</summary>
     public class FormInputComplex : FormInputBase
     {
         public TextBox TextBoxReal { get; }
@@ -113,18 +112,11 @@ namespace VirtualLabAPI.UI.BasicUI
 
         protected override string Accept()
         {
-            Complex value;
-            try
-            {
-                value = ASCIIImport.ParseValue(TextBoxReal.Text.Trim(), ".", "", 1);
-            }
-            catch (FormatException)
-            {
+            if (!TryParse(TextBoxReal.Text, out double re))
                 return "Please enter a number as real part.";
-            }
             if (!TryParse(TextBoxImaginary.Text, out double im))
                 return "Please enter a number as imaginary part.";
-            ComplexInput = new Complex(value.Re, value.Im + im);
+            ComplexInput = new Complex(re, im);
             return null;
         }
     }
