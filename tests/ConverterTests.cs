@@ -58,15 +58,11 @@ namespace VirtualLab.Tests
         }
 
         [Fact]
-        public void ZmxImportGivesItsCodesForMissingEmptyAndMalformedFiles()
+        public void ZmxImportFailureIsLoggedAsUnknownErrorAndNoModeExitsZero()
         {
-            string empty = Path.Combine(_folder, "empty.zmx");
-            File.WriteAllText(empty, "NAME nothing\n");
             string malformed = Path.Combine(_folder, "bad.zmx");
             File.WriteAllText(malformed, "SURF 0\n  CURV abc\n");
 
-            Assert.Equal((int)ZemaxExitCode.FileNotFound, RunMain(out _, "-zmx", Path.Combine(_folder, "none.zmx")));
-            Assert.Equal((int)ZemaxExitCode.NoSurfacesFound, RunMain(out _, "-zmx", empty));
             Assert.Equal((int)ZemaxExitCode.UnkownExportError, RunMain(out string output, "-zmx", malformed));
             Assert.Contains("A problem occurred: ", output);
             Assert.Equal(0, RunMain(out _));

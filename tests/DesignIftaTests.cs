@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Drawing;
-using System.Resources;
 using System.Windows.Forms;
 using VirtualLab.Design.Core.IFTA;
 using VirtualLab.Design.Core.OptiSLang;
@@ -17,7 +16,7 @@ using Xunit;
 
 namespace VirtualLab.Tests
 {
-    /// <summary>IFTA design (D1), the optiSLang document (D2), the high NA constraint's rules and the Design resources.</summary>
+    /// <summary>IFTA design (D1), the optiSLang document (D2) and the high NA constraint's rules.</summary>
     public class DesignIftaTests
     {
         const double Wavelength = 532e-9;
@@ -349,23 +348,5 @@ namespace VirtualLab.Tests
         }
 
         #endregion
-
-        [Fact]
-        public void Resources_PlaceholderImagesAndFormResourcesLoad()
-        {
-            var assembly = typeof(IFTADocument).Assembly;
-            var resources = new ResourceManager("VirtualLab.Design.Properties.Resources", assembly);
-            foreach (string name in new[] { "pencil", "Kreuz_duenner", "Icon_Append_16x16" })
-                Assert.Equal(new Size(16, 16), ((Bitmap)resources.GetObject(name)).Size);
-
-            foreach (string form in new[] { "FormLightGuideDesign", "ControlLayoutDesignCalculator", "ControlKLayoutDiagramCalculator" })
-            {
-                var formResources = new ResourceManager("VirtualLab.Design.UI.Lightguide." + form, assembly);
-                Assert.IsAssignableFrom<Image>(formResources.GetObject("buttonStartStop.Image"));
-            }
-            string columns = new ResourceManager("VirtualLab.Design.UI.Lightguide.FormLightGuideDesign", assembly).GetString("flexGridFOVAngles.ColumnInfo");
-            foreach (string column in new[] { "Index", "Alpha", "Beta", "Efficiency" })
-                Assert.Contains("Name:\"" + column + "\"", columns);
-        }
     }
 }

@@ -56,7 +56,6 @@ namespace VirtualLab.Tests
             Assert.Equal(1 / (64 * Dx), spectrum.SamplingDistance.X, 6);
             Assert.Equal(Power(field), Power(spectrum), 9);
             // the tilt moves the spectrum to ν = sin θ / λ
-            ComplexFieldEvaluation.GetMinMaxValues(spectrum.Field, FieldQuantity.Intensity, out _, out double max);
             VL_Detectors.Maximum(spectrum.Field, FieldQuantity.Intensity, out Vector peak);
             Assert.Equal(Tilt / Lambda, (peak.X - 32) * spectrum.SamplingDistance.X, 0.6 * spectrum.SamplingDistance.X);
 

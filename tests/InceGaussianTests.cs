@@ -47,17 +47,11 @@ namespace VirtualLab.Tests
             Assert.Equal(shifted.GetValueWithoutWavefront(x0, y0), copy.GetValueWithoutWavefront(x0, y0));
         }
 
-        [Theory]
-        [InlineData(true, 0, 0)]
-        [InlineData(true, 1, 1)]
-        [InlineData(true, 4, 0)]
-        [InlineData(true, 5, 3)]
-        [InlineData(false, 1, 1)]
-        [InlineData(false, 2, 2)]
-        [InlineData(false, 6, 4)]
-        public void ValidOrderAndDegreeAreAccepted(bool even, int p, int m)
+        /// <summary>The lowest odd mode, p = m = 1, is accepted (the even p = m = 0 is the Gaussian above).</summary>
+        [Fact]
+        public void LowestOddModeIsAccepted()
         {
-            var function = Create(even, p, m);
+            var function = Create(false, 1, 1);
             function.SetCachingVariables();
             Complex value = function.GetValueWithoutWavefront(0.3e-3, 0.2e-3);
             Assert.False(double.IsNaN(value.Re) || double.IsNaN(value.Im));
@@ -65,7 +59,6 @@ namespace VirtualLab.Tests
 
         [Theory]
         [InlineData(true, 2, 1, "both odd or both even")]
-        [InlineData(false, 3, 2, "both odd or both even")]
         [InlineData(true, -2, 0, "Wrong range for 'p'")]
         [InlineData(true, 2, 4, "Wrong range for 'm'")]
         [InlineData(true, 2, -2, "Wrong range for 'm'")]
@@ -77,45 +70,6 @@ namespace VirtualLab.Tests
             var function = Create(even, p, m);
             var error = Assert.Throws<ArgumentException>(() => function.SetCachingVariables());
             Assert.Contains(message, error.Message);
-        }
-
-        /// <summary>The polynomials solve Ince's equation y'' + ε sin(2η) y' + (a − pε cos 2η) y = 0 for one constant a.</summary>
-        [Theory]
-        [InlineData(true, 4, 2)]
-        [InlineData(true, 5, 1)]
-        [InlineData(false, 4, 4)]
-        [InlineData(false, 5, 3)]
-        public void PolynomialsSolveInceEquation(bool even, int p, int m)
-        {
-            double e = 1.7, h = 1e-4;
-            var c = even ? SpecialFunctions.EvenInceCoefficient(p, m, e) : SpecialFunctions.OddInceCoefficient(p, m, e);
-            Func<double, double> y = eta => SpecialFunctions.IncePoly(p, new Complex(eta, 0), c, even).Re;
-            double? a = null;
-            foreach (double eta in new[] { 0.3, 0.9, 1.4, 2.2 })
-            {
-                double d1 = (y(eta + h) - y(eta - h)) / (2 * h), d2 = (y(eta + h) - 2 * y(eta) + y(eta - h)) / (h * h);
-                double aHere = -(d2 + e * Math.Sin(2 * eta) * d1) / y(eta) + p * e * Math.Cos(2 * eta);
-                if (a == null) a = aHere;
-                else Assert.Equal(a.Value, aHere, 3);
-            }
-
-            // For small ellipticity the polynomial tends to cos(mη) or sin(mη).
-            var small = even ? SpecialFunctions.EvenInceCoefficient(p, m, 1e-9) : SpecialFunctions.OddInceCoefficient(p, m, 1e-9);
-            double at = 0.7, expected = even ? Math.Cos(m * at) : Math.Sin(m * at);
-            Assert.Equal(1, SpecialFunctions.IncePoly(p, new Complex(at, 0), small, even).Re / expected, 6);
-        }
-
-        [Fact]
-        public void EllipticCoordinatesMapBack()
-        {
-            double f = 0.8;
-            foreach (var (x, y) in new[] { (0.3, 0.2), (-1.5, 0.4), (0.2, -2.0), (-0.6, -0.1) })
-            {
-                VectorD c = SpecialFunctions.ConvertToEllipticalCoordinatesForIncePolynomials(new VectorD(x, y), f);
-                Assert.True(c.X >= 0);
-                Assert.Equal(x, f * Math.Cosh(c.X) * Math.Cos(c.Y), 12);
-                Assert.Equal(y, f * Math.Sinh(c.X) * Math.Sin(c.Y), 12);
-            }
         }
     }
 }

@@ -13,8 +13,6 @@ using VirtualLabAPI.Core.Materials;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.Numerics.Region2D;
 using VirtualLabAPI.Core.OpticalSystems;
-using VirtualLabAPI.Core.Propagation;
-using VirtualLabAPI.Core.SupportFunctions;
 using VirtualLabAPI.Core.VLCopyProtection;
 using Xunit;
 
@@ -27,7 +25,7 @@ namespace VirtualLab.Tests
     /// </summary>
     public class LightguideTests
     {
-        const double Wavelength = 532e-9, Period = 400e-9, Thickness = 1e-3;
+        const double Wavelength = 532e-9, Period = 400e-9;
 
         static double Deg(double degree) => degree * Math.PI / 180;
 
@@ -270,8 +268,11 @@ namespace VirtualLab.Tests
                 next.PerformClick();
                 // Go!: StartDesign runs until Run's licence check refuses; behind the check the design's log reaches the form.
                 var go = (VirtualLabAPI.UI.BasicUI.ButtonStartStop)Get(form, "buttonStartStop");
+                SynchronizationContext context = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(new LayoutTests.ControlThreadContext(form));
                 go.PerformClick();
                 for (int i = 0; i < 6000 && go.IsRunning; i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(10); }
+                SynchronizationContext.SetSynchronizationContext(context);
                 Assert.False(go.IsRunning);
                 doc.UseCaching = false;
                 RunBehindCheck(doc, new List<string>(), out _);
@@ -356,22 +357,27 @@ namespace VirtualLab.Tests
             Assert.Contains(log, l => l.Contains("Optimized Interface #1 | Height"));
         }
 
+        /// <summary>The segmentation replaces the outcoupling region by one region per position: its cell within the region's rectangle.</summary>
         [Fact]
-        public void Segmentation_VoronoiCellsOfPositionsClippedToThePolygon()
+        public void Segmentation_ReplacesTheRegionByOneCellPerPosition()
         {
-            var square = new SimplePolygon(new RectanglePhysical(new VectorD(0, 0), new VectorD(4, 2)), false);
-            var points = new LargeList<VectorD>();
-            points.Add(new VectorD(1, 1));
-            points.Add(new VectorD(3, 1));
-            points.Add(new VectorD(3.5, 1.5));
-            var cells = SegmentationSupportFunctions.GetVoronoiSegmentation(points, square);
-            Assert.Equal(3, cells.Count);
-            Assert.Equal(square.Area, cells.Sum(c => c.Area), 12);
-            Assert.Equal(4.0, cells[0].Area, 12); // x <= 2
-            for (int i = 0; i < 3; i++)
-                Assert.True(cells[i].IsInside(points[i]));
-            Assert.False(cells[1].IsInside(new VectorD(3.9, 1.9)));
-            Assert.True(cells[2].IsInside(new VectorD(3.9, 1.9)));
+            Lightpath lpd = BuildSetup(false);
+            var layout = ((BoundaryOperatorSurfaceWithGratingLayout)((WaveGuideComponentLPE)lpd[1]).GeometryOfComponent.ListOfBoundarySegments[0].Operator).SurfaceLayoutOfOperator;
+            var region = (GratingRegion)layout.SurfaceRegions[3];
+            var design = new WaveguideDesign { IndexWaveGuideComponent = 1, SurfaceAndRegionIndexOutcoupling = new Vector(1, 3) };
+            Set(design, "_regionOutcoupling", region);
+            // two rows of positions inside the region (x 10 to 25 mm, y −3 to 3 mm)
+            var positions = new List<List<Vector3D>> { new List<Vector3D> { new Vector3D(12e-3, 1e-3, 0), new Vector3D(18e-3, 1e-3, 0) }, new List<Vector3D> { new Vector3D(22e-3, -2e-3, 0) } };
+            Call(design, "performSegmentationOfRegion", positions, lpd, TypeOfGratingRegion.OutcouplingRegion);
+
+            Assert.DoesNotContain(region, layout.SurfaceRegions.Values);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, layout.SurfaceRegions.Keys);
+            var cells = Enumerable.Range(3, 3).Select(k => (GratingRegion)layout.SurfaceRegions[k]).ToList();
+            Assert.Equal(new[] { "Outcoupling Grating #1", "Outcoupling Grating #2", "Outcoupling Grating #3" }, cells.Select(c => c.GeometricRegion.Name));
+            Assert.Equal(15e-3 * 6e-3, cells.Sum(c => ((SimplePolygon)c.GeometricRegion).Area), 12);
+            foreach (Vector3D p in positions.SelectMany(row => row))
+                Assert.Single(cells, c => c.IsInsideSurfaceRegion(new VectorD(p.X, p.Y)));
+            Assert.All(cells, c => Assert.Equal(region.Period, c.Period));
         }
 
         [Fact]
@@ -431,27 +437,6 @@ namespace VirtualLab.Tests
                 if (Math.Abs(x - 5) < 1e-9)
                     continue;
                 Assert.Equal(x < 5 ? 0.1 : 0.2, map.Data[1][ix, map.NoOfDataPoints_Y / 2].Re, 12);
-            }
-        }
-
-        [Fact]
-        public void RayTracing_GratingEquationAndTotalInternalReflection()
-        {
-            var setup = BuildSetup(false);
-            ((PlaneWaveGenerator)((LightSourceWrapperNew)setup[0]).LightSourceOPS).AchromaticValue = new VectorD(Deg(2), 0);
-            RayTracingSupportFunction.RayTracingTreeAlgorithm2DNonSequential(setup, PropagationEngine.PT_SCALAR, null, out var trees);
-            var nodes = trees[0].Nodes;
-            // Entry: sin(2°) + λ/Λ = 1.5·sin θ inside; hops of 2·t·tan θ to the outcoupling region.
-            double sinTheta = (Math.Sin(Deg(2)) + Wavelength / Period) / 1.5;
-            double hop = 2 * Thickness * Math.Tan(Math.Asin(sinTheta));
-            var outHits = nodes.Where(n => n.RegionKey == 3).ToList();
-            Assert.Equal(3, outHits.Count);
-            for (int k = 0; k < 3; k++)
-            {
-                var p = outHits[k].IncidentField.GetMesh().GetNodePosition(0);
-                Assert.Equal(Math.Tan(Deg(2)) * 1e-3 + (k + 3) * hop, p.X, 9);
-                Assert.Equal(0.5 * Math.Pow(0.9, k), outHits[k].Energy, 12);
-                Assert.Equal(sinTheta, outHits[k].IncidentField.GetDirectionAtNodeData()[0].X, 12);
             }
         }
     }

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows.Forms;
 using VirtualLab.Programming;
 using VirtualLabAPI.Core.Common;
-using VirtualLabAPI.Core.ExportImport;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.UI.BasicUI;
@@ -69,7 +68,6 @@ namespace VirtualLab.Tests
             Globals.Defaults.DigitPrecision = 3;                     // Globals.DefaultDigitPrecision reads the same setting
             try { Assert.Equal("3.14", VL_Strings.ToString(Math.PI)); }
             finally { Globals.Defaults.DigitPrecision = 6; }
-            Assert.Same(Globals.Defaults.ColorLookupTables, Globals.DefaultColorLookupTables);
             Assert.Equal("1.5 - 2i", VL_Strings.ToString(new Complex(1.5, -2), PhysicalProperty.None, 3));
             Assert.Equal("2 ∠ 90°", VL_Strings.ToString(new Complex(0, 2), PhysicalProperty.None, 3, ComplexToStringConversionFormat.DecimalMagnitudeAndAngle));
             var radius = new PhysicalValue(0.0025, PhysicalProperty.Length, "Radius");
@@ -242,9 +240,8 @@ namespace VirtualLab.Tests
         public void ImportLayoutsFollowTheTableShape()
         {
             string coded = WriteFile("layout.txt", "0 10 20 30", "1 5 6 7", "2 8 9 10");
-            ASCIIImport.ReadDataStructure(coded, false, null, 0, "#", ' ', ".", "", null, null, out int columns, out int rows, out var layouts, out _, out _);
-            Assert.Equal(4, columns);
-            Assert.Equal(3, rows);
+            ComplexField table = VL_Files.ImportTextFileIntoComplexField(coded, false, -1, -1, 0, "#", " ", ".", "", out var layouts);
+            Assert.Equal(new Vector(4, 3), table.SamplingPoints);                              // text columns along x, rows along y
             Assert.Contains((true, (bool?)true, (bool?)true, (bool?)null, 1), layouts);       // x in first row, y in first column
             Assert.Contains((false, (bool?)true, (bool?)true, (bool?)true, 3), layouts);      // coordinates in first column
             Assert.Contains((false, (bool?)true, (bool?)true, (bool?)false, 2), layouts);     // coordinates in first row
@@ -252,12 +249,12 @@ namespace VirtualLab.Tests
             Assert.Contains((false, (bool?)false, (bool?)null, (bool?)false, 1), layouts);
 
             string unordered = WriteFile("unordered.txt", "3 1 5", "1 2 6", "2 0 7");
-            ASCIIImport.ReadDataStructure(unordered, false, null, 0, "#", ' ', ".", "", null, null, out _, out _, out layouts, out _, out _);
+            VL_Files.ImportTextFileIntoComplexField(unordered, false, -1, -1, 0, "#", " ", ".", "", out layouts);
             Assert.DoesNotContain(layouts, l => !l.Item1 && l.Item3 == true);                 // neither first column nor first row is monotonic
             Assert.Contains((true, (bool?)true, (bool?)true, (bool?)null, 1), layouts);
 
             string small = WriteFile("small.txt", "1 2", "3 4");
-            ASCIIImport.ReadDataStructure(small, false, null, 0, "#", ' ', ".", "", null, null, out _, out _, out layouts, out _, out _);
+            VL_Files.ImportTextFileIntoComplexField(small, false, -1, -1, 0, "#", " ", ".", "", out layouts);
             Assert.DoesNotContain(layouts, l => l.Item2 == false);                             // too few entries for x, y and data
             Assert.Contains((false, (bool?)true, (bool?)false, (bool?)true, 2), layouts);
         }

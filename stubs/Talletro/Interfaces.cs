@@ -5,7 +5,6 @@ namespace Talletro.Infrastructure.Interfaces
     /// <summary>Receives log lines of the three levels.</summary>
     public interface ILogMessages
     {
-        void LogMessage(string message);
         void LogWarning(string message);
         void LogError(string message);
     }

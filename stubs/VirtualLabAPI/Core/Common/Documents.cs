@@ -14,8 +14,6 @@ namespace VirtualLabAPI.Core.Common
     /// <summary>A document of the host program.</summary>
     public interface IDocument
     {
-        string FileExtension { get; }
-        DocumentType TypeOfDocument { get; }
         void Save(string fileName);
     }
 
@@ -23,10 +21,6 @@ namespace VirtualLabAPI.Core.Common
     public enum DocumentType
     {
         Other,
-        ComplexAmplitude,
-        HarmonicFieldsSet,
-        DataArray,
-        OpticalSetup,
         Image,
         IFTA_OPTIMIZATION,
         OptiSLangOptimization,
@@ -36,7 +30,6 @@ namespace VirtualLabAPI.Core.Common
     [Flags]
     public enum DocumentFilter : long
     {
-        None = 0,
         ComplexAmplitude_Homogeneous = 1,
         ComplexAmplitude_Inhomogeneous = 2,
         C_ComplexAmplitude = ComplexAmplitude_Homogeneous | ComplexAmplitude_Inhomogeneous,

@@ -24,8 +24,6 @@ namespace VirtualLabAPI.Core.FieldRepresentations
     [Serializable]
     public class ComplexAmplitude : FieldRepresentationObject, ICloneable, VirtualLabAPI.Core.Common.IDocument
     {
-        public string FileExtension { get { return "ca"; } }
-        public VirtualLabAPI.Core.Common.DocumentType TypeOfDocument { get { return VirtualLabAPI.Core.Common.DocumentType.ComplexAmplitude; } }
         internal ComplexField _fx;         // the field (globally polarized) or Ex (locally polarized)
         internal ComplexField _fy;         // Ey, or null when globally polarized
         internal VectorC _jones = new VectorC(Complex.One, Complex.Zero);

@@ -22,15 +22,12 @@ namespace VirtualLabAPI.Core.FieldRepresentations
         [Description("Ey")] Ey = 2,
         [Description("Ez")] Ez = 4,
         [Description("Ex and Ey")] ExEy = Ex | Ey,
-        [Description("Ex, Ey and Ez")] ExEyEz = Ex | Ey | Ez,
     }
 
     /// <summary>A set of harmonic fields, e.g. of several wavelengths.</summary>
     [Serializable]
     public class HarmonicFieldsSet : FieldRepresentationObject, VirtualLabAPI.Core.Common.IDocument
     {
-        public string FileExtension { get { return "fs"; } }
-        public VirtualLabAPI.Core.Common.DocumentType TypeOfDocument { get { return VirtualLabAPI.Core.Common.DocumentType.HarmonicFieldsSet; } }
         readonly List<ComplexAmplitude> _fields = new List<ComplexAmplitude>();
 
         public HarmonicFieldsSet() { }

@@ -6,9 +6,6 @@ namespace VirtualLabAPI.Core.FieldRepresentations
     {
         Ex,
         Ey,
-        Ez,
-        Hx,
-        Hy,
-        Hz
+        Ez
     }
 }

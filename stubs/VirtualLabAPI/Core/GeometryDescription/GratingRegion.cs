@@ -282,7 +282,6 @@ namespace VirtualLabAPI.Core.Typing
     /// <summary>Data types of snippet parameters.</summary>
     public enum SupportedDataTypes
     {
-        Real64,
         Real64Array2D
     }
 }

@@ -163,13 +163,5 @@ namespace VirtualLabAPI.Core.GeometryDescription
     {
         public List<BoundarySegmentOfOpticalInterface> ListOfBoundarySegments { get; private set; } = new List<BoundarySegmentOfOpticalInterface>();
         public List<OpticalMedium> MediaList { get; private set; } = new List<OpticalMedium>();
-
-        public Geometry Clone()
-        {
-            Geometry copy = new Geometry();
-            copy.ListOfBoundarySegments.AddRange(ListOfBoundarySegments.Select(s => new BoundarySegmentOfOpticalInterface(s)));
-            copy.MediaList.AddRange(MediaList);
-            return copy;
-        }
     }
 }

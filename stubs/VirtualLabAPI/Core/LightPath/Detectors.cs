@@ -30,7 +30,7 @@ namespace VirtualLabAPI.Core.LightPath
     public enum EvaluationRegionModeEnum { Auto_DerivedFromInputField, FromField, Arbitrary }
 
     /// <summary>The beam parameters; the value is the position in the selection flags.</summary>
-    public enum BeamParametersSelection { CentroidX, CentroidY, BeamDiameterX, BeamDiameterY, DivergenceX, DivergenceY }
+    public enum BeamParametersSelection { CentroidX, DivergenceX = 4 }
 
     public enum AberrationsType { Seidel, ZernikeFringe }
 
@@ -76,8 +76,6 @@ namespace VirtualLabAPI.Core.LightPath
             Transformations.InverseFourier_Physical(c);
             return c;
         }
-
-        internal static List<PhysicalValue> Values(DetectorResultObject r) { return (List<PhysicalValue>)r.Data; }
     }
 
     /// <summary>

@@ -15,7 +15,6 @@ namespace VirtualLabAPI.Core.Numerics
 
         public static readonly Complex Zero = new Complex(0, 0);
         public static readonly Complex One = new Complex(1, 0);
-        public static readonly Complex I = new Complex(0, 1);
         public static readonly Complex c_1 = One;
 
         /// <summary>Squared magnitude.</summary>

@@ -52,8 +52,6 @@ namespace VirtualLabAPI.Core.Numerics
             _precision = other._precision;
         }
 
-        internal ComplexField(int nx, int ny) : this(new Vector(nx, ny)) { }
-
         public Vector SamplingPoints { get { return new Vector(_nx, _ny); } }
 
         /// <summary>Number of samples of a 1D field.</summary>
@@ -133,12 +131,8 @@ namespace VirtualLabAPI.Core.Numerics
         }
 
         public static ComplexField operator *(ComplexField a, Complex c) { return a.Map(v => v * c); }
-        public static ComplexField operator *(Complex c, ComplexField a) { return a.Map(v => v * c); }
         public static ComplexField operator *(ComplexField a, double d) { return a.Map(v => v * d); }
-        public static ComplexField operator *(double d, ComplexField a) { return a.Map(v => v * d); }
-        public static ComplexField operator *(ComplexField a, ComplexField b) { return Combine(a, b, (u, v) => u * v); }
         public static ComplexField operator +(ComplexField a, ComplexField b) { return Combine(a, b, (u, v) => u + v); }
-        public static ComplexField operator -(ComplexField a, ComplexField b) { return Combine(a, b, (u, v) => u - v); }
     }
 
     /// <summary>A 1D complex field as stored in a 1D data array (one subset).</summary>
@@ -150,8 +144,6 @@ namespace VirtualLabAPI.Core.Numerics
             if (!field.IsOneD) throw new ArgumentException("The field must be one-dimensional.");
             if (_ny != 1) Transpose();
         }
-
-        internal ComplexFieldDerivative1D(int n) : base(n, 1) { }
 
         public override object Clone() { return new ComplexFieldDerivative1D(this); }
     }

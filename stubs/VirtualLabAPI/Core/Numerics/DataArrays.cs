@@ -46,8 +46,6 @@ namespace VirtualLabAPI.Core.Numerics
     [Serializable]
     public abstract class DataArrayBase : ICloneable, VirtualLabAPI.Core.Common.IDocument
     {
-        public string FileExtension { get { return "da"; } }
-        public VirtualLabAPI.Core.Common.DocumentType TypeOfDocument { get { return VirtualLabAPI.Core.Common.DocumentType.DataArray; } }
         /// <summary>Key of the wavelength in <see cref="AdditionalInformation"/>.</summary>
         public const string AdditionalInfoName_SingleWavelength = "SingleWavelength";
 

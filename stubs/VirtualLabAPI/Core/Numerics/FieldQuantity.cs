@@ -63,11 +63,6 @@ namespace VirtualLabAPI.Core.Numerics
             }
         }
 
-        public static bool IsAnyOf(this FieldQuantity quantity, params FieldQuantity[] quantities)
-        {
-            return Array.IndexOf(quantities, quantity) >= 0;
-        }
-
         /// <summary>The value of a complex number for the quantity (for Complex: its real part).</summary>
         public static double EvaluateFielQuantity(this Complex value, FieldQuantity quantity)
         {

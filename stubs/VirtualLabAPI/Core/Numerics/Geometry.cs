@@ -6,7 +6,6 @@ namespace VirtualLabAPI.Core.Numerics
     /// <summary>How two geometrical objects lie to each other.</summary>
     public enum PositionRelationOfGeometricalObjects
     {
-        Undefined,
         Intersecting,
         Parallel,
         Identical,

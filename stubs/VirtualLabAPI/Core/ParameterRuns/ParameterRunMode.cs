@@ -4,7 +4,6 @@ namespace VirtualLabAPI.Core.ParameterRuns
     /// <summary>What a parameter variation control lets the user edit.</summary>
     public enum ParameterRunMode
     {
-        Standard,
         VaryOnlyParameterRanges
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host program's segmentation helpers (VirtualLabAPI.Core.SupportFunctions): Voronoi cells of
 // positions clipped to a polygon, plus the tolerance comparisons the lightguide design uses.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using VirtualLabAPI.Core.Numerics;
 using VirtualLabAPI.Core.Numerics.Region2D;
@@ -10,7 +9,7 @@ namespace VirtualLabAPI.Core.Numerics
 {
     /// <summary>A list addressed by long indices.</summary>
     [Serializable]
-    public class LargeList<T> : IEnumerable<T>
+    public class LargeList<T>
     {
         readonly List<T> _items = new List<T>();
 
@@ -23,10 +22,6 @@ namespace VirtualLabAPI.Core.Numerics
         }
 
         public void Add(T item) { _items.Add(item); }
-
-        public IEnumerator<T> GetEnumerator() { return _items.GetEnumerator(); }
-
-        IEnumerator IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }
     }
 }
 
