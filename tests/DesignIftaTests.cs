@@ -253,9 +253,9 @@ namespace VirtualLab.Tests
             var filtered = (DataArray1D)c.CurrentTransmission.UnwrappedPhase;
             var before = (DataArray1D)DataArrayManipulations.FourierTransformationOfDataArray(phase1D(phase, dx), false, false);
             var after = (DataArray1D)DataArrayManipulations.FourierTransformationOfDataArray(filtered, false, false);
-            for (int i = n / 2; i < n; i++)
+            for (int i = 0; i < n; i++)
             {
-                double k = before.CoordinateOfDataPointIndex(i).Value;
+                double k = Math.Abs(before.CoordinateOfDataPointIndex(i).Value);
                 Complex expected = before.Data[0][i] * (k >= kMax ? kMax / k : 1);
                 Assert.Equal(expected.Re, after.Data[0][i].Re, 12);
                 Assert.Equal(expected.Im, after.Data[0][i].Im, 12);

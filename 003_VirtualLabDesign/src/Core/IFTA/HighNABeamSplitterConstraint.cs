@@ -333,7 +333,7 @@ namespace VirtualLab.Design.Core.IFTA
 				DataArray1D da2 = new DataArray1D(da);
 				for(int xIndex = 0; xIndex < da.NoOfDataPoints;xIndex++)
 				{
-					double xValue = da.CoordinateOfDataPointIndex(xIndex).Value;
+					double xValue = Math.Abs(da.CoordinateOfDataPointIndex(xIndex).Value);
 					if(xValue >= _maximumWaveNumber)
 					{
 						da2.Data[0][xIndex] *= _maximumWaveNumber/xValue;
