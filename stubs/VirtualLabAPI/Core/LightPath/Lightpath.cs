@@ -16,7 +16,6 @@ namespace VirtualLabAPI.Core.LightPath
     /// <summary>Kinds of light paths.</summary>
     public enum LightPathType
     {
-        Seq,
         NonSeq
     }
 

@@ -1,13 +1,8 @@
-// Stand-in for the host program's parameter runs (VirtualLabAPI.Core.ParameterRuns): each parameter set is written
-// into a copy of the optical setup, the detectors (a function of the setup) are evaluated, and their results are
-// kept in a result matrix by detector name and parameter set, together with the "Varied Parameters" of each set.
-using System;
+// Stand-in for the host program's parameter runs (VirtualLabAPI.Core.ParameterRuns): the results of a run, kept in
+// a result matrix by detector name and parameter set.
 using System.Collections.Generic;
-using System.Linq;
 using VirtualLabAPI.Core.FieldRepresentations;
 using VirtualLabAPI.Core.LightPath;
-using VirtualLabAPI.Core.Numerics;
-using VirtualLabAPI.Core.ParameterExtraction;
 using VirtualLabAPI.UI.ResultVisualization;
 
 namespace VirtualLabAPI.Core.ParameterRuns
@@ -60,37 +55,7 @@ namespace VirtualLabAPI.Core.ParameterRuns
     /// <summary>A run of an optical setup over sets of values of its parameters.</summary>
     public class ParameterRun
     {
-        public ParameterRun(Lightpath opticalSetup, List<string> parameterNames, List<List<double>> parameterSets)
-        {
-            OpticalSetup = opticalSetup;
-            ParameterNames = parameterNames;
-            ParameterSets = parameterSets;
-        }
-
-        public Lightpath OpticalSetup { get; }
-        public List<string> ParameterNames { get; }
-        public List<List<double>> ParameterSets { get; }
-
-        /// <summary>Null until <see cref="Run"/> has been called.</summary>
-        public ParameterRunResultMatrix ResultMatrix { get; private set; }
-
-        /// <summary>Evaluates the detectors for every parameter set.</summary>
-        public void Run(Func<Lightpath, Dictionary<string, DetectorResultObject>> detectors)
-        {
-            var matrix = new ParameterRunResultMatrix(ParameterSets.Count);
-            for (int s = 0; s < ParameterSets.Count; s++)
-            {
-                Lightpath setup = (Lightpath)OpticalSetup.Clone();
-                List<VaryParameterData> all = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(setup).ToList();
-                var parameters = ParameterNames.Select(n => all.First(p => p.ParameterInfo.Name == n)).ToList();
-                var values = parameters.Select((p, i) => new PhysicalValue(ParameterSets[s][i], p.ParameterInfo.PhysicalProperty, p.ParameterInfo.Name)).ToList();
-                ParameterExtractionSupport.SetParametersToLightPath(ref setup, values, parameters);
-                matrix.SetResult("Varied Parameters", s, new ParameterRunResult(new DetectorResultObject(values, "Varied Parameters")));
-                foreach (var result in detectors(setup))
-                    if (result.Value != null)
-                        matrix.SetResult(result.Key, s, new ParameterRunResult(result.Value));
-            }
-            ResultMatrix = matrix;
-        }
+        /// <summary>Null until the run has results.</summary>
+        public ParameterRunResultMatrix ResultMatrix { get; set; }
     }
 }

@@ -42,15 +42,6 @@ namespace VirtualLabAPI.Core.RigorousAnalysis
         public bool IsTransmission { get; set; }
         public List<DiffractionOrderResult> Orders { get; set; } = new List<DiffractionOrderResult>();
 
-        /// <summary>Efficiency of the order (0 if it was not calculated).</summary>
-        public double Efficiency(Vector orderNumber)
-        {
-            DiffractionOrderResult o = Orders.FirstOrDefault(r => r.OrderNumber == orderNumber);
-            return o == null ? 0 : o.Efficiency;
-        }
-
-        public double TotalEfficiency => Orders.Sum(o => o.Efficiency);
-
         /// <summary>
         /// The near field Σ (Ex, Ey)_m·exp(i(kx_m·x + ky_m·y + kz_m·distance)) over numberOfPeriods periods (at least one),
         /// sampled with oversamplingFactor·4·(|m|max + 1) points per period; the evanescent filter drops evanescent orders.
