@@ -19,6 +19,27 @@ namespace VirtualLabAPI.Core.FieldRepresentations
         /// <summary>The inverse of <see cref="Fourier_Physical"/>: E(x) = dν_x·dν_y·Σ E(ν)·exp(+2πi ν·x).</summary>
         public static void InverseFourier_Physical(ComplexAmplitude field) { transform(field, true); }
 
+        /// <summary>
+        /// Applies <paramref name="operation"/> to a copy of the field in the spectral domain (its linear phase sampled first);
+        /// a spatial field's result is transformed back and keeps the field's window position.
+        /// </summary>
+        internal static ComplexAmplitude ApplyInSpectralDomain(ComplexAmplitude field, Func<ComplexAmplitude, ComplexAmplitude> operation)
+        {
+            ComplexAmplitude a = new ComplexAmplitude(field);
+            ComplexAmplitudeInterpolation.SampleLinearPhase(a);
+            bool spatial = a.IsSpatial;
+            VectorD shift = a._shift;
+            a._shift = new VectorD(0, 0);
+            if (spatial) Fourier_Physical(a);
+            ComplexAmplitude result = operation(a);
+            if (spatial)
+            {
+                InverseFourier_Physical(result);
+                result._shift = shift;
+            }
+            return result;
+        }
+
         static void transform(ComplexAmplitude field, bool inverse)
         {
             ComplexAmplitudeInterpolation.SampleLinearPhase(field);

@@ -200,26 +200,18 @@ namespace VirtualLabAPI.Core.FreeSpacePropagation
         /// <summary>Copy of the field propagated by multiplying its spectrum with transfer(νx, νy); the window stays in place.</summary>
         static ComplexAmplitude transferFunctionPropagation(ComplexAmplitude field, Func<double, double, Complex> transfer)
         {
-            ComplexAmplitude a = new ComplexAmplitude(field);
-            ComplexAmplitudeInterpolation.SampleLinearPhase(a);
-            bool spatial = a.IsSpatial;
-            VectorD shift = a._shift;
-            a._shift = new VectorD(0, 0);
-            if (spatial) Transformations.Fourier_Physical(a);
-            Vector np = a.SamplingPoints;
-            bool twoD = np.Y > 1;
-            a.ForEachComponent(c =>
+            return Transformations.ApplyInSpectralDomain(field, a =>
             {
-                for (int j = 0; j < np.Y; j++)
-                    for (int i = 0; i < np.X; i++)
-                        c[i, j] *= transfer(a.X(i), twoD ? a.Y(j) : 0);
+                Vector np = a.SamplingPoints;
+                bool twoD = np.Y > 1;
+                a.ForEachComponent(c =>
+                {
+                    for (int j = 0; j < np.Y; j++)
+                        for (int i = 0; i < np.X; i++)
+                            c[i, j] *= transfer(a.X(i), twoD ? a.Y(j) : 0);
+                });
+                return a;
             });
-            if (spatial)
-            {
-                Transformations.InverseFourier_Physical(a);
-                a._shift = shift;
-            }
-            return a;
         }
 
         /// <summary>The physical spectrum by direct (row and column) Fourier sums on the FFT grid ν = (k − N/2)/(N·dx).</summary>

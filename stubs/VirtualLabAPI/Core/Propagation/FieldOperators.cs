@@ -27,38 +27,30 @@ namespace VirtualLabAPI.Core.Propagation
         public static ComplexAmplitude PlaneInterfaceOperation(ComplexAmplitude field, HomogeneousMedium mediumAfterInterface, CoatingBase coating,
             CoatingOrientation coatingOrientation, bool returnTransmittedField, double accuracyFactor)
         {
-            ComplexAmplitude a = new ComplexAmplitude(field);
-            ComplexAmplitudeInterpolation.SampleLinearPhase(a);
-            bool spatial = a.IsSpatial;
-            VectorD shift = a._shift;
-            a._shift = new VectorD(0, 0);
-            if (spatial) Transformations.Fourier_Physical(a);
-            Complex n1 = a.EmbeddingMedium.GetComplexRefractiveIndex(a.Wavelength), n2 = mediumAfterInterface.GetComplexRefractiveIndex(a.Wavelength);
-            Vector np = a.SamplingPoints;
-            ComplexField ex = a.FieldX, ey = a.FieldY, tx = new ComplexField(np), ty = new ComplexField(np);
-            for (int j = 0; j < np.Y; j++)
-                for (int i = 0; i < np.X; i++)
+            return Transformations.ApplyInSpectralDomain(field, a =>
+            {
+                Complex n1 = a.EmbeddingMedium.GetComplexRefractiveIndex(a.Wavelength), n2 = mediumAfterInterface.GetComplexRefractiveIndex(a.Wavelength);
+                Vector np = a.SamplingPoints;
+                ComplexField ex = a.FieldX, ey = a.FieldY, tx = new ComplexField(np), ty = new ComplexField(np);
+                for (int j = 0; j < np.Y; j++)
+                    for (int i = 0; i < np.X; i++)
+                    {
+                        VectorD kt = new VectorD(2 * Math.PI * a.X(i), np.Y > 1 ? 2 * Math.PI * a.Y(j) : 0);
+                        InterfaceInteractionSupportFunctions.CalculateFresnelCoefficients2x2Matrix_BoundaryOperator(kt, coating,
+                            coatingOrientation == CoatingOrientation.Front, n1, n2, a.Wavelength, out Matrix2x2C t, out Matrix2x2C r);
+                        VectorC e = (returnTransmittedField ? t : r) * new VectorC(ex[i, j], ey[i, j]);
+                        tx[i, j] = e.X;
+                        ty[i, j] = e.Y;
+                    }
+                ComplexAmplitude result = new ComplexAmplitude(tx, ty)
                 {
-                    VectorD kt = new VectorD(2 * Math.PI * a.X(i), np.Y > 1 ? 2 * Math.PI * a.Y(j) : 0);
-                    InterfaceInteractionSupportFunctions.CalculateFresnelCoefficients2x2Matrix_BoundaryOperator(kt, coating,
-                        coatingOrientation == CoatingOrientation.Front, n1, n2, a.Wavelength, out Matrix2x2C t, out Matrix2x2C r);
-                    VectorC e = (returnTransmittedField ? t : r) * new VectorC(ex[i, j], ey[i, j]);
-                    tx[i, j] = e.X;
-                    ty[i, j] = e.Y;
-                }
-            ComplexAmplitude result = new ComplexAmplitude(tx, ty)
-            {
-                SamplingDistance = a.SamplingDistance,
-                Wavelength = a.Wavelength,
-                EmbeddingMedium = returnTransmittedField ? mediumAfterInterface : a.EmbeddingMedium
-            };
-            result._spectral = a._spectral;
-            if (spatial)
-            {
-                Transformations.InverseFourier_Physical(result);
-                result._shift = shift;
-            }
-            return result;
+                    SamplingDistance = a.SamplingDistance,
+                    Wavelength = a.Wavelength,
+                    EmbeddingMedium = returnTransmittedField ? mediumAfterInterface : a.EmbeddingMedium
+                };
+                result._spectral = a._spectral;
+                return result;
+            });
         }
     }
 
