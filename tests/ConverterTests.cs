@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using VirtualLab.Design.Core.Lightguide;
 using VirtualLabAPI.Core.ExportImport.Zemax;
 using Xunit;
 
@@ -41,6 +43,18 @@ namespace VirtualLab.Tests
             string xml = File.ReadAllText(document + ".xml");
             Assert.Contains("<double>1.5</double><double>2.5</double>", xml);
             Assert.Contains("Converted " + document, output);
+        }
+
+        [Fact]
+        public void ConvertModeRefusesALicenceGatedDocument()
+        {
+            string document = Path.Combine(_folder, "layout.bin");
+            using (var stream = File.Create(document))
+                new BinaryFormatter().Serialize(stream, FormatterServices.GetUninitializedObject(typeof(LayoutDesign)));
+
+            Assert.Equal(0, RunMain(out string output, "-convert", document));
+            Assert.False(File.Exists(document + ".xml"));
+            Assert.Contains("Could not convert " + document + ": No valid licence", output);
         }
 
         [Fact]

@@ -56,6 +56,7 @@ namespace VirtualLab.Tests
         public void D1_PerformIFTAButton_RaisesConversionEfficiencyAndSetsResultingField()
         {
             IFTADocument document = beamSplitter(32, 0.2e-6, 20);
+            document.DesiredOutput.GetSpectralField()[20, 16] = new Complex(0.5, 0);
             var form = new FormIFTADocument(document, false, "", null);
             try
             {
@@ -82,6 +83,7 @@ namespace VirtualLab.Tests
             Assert.True(uniformity.Last() < 0.1, "uniformity error " + uniformity.Last());
             // the spots carry most of the resulting far field's power
             ComplexAmplitude result = document.ResultingField, desired = document.DesiredOutput.GetSpectralField();
+            Assert.Equal(new Complex(0.5, 0), desired[20, 16]);
             double total = 0, inSpots = 0;
             for (int k = 0; k < 32 * 32; k++)
             {

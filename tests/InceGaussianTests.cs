@@ -35,6 +35,8 @@ namespace VirtualLab.Tests
             // Away from the waist the phase is curved, and its derivative is the gradient of the phase.
             var shifted = Create(true, 2, 2, 2, 1.5);
             shifted.SetCachingVariables();
+            // On the axis only the Gouy phase is left: (p + 1)·atan(z/zR), as for the Hermite- and Laguerre-Gaussian modes of order p.
+            Assert.Equal(-3 * Math.Atan(1.5 / (Math.PI * Waist * Waist / Wavelength)), shifted.GetWavefrontPhase(0, 0), 9);
             double h = 1e-7, x0 = 3e-4, y0 = -2e-4;
             VectorD derivative = shifted.GetWavefrontPhaseDerivative(new VectorD(x0, y0));
             Assert.Equal((shifted.GetWavefrontPhase(x0 + h, y0) - shifted.GetWavefrontPhase(x0 - h, y0)) / (2 * h), derivative.X, 3);

@@ -190,6 +190,10 @@ namespace VirtualLab.Tests
             Near(500e-6 * kx / Math.Sqrt(k * k - kx * kx), Moments(r).centre, 0.2e-6);
             var e = Assert.Throws<ArgumentException>(() => VL_Propagations.SPWOperator((ComplexAmplitude)null, 1));
             Assert.Equal("No input field given to the SPW Operator.", e.Message);
+            Assert.Contains("The analytic linear phase has been multiplied", CaptureConsole(() => VL_Propagations.AutomaticPropagationOperator(g, 500e-6)));
+            e = Assert.Throws<ArgumentException>(() => VL_Propagations.AutomaticPropagationOperator((ComplexAmplitude)null, 1));
+            Assert.Equal("No input field given to the Automatic Propagation Operator.", e.Message);
+            Assert.Throws<ArgumentException>(() => VL_Propagations.AutomaticPropagationOperator((HarmonicFieldsSet)null, 1));
         }
 
         #endregion
@@ -293,11 +297,15 @@ namespace VirtualLab.Tests
             g.EmbeddingMedium = Glass;
 #pragma warning disable CS0618
             VL_Propagations.FourierModalMethod_ParabasalIncidence(tpl, Glass, Air, g, -3, 3, -1, 1, out ComplexAmplitude t, out ComplexAmplitude r);
-#pragma warning restore CS0618
             Assert.Same(Air, t.EmbeddingMedium);
             // power of the ±1 orders: η·n1/(n2·cos θ1) of the incident Σ|E|²
             double cos1 = Math.Sqrt(1 - Math.Pow(Lambda / 2e-6, 2)), eta = 4 / (Math.PI * Math.PI) * 0.96;
             Near(2 * eta * 1.5 / cos1, Power(t) / Power(g), 0.03);
+            // in air the same sampling is finer than λ/2: the plane waves that cannot propagate carry nothing (no Fresnel loss air to air)
+            g.EmbeddingMedium = Air;
+            VL_Propagations.FourierModalMethod_ParabasalIncidence(tpl, Air, Air, g, -3, 3, -1, 1, out t, out r);
+#pragma warning restore CS0618
+            Near(2 * eta / 0.96 / cos1, Power(t) / Power(g), 0.03);
 
             VL_Propagations.FourierModalMethod(tpl, Glass, Air, new Vector3D(0, 0, 1), new VectorC(Complex.One, Complex.Zero), Lambda, -1, 1,
                                                out RigorousSimulationResult1D pw, out RigorousSimulationResult1D pr);
@@ -384,7 +392,7 @@ namespace VirtualLab.Tests
             PhysicalValue lens = Assert.Single(lp.GetParameterValues("LENS DISTANCE"));
             Assert.Equal("Lens | Distance", lens.Comment);
             Assert.Equal(PhysicalProperty.Length, lens.PhysicalProperty);
-            Assert.Empty(lp.GetParameterValues("lens"));   // the filter words are not upper-cased
+            Assert.Equal(lens.Comment, Assert.Single(lp.GetParameterValues("lens distance")).Comment);
             lens.Value = 5e-3;
             lp.SetParameterValue(lens);
             Assert.Equal(5e-3, lp.GetParameterValues("LENS DISTANCE")[0].Value);

@@ -37,13 +37,12 @@ namespace VirtualLab.Programming
         public static List<PhysicalValue> GetParameterValues(this Lightpath opticalSetup, string filterString)
         {
             var vp = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(opticalSetup).ToList();
-            var filterStrings = filterString.SplitIntoWordGroups();
+            var filterStrings = filterString.ToUpperInvariant().SplitIntoWordGroups();
             return vp.Where(parameter =>
             {
                 string parameterName = parameter.ParameterInfo.Name.ToUpperInvariant();
-                // The parameter name is upper-cased but the filter words are compared as returned
-                // by SplitIntoWordGroups, so the match is case-insensitive only if those words are
-                // upper case too.
+                // The parameter name and the filter words are both upper-cased, so the match is
+                // case-insensitive.
                 return filterStrings.All(item => parameterName.Contains(item));
             }).Select(parameter =>
             {

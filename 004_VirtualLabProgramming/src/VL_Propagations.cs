@@ -85,9 +85,6 @@ namespace VirtualLab.Programming
                                                                     bool useGeometricalOpticsOperator = true,
                                                                     bool showLoggingInMessagesTab = false)
         {
-            // if there is linear phase, multiply it on sampled data and set analytic part to zero
-            field = sampleLinearPhase(field);
-
             // execute operator
             return (ComplexAmplitude)automaticPropagationOperator(field, propagationDistance, accuracyFactor,
                                                         deviationThreshold, useSPWOperator, useFresnelOperator,
@@ -118,9 +115,6 @@ namespace VirtualLab.Programming
                                                                     bool useGeometricalOpticsOperator = true,
                                                                     bool showLoggingInMessagesTab = false)
         {
-            //if there is linear phase, multiply it on sampled data and set analytic part to zero
-            field = sampleLinearPhase(field);
-
             //execute operator
             return (HarmonicFieldsSet)automaticPropagationOperator(field, propagationDistance, accuracyFactor,
                                                         deviationThreshold, useSPWOperator, useFresnelOperator,
@@ -140,6 +134,9 @@ namespace VirtualLab.Programming
             // A null field is rejected before any operator is built.
             if (field == null)
                 throw new ArgumentException(string.Format(noFieldErrorMessage, "Automatic Propagation"));
+
+            // if there is linear phase, multiply it on sampled data and set analytic part to zero
+            field = field is HarmonicFieldsSet set ? (FieldRepresentationObject)sampleLinearPhase(set) : sampleLinearPhase((ComplexAmplitude)field);
 
             // NaN is the marker for "use the global default". Passing NaN explicitly gives the
             // same result as omitting the argument.

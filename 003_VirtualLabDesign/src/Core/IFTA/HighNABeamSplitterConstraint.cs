@@ -308,11 +308,11 @@ namespace VirtualLab.Design.Core.IFTA
 			base.InitializeTransmissionAndDesiredOutputField(desiredOutputField, transmission);
 			// Desired intensity is kept in the spectral domain because the signal-domain step
 			// blends it with the field after the forward FFT.
-			ComplexAmplitude desired = desiredOutputField.GetSpectralField();
+			ComplexAmplitude desired = new ComplexAmplitude(desiredOutputField.GetSpectralField());
 			if(desired.IsLocallyPolarized)
 				throw new ArgumentException("Desired Output Field must be globally polarized");
-			// Replaces the field with its intensity in the real part, matching the normalized
-			// intensity it is blended with.
+			// Replaces the copy's field with its intensity in the real part, matching the normalized
+			// intensity it is blended with; the document's desired output stays as given.
 			desired.ModifyComplexPart(ComplexPart.Intensity, true);
 			this._desiredIntensityDistribution = desired;
 		}

@@ -4,16 +4,17 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using VirtualLabAPI.Core.Common;
+using VirtualLabAPI.Core.SupportFunctions;
 
 namespace VirtualLabAPI.Core.Calculators
 {
-    /// <summary>Base of the host's calculators.</summary>
+    /// <summary>Base of the host's calculators; serialized field by field.</summary>
     [Serializable]
-    public abstract class CalculatorBase
+    public abstract class CalculatorBase : ManualSerialization
     {
         protected CalculatorBase() { }
 
-        protected CalculatorBase(SerializationInfo info, StreamingContext context) { }
+        protected CalculatorBase(SerializationInfo info, StreamingContext context) : base(info, context) { }
 
         /// <summary>Name shown in the user interface.</summary>
         public abstract string CalculatorName { get; }

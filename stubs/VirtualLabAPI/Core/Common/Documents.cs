@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
+using VirtualLabAPI.Core.SupportFunctions;
 
 namespace VirtualLabAPI.Core.Common
 {
@@ -81,10 +82,14 @@ namespace VirtualLabAPI.Core.Common
         }
     }
 
-    /// <summary>Base of documents: saved by binary serialization.</summary>
+    /// <summary>Base of documents: saved by binary serialization, field by field.</summary>
     [Serializable]
-    public abstract class Document : IDocument, ICloneable
+    public abstract class Document : ManualSerialization, IDocument, ICloneable
     {
+        protected Document() { }
+
+        protected Document(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
         public abstract string FileExtension { get; }
 
         public abstract DocumentType TypeOfDocument { get; }
@@ -106,13 +111,17 @@ namespace VirtualLabAPI.Core.Common
     {
         protected DocumentBase() { }
 
-        protected DocumentBase(SerializationInfo info, StreamingContext context) { }
+        protected DocumentBase(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     /// <summary>An image document: one bitmap, or the frames of an animation.</summary>
     [Serializable]
     public class ImageDocument : DocumentBase
     {
+        public ImageDocument() { }
+
+        protected ImageDocument(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
         public List<System.Drawing.Bitmap> Frames { get; } = new List<System.Drawing.Bitmap>();
 
         public override string FileExtension { get { return "img"; } }

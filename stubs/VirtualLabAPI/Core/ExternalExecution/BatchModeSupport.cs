@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using VirtualLabAPI.Core.Common;
 using VirtualLabAPI.Core.ExportImport.Zemax;
+using VirtualLabAPI.Core.VLCopyProtection;
 
 namespace VirtualLabAPI.Core.ExternalExecution
 {
@@ -30,9 +31,11 @@ namespace VirtualLabAPI.Core.ExternalExecution
                         new NetDataContractSerializer().WriteObject(output, document);
                     Globals.DataDisplay.LogMessage("Converted " + fileName + " (" + document.GetType().Name + ") to " + target);
                 }
-                catch (Exception ex) when (ex is IOException || ex is SerializationException || ex is UnauthorizedAccessException)
+                catch (Exception ex) when (ex is IOException || ex is SerializationException || ex is UnauthorizedAccessException
+                                           || ex.GetBaseException() is VirtualLabLicenseException)
                 {
-                    Globals.DataDisplay.LogError("Could not convert " + fileName + ": " + ex.Message);
+                    // A licence-gated document refuses to load; the formatter may wrap that refusal.
+                    Globals.DataDisplay.LogError("Could not convert " + fileName + ": " + ex.GetBaseException().Message);
                 }
             }
         }

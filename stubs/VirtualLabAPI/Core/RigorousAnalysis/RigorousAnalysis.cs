@@ -206,13 +206,14 @@ namespace VirtualLabAPI.Core.RigorousAnalysis
             double k0 = 2 * Math.PI / wavelength, q = kt.Norm();
             Complex kz1 = InterfaceInteractionSupportFunctions.Kz(nBefore, k0, q), kz2 = InterfaceInteractionSupportFunctions.Kz(nAfter, k0, q);
             // flat-interface Fresnel power coefficients for s and p, mixed by the power of the incident s and p parts
+            // (none for a plane wave that cannot propagate in front: it carries no power into the orders)
             Complex[] eta1 = { kz1 / k0, nBefore * nBefore * k0 / kz1 }, eta2 = { kz2 / k0, nAfter * nAfter * k0 / kz2 };
             double l = Math.Sqrt(q);
             VectorD p = l > 0 ? kt / l : new VectorD(1, 0), s = new VectorD(-p.Y, p.X);
             double cos1 = kz1.Re / (nBefore.Re * k0);
             double ps = (jones.X * s.X + jones.Y * s.Y).Norm(), pp = (jones.X * p.X + jones.Y * p.Y).Norm() / (cos1 * cos1);
             double fs = ps + pp > 0 ? ps / (ps + pp) : 0.5, fp = 1 - fs, T = 0, R = 0;
-            for (int pol = 0; pol < 2; pol++)
+            for (int pol = 0; pol < 2 && cos1 > 0; pol++)
             {
                 Complex r = (eta1[pol] - eta2[pol]) / (eta1[pol] + eta2[pol]), t = 2 * eta1[pol] / (eta1[pol] + eta2[pol]);
                 double f = pol == 0 ? fs : fp;

@@ -128,8 +128,8 @@ namespace VirtualLabAPI.Core.Functions
             // variable is overwritten.
             _coefficients = calculateCoefficients(ellipticity);
 
-            // The Gouy phase of this mode scales with 2p + 1; for example, p = 2 gives n = 5.
-            int n = (2 * P + 1);
+            // The Gouy phase of this mode scales with p + 1; for example, p = 2 gives n = 3.
+            int n = (P + 1);
             double rayleighRange = PI * block.Pow(waistRadius, 2) / mediumWavelength;
             // This is the radius of wavefront curvature. At a waist distance of zero it divides by
             // zero and yields infinity, which makes the radial phase term zero.
