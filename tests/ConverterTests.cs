@@ -23,11 +23,9 @@ namespace VirtualLab.Tests
         {
             MethodInfo main = Assembly.Load("VirtualLabConverterNet48").GetType("VirtualLab.Converter.Net48.Program")
                 .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
-            TextWriter console = Console.Out;
-            var writer = new StringWriter();
-            Console.SetOut(writer);
-            try { return (int)main.Invoke(null, new object[] { args }); }
-            finally { Console.SetOut(console); output = writer.ToString(); }
+            int exitCode = 0;
+            output = PropagationTests.CaptureConsole(() => exitCode = (int)main.Invoke(null, new object[] { args }));
+            return exitCode;
         }
 
         [Fact]

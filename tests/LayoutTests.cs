@@ -248,12 +248,8 @@ namespace VirtualLab.Tests
         [Fact]
         public void D4_CreateResultMeetsTheKLayoutLicenceCheck()
         {
-            var output = new System.IO.StringWriter();
-            System.IO.TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try { CreateResult(new ControlLayoutDesignCalculator(NewLayoutDesign())); }
-            finally { Console.SetOut(console); }
-            Assert.Contains("Design failed: No valid licence for the toolbox \"VirtualLab_Wide_Field_of_View_Visualization_and_Configuration\"", output.ToString());
+            string output = PropagationTests.CaptureConsole(() => CreateResult(new ControlLayoutDesignCalculator(NewLayoutDesign())));
+            Assert.Contains("Design failed: No valid licence for the toolbox \"VirtualLab_Wide_Field_of_View_Visualization_and_Configuration\"", output);
         }
 
         [Fact]

@@ -32,15 +32,6 @@ namespace VirtualLab.Tests
             return file;
         }
 
-        static T CaptureConsole<T>(Func<T> action, out string output)
-        {
-            TextWriter console = Console.Out;
-            var writer = new StringWriter();
-            Console.SetOut(writer);
-            try { return action(); }
-            finally { Console.SetOut(console); output = writer.ToString(); }
-        }
-
         /// <summary>Runs the action on the next modal dialog once it is open (a timer of this thread's message loop).</summary>
         static void WhenDialogOpens<TForm>(Action<TForm> action) where TForm : Form
         {
@@ -220,8 +211,7 @@ namespace VirtualLab.Tests
             Assert.Equal(3, set1D.StoredDataSets.DimensionalityOfData);
             Assert.Equal(6.0, ((DataArray1D)set1D.StoredDataSets).Data[2][1].Re);
 
-            ChromaticFieldsSet_1D wrong = CaptureConsole(() => VL_Files.ImportTextFileIntoChromaticFieldsSet1D(file, new List<double> { 450e-9, 550e-9 }), out string output);
-            Assert.Null(wrong);
+            string output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoChromaticFieldsSet1D(file, new List<double> { 450e-9, 550e-9 })));
             Assert.Contains("Wrong number of wavelengths given. Expected: 3 vs. given: 2", output);
         }
 
@@ -230,9 +220,9 @@ namespace VirtualLab.Tests
         {
             string file = WriteFile("bad.txt", "1 2", "3 4 5");
 
-            Assert.Null(CaptureConsole(() => VL_Files.ImportTextFileIntoHarmonicField(file, 1e-6, columnSeparator: ""), out string output));
+            string output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoHarmonicField(file, 1e-6, columnSeparator: "")));
             Assert.Contains("An error occurred", output);
-            Assert.Null(CaptureConsole(() => VL_Files.ImportTextFileIntoDataArray(file), out output));
+            output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoDataArray(file)));
             Assert.Contains("Line 2 has 3 values, expected 2", output);
         }
 
@@ -318,7 +308,7 @@ namespace VirtualLab.Tests
             Assert.True(perceived.GetPixel(0, 0).R > 200 && perceived.GetPixel(0, 0).B == 0);
             Assert.True(perceived.GetPixel(1, 0).B > 200 && perceived.GetPixel(1, 0).R == 0);
 
-            CaptureConsole(() => { VL_GUI.CreateAnimationFromDataArray(data, FieldQuantity.Amplitude); return 0; }, out string output);
+            string output = PropagationTests.CaptureConsole(() => VL_GUI.CreateAnimationFromDataArray(data, FieldQuantity.Amplitude));
             Assert.Contains("\"Animation created from Data Array\" (ImageDocument, 1 frame(s) of 4 x 2 pixels)", output);
         }
 
@@ -354,15 +344,14 @@ namespace VirtualLab.Tests
             var first = new ComplexAmplitude(new ComplexField(new Vector(2, 2)), false);
             var second = new ComplexAmplitude(new ComplexField(new Vector(4, 4)), false);
             var data = new DataArray1D(new double[] { 1, 2 }, PhysicalProperty.None, "d", 1, 0, PhysicalProperty.Length, "x", null, InterpolationMethod.Linear);
-            CaptureConsole(() =>
+            string output = PropagationTests.CaptureConsole(() =>
             {
                 VL_GUI.ShowDocument(first, "First Field");
                 VL_GUI.ShowDocument(data);
                 VL_GUI.ShowDocument(second);
                 VL_GUI.WriteToMessagesTab("message one");
                 VL_GUI.WriteLineToMessagesTab("message two", true);
-                return 0;
-            }, out string output);
+            });
             Assert.Contains("Document \"First Field\" (ComplexAmplitude, (2; 2) sampling points)", output);
             Assert.Contains("message one", output);
             Assert.Contains("message two", output);

@@ -100,7 +100,8 @@ namespace VirtualLab.Tests
             return (c, 2 * Math.Sqrt(sxx / s - c * c));
         }
 
-        static string CaptureConsole(Action action)
+        /// <summary>Runs the action and returns what it wrote to the console (the host's messages tab).</summary>
+        internal static string CaptureConsole(Action action)
         {
             TextWriter old = Console.Out;
             var w = new StringWriter();

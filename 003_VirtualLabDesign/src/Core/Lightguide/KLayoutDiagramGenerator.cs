@@ -457,7 +457,7 @@ namespace VirtualLab.Design.Core.Lightguide
             {
                 // The filled box takes numberOfPoints² samples. The step is extension/(count − 1),
                 // as for the outline, so the last sample lies on the upper edge: 51 points over
-                // 32° end at +16°. (A step of extension/count stopped at about +15.4°.)
+                // 32° end at +16°.
                 double deltaAlpha = FieldOfViewExtension.X / (numberOfPoints - 1);
                 double deltaBeta = FieldOfViewExtension.Y / (numberOfPoints - 1);
 
@@ -620,8 +620,7 @@ namespace VirtualLab.Design.Core.Lightguide
             double maxFirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Waveguide * wavenumber_Waveguide - kVectorCornerRightDown_kOfSubs.Y * kVectorCornerRightDown_kOfSubs.Y) - kVectorCornerRightDown_kOfSubs.X);
 
             // The lower-right corner: with the upper-right one below, both right corners bound the
-            // period from below. (Testing the lower-left corner here, as above, left the lower-right
-            // corner of a field of view shifted downwards outside the guide light circle.)
+            // period from below.
             VectorD CornerTopRight1 = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
             Vector3D unitVector;
             DirectionConversion.UnitVectorFromCartesianAngles(CornerTopRight1.X, CornerTopRight1.Y, out unitVector);

@@ -347,7 +347,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 double nOut = listOrderChannelConfig[k].Y ? nBehind : nInFront;
                 Vector3D direction = RayTracingSupportFunction.DiffractedDirection(directionIn, nIn, nOut, listOrderChannelConfig[k].Y, listOrderNumbers[k], regionToEvaluate.Period.X, regionToEvaluate.OrientationAngle, wavelength);
                 if (direction.IsUndefined)
-                    throw new ArgumentException("Order " + listOrderNumbers[k] + " of the " + EnumDescriptionText(typeOfGratingRegion) + " does not propagate.");
+                    throw new ArgumentException("Order " + listOrderNumbers[k] + " of the " + enumDescriptionText(typeOfGratingRegion) + " does not propagate.");
                 orderDirections.Add(direction);
                 refractiveIndicesInOut.Add(new VectorD(nIn, nOut));
             }
@@ -455,7 +455,7 @@ namespace VirtualLab.Design.Core.Lightguide
             File.WriteAllText(fileName, string.Join(";", coefficients.SelectMany(c => c.Cast<double>()).Select(v => v.ToString("R", System.Globalization.CultureInfo.InvariantCulture))));
         }
 
-        private static string EnumDescriptionText(TypeOfGratingRegion typeOfGratingRegion)
+        private static string enumDescriptionText(TypeOfGratingRegion typeOfGratingRegion)
         {
             return VirtualLabAPI.Core.BasicFunctions.EnumDescription.GetDescription(typeOfGratingRegion);
         }

@@ -1,3 +1,6 @@
+using VirtualLabAPI.Core;
+using VirtualLabAPI.Core.BasicFunctions;
+
 namespace VirtualLab.Design.Core.OptiSLang
 {
     /// <summary>

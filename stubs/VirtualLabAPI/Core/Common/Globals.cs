@@ -82,12 +82,8 @@ namespace VirtualLabAPI.Core.Common
     /// <summary>The host's main window; shows a wait cursor while busy.</summary>
     public class FormMainAccess
     {
-        /// <summary>True while the hour glass is shown.</summary>
-        public bool IsBusy { get; private set; }
-
         public void HourGlass(bool on)
         {
-            IsBusy = on;
             foreach (Form form in Application.OpenForms)
                 form.UseWaitCursor = on;
         }

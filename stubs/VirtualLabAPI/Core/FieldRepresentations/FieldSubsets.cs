@@ -12,12 +12,9 @@ namespace VirtualLabAPI.Core.FieldRepresentations.FieldSubsets
         public FieldComponent(DataArray2D fieldData, VectorialComponent component)
         {
             FieldData = fieldData;
-            Component = component;
         }
 
         public DataArray2D FieldData { get; }
-
-        public VectorialComponent Component { get; }
     }
 
     /// <summary>A field component along a line.</summary>
@@ -27,12 +24,9 @@ namespace VirtualLabAPI.Core.FieldRepresentations.FieldSubsets
         public FieldComponentAtLine(DataArray1D fieldDataAtLine, VectorialComponent component)
         {
             FieldDataAtLine = fieldDataAtLine;
-            Component = component;
         }
 
         public DataArray1D FieldDataAtLine { get; }
-
-        public VectorialComponent Component { get; }
     }
 
     /// <summary>A field component at a point, over a spectral coordinate.</summary>

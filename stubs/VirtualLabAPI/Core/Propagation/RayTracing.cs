@@ -33,13 +33,8 @@ namespace VirtualLabAPI.Core.Propagation
         public int OrderFromParent { get; internal set; }
         /// <summary>Zero-based boundary segment of the component.</summary>
         public int SegmentIndex { get; internal set; }
-        public int RegionKey { get; internal set; }
-        public GratingRegion Region { get; internal set; }
         /// <summary>Mesh data arriving at the region, in the segment's coordinate system.</summary>
         public MeshDataContainer IncidentField { get; internal set; }
-        public double RefractiveIndex { get; internal set; }
-        /// <summary>Part of the source power arriving here.</summary>
-        public double Energy { get; internal set; }
     }
 
     /// <summary>The grating interactions of the light of one source mode.</summary>
@@ -50,7 +45,6 @@ namespace VirtualLabAPI.Core.Propagation
         /// <summary>The source field arriving at the component (before its first interaction).</summary>
         public MeshDataContainer SourceField { get; internal set; }
         public double SourceRefractiveIndex { get; internal set; }
-        public int IndexOfComponent { get; internal set; }
 
         public GeometryLightPathTreeNode GetNode(int id) { return id < 0 ? null : Nodes[id]; }
     }
@@ -82,7 +76,7 @@ namespace VirtualLabAPI.Core.Propagation
             Geometry geometry = component.GeometryOfComponent;
             double wavelength = source.Wavelength;
             double threshold = lightpath.EnergyThresholdNonSequential > 0 ? lightpath.EnergyThresholdNonSequential : 1e-10;
-            GeometryLightPathTree tree = new GeometryLightPathTree { IndexOfComponent = indexComponent };
+            GeometryLightPathTree tree = new GeometryLightPathTree();
 
             Vector3D start = -component.RelativeTranslationOfInputChannel;
             Ray first = new Ray { Position = start, Direction = source.GetDirection(), Energy = 1, ParentId = -1 };
@@ -130,8 +124,7 @@ namespace VirtualLabAPI.Core.Propagation
                 }
                 GeometryLightPathTreeNode node = new GeometryLightPathTreeNode
                 {
-                    Id = tree.Nodes.Count, ParentId = ray.ParentId, OrderFromParent = ray.Order, SegmentIndex = segmentIndex, RegionKey = key, Region = region,
-                    RefractiveIndex = ray.RefractiveIndex, Energy = ray.Energy,
+                    Id = tree.Nodes.Count, ParentId = ray.ParentId, OrderFromParent = ray.Order, SegmentIndex = segmentIndex,
                     IncidentField = createMeshData(local, ray.Direction, ray.Energy, ray.RefractiveIndex, nSource, first.Direction, wavelength, source.ApertureSize)
                 };
                 tree.Nodes.Add(node);
@@ -268,10 +261,9 @@ namespace VirtualLabAPI.Core.Propagation
         public int IndexOfChiefRay { get; private set; }
         public int NumberOfNodesWithinRayBundle { get { return _rays.Count; } }
         public VLRayInformation this[int index] { get { return _rays[index]; } }
-        public CartesianCoordinateSystem MappingCoordinateSystem { get; private set; }
 
-        /// <summary>Positions and directions are kept in the coordinate system of the mesh data; the system is recorded.</summary>
-        public void ResolveMappingInformationOnNodes(CartesianCoordinateSystem coordinateSystem) { MappingCoordinateSystem = coordinateSystem; }
+        /// <summary>Positions and directions are kept in the coordinate system of the mesh data.</summary>
+        public void ResolveMappingInformationOnNodes(CartesianCoordinateSystem coordinateSystem) { }
 
         public Complex EvaluateFieldValue(VirtualLabAPI.Core.FieldRepresentations.HarmonicFieldComponents component, int index, bool flag1, bool flag2)
         {

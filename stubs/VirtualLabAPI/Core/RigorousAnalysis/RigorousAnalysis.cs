@@ -39,7 +39,6 @@ namespace VirtualLabAPI.Core.RigorousAnalysis
         public VectorD Period { get; set; }
         public Complex RefractiveIndex { get; set; }
         public OpticalMedium Medium { get; set; }
-        public bool IsTransmission { get; set; }
         public List<DiffractionOrderResult> Orders { get; set; } = new List<DiffractionOrderResult>();
 
         /// <summary>
@@ -298,7 +297,6 @@ namespace VirtualLabAPI.Core.RigorousAnalysis
             {
                 r.Wavelength = wavelength;
                 r.Period = model.Period;
-                r.IsTransmission = r == transmission;
                 r.RefractiveIndex = r == transmission ? n2 : n1;
                 r.Medium = r == transmission ? mediumBehind : mediumInFront;
             }
@@ -324,7 +322,7 @@ namespace VirtualLabAPI.Core.RigorousAnalysis
             var model = ThinElementModel.From2D(structure, refractiveIndexInFront, wavelength);
             var result = new RigorousSimulationResultsForPlaneWaveInput
             {
-                TransmissionResult = new RigorousSimulationResult1D { Wavelength = wavelength, Period = model.Period, IsTransmission = true, RefractiveIndex = refractiveIndexBehind },
+                TransmissionResult = new RigorousSimulationResult1D { Wavelength = wavelength, Period = model.Period, RefractiveIndex = refractiveIndexBehind },
                 ReflectionResult = new RigorousSimulationResult1D { Wavelength = wavelength, Period = model.Period, RefractiveIndex = refractiveIndexInFront }
             };
             var orders = Enumerable.Range(minimumOrder, Math.Max(0, maximumOrder - minimumOrder + 1)).Select(m => new Vector(m, 0));

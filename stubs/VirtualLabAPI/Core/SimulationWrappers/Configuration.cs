@@ -7,15 +7,11 @@ namespace VirtualLabAPI.Core.SimulationWrappers
     /// <summary>Sets up the host's environment before a program of the suite does its work.</summary>
     public static class Configuration
     {
-        /// <summary>True once <see cref="GlobalInitialization"/> has run.</summary>
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>Prepares the globals: the message display and the user's data folder.</summary>
         public static void GlobalInitialization()
         {
             Directory.CreateDirectory(Globals.UserDataDirectory);
             Globals.DataDisplay.LogMessage("Environment initialized; user data in " + Globals.UserDataDirectory);
-            IsInitialized = true;
         }
     }
 }

@@ -36,8 +36,6 @@ namespace VirtualLabAPI.Core.TransitionPointLayers
     public class TransitionPointLayers2D
     {
         public double Period { get; set; }
-        public HomogeneousMedium MediumBefore { get; set; }
-        public HomogeneousMedium MediumAfter { get; set; }
         public List<TransitionPointLayer2D> Layers { get; set; } = new List<TransitionPointLayer2D>();
     }
 
@@ -108,8 +106,6 @@ namespace VirtualLabAPI.Core.TransitionPointLayers
                 }
                 result.Layers.Add(layer);
             }
-            result.MediumBefore = _sequence[0].Medium;
-            result.MediumAfter = _sequence[_sequence.Count - 1].Medium;
             if (reverseLayers)
                 result.Layers.Reverse();
             return result;

@@ -19,16 +19,8 @@ namespace VirtualLabAPI.UI.BasicUI
         /// <summary>A document window of the main window <paramref name="formMain"/>, titled by the file name or the default document name.</summary>
         protected FormDocument(Form formMain, string fileName)
         {
-            FormMain = formMain;
-            FileName = fileName;
             Text = string.IsNullOrEmpty(fileName) ? defaultDocumentName : Path.GetFileName(fileName);
         }
-
-        /// <summary>The host's main window.</summary>
-        public Form FormMain { get; }
-
-        /// <summary>The file the document was loaded from or saved to; empty for a new document.</summary>
-        public string FileName { get; set; }
 
         /// <summary>Height of the client area (the designers set it).</summary>
         public int ClientHeight
@@ -72,14 +64,6 @@ namespace VirtualLabAPI.UI.BasicUI
     /// <summary>A chapter of the host's help: its title and its topic id.</summary>
     public class HelpSection
     {
-        public HelpSection(string title, string topicId)
-        {
-            Title = title;
-            TopicId = topicId;
-        }
-
-        public string Title { get; }
-
-        public string TopicId { get; }
+        public HelpSection(string title, string topicId) { }
     }
 }

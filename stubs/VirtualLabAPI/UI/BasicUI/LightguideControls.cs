@@ -87,12 +87,10 @@ namespace VirtualLabAPI.UI.BasicUI
         public event EventHandler FolderChanged;
     }
 
-    /// <summary>Event data naming a document.</summary>
+    /// <summary>Event data of a document chosen among the open ones.</summary>
     public class DocumentWindowEventArgs : EventArgs
     {
-        public DocumentWindowEventArgs(object document) { Document = document; }
-
-        public object Document { get; private set; }
+        public DocumentWindowEventArgs(object document) { }
     }
 
     /// <summary>A button that lets the user choose a data object of a type among the open documents.</summary>
@@ -134,8 +132,6 @@ namespace VirtualLabAPI.UI.BasicUI
     /// <summary>Event data of an edit of parameter run data.</summary>
     public class ParameterRunDataChangedEventArgs : EventArgs
     {
-        public ParameterRunDataChangedEventArgs(object data) { Data = data; }
-
-        public object Data { get; private set; }
+        public ParameterRunDataChangedEventArgs(object data) { }
     }
 }
