@@ -146,7 +146,12 @@ namespace VirtualLab.Tests
         public void D1_CloneAndFormCopyAreIndependent_RefIsTheShownDocument()
         {
             IFTADocument document = beamSplitter(16, 0.2e-6, 2);
+            document.AllowScaleFreedom = false;
             var clone = (IFTADocument)document.Clone();
+            // the clone keeps the document's propagation operator and scale freedom
+            var propagation = typeof(IFTADocument).GetField("_propagationOperator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.Same(propagation.GetValue(document), propagation.GetValue(clone));
+            Assert.False(clone.AllowScaleFreedom);
             Assert.NotSame(document.InputField, clone.InputField);
             Assert.NotSame(document.InitialTransmission.UnwrappedPhase, clone.InitialTransmission.UnwrappedPhase);
             Assert.Equal(document.InputField[3, 3], clone.InputField[3, 3]);
@@ -230,7 +235,8 @@ namespace VirtualLab.Tests
             Assert.Equal(100.0, change);
             for (int i = 0; i < 4; i++)
             {
-                double expected = 0.9 * current[i].Norm() / 4.0 + 0.1 * desired[i].Norm();
+                // both intensities are normalized to their maximum (4) before the blend
+                double expected = 0.9 * current[i].Norm() / 4.0 + 0.1 * desired[i].Norm() / 4.0;
                 Assert.Equal(expected, result[i, 0].Norm(), 10);
                 if (current[i].Abs() > 0)
                     Assert.Equal(current[i].Arg(), result[i, 0].Arg(), 10);
@@ -341,12 +347,14 @@ namespace VirtualLab.Tests
         }
 
         [Fact]
-        public void Transmission_AcceptsOnlyGriddedPhase()
+        public void Transmission_AcceptsOnlyGriddedPhase_AndClonesWithoutOne()
         {
             var gridLess = new DataArrayGridLess(new ComplexField(new Vector(2, 3), false), new[] { PhysicalProperty.Length, PhysicalProperty.Length },
                 new[] { "x", "y" }, new ComplexField1DArray(new ComplexField(new Vector(3, 1), false)), new[] { PhysicalProperty.Angle }, new[] { "Phase" });
             var error = Assert.Throws<ArgumentException>(() => new Transmission { UnwrappedPhase = gridLess });
             Assert.Equal("Smooth Input Phase must be a gridded data array.", error.Message);
+            // a transmission whose phase was never set clones to another such transmission
+            Assert.Null(((Transmission)new Transmission().Clone()).UnwrappedPhase);
         }
 
         #endregion

@@ -146,6 +146,15 @@ namespace VirtualLab.Tests
             Assert.Equal(fov[7].Y, afterIncoupling[7].Y, 3);
         }
 
+        [Fact]
+        public void KLayoutControl_LogsAFailedGenerationAndIsReadyAgain()
+        {
+            KLayoutDiagramGenerator g = NewKLayout();
+            g.AccuracyFactorVisualization = 0;
+            string output = PropagationTests.CaptureConsole(() => CreateResult(new ControlKLayoutDiagramCalculator(g)));
+            Assert.Contains("k-Layout generation failed: ", output);
+        }
+
         /// <summary>
         /// Runs the layout design behind both licence checks: GenerateLightPathBySurfaceLayout computes the layout and
         /// then meets the k-layout generator's check; behind it, the generator gets the inputs the design gives it,

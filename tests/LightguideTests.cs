@@ -325,6 +325,18 @@ namespace VirtualLab.Tests
         }
 
         [Fact]
+        public void CancelledDirection_RestoresTheDefaultOrderEfficiency()
+        {
+            var doc = NewDocument(BuildSetup(false), new Vector3D(Deg(2), 0, 0.05));
+            Assert.Throws<OperationCanceledException>(() => RunBehindCheck(doc, new List<string>(), out _, d => d.NewLoggingMessage += (s, e) =>
+            {
+                if (s.ToString().Contains("Design of outcoupling grating started"))
+                    ((CancellationTokenSource)Get(d, "_cancellationTokenSource")).Cancel();
+            }));
+            Assert.Equal(0.1, GratingRegion.DefaultOrderEfficiencyRealGratings1DGratings);
+        }
+
+        [Fact]
         public void RealGratings_OneParameter_RegionSplitIntoOneCellPerPosition_EachWithASweptValue()
         {
             var doc = NewDocument(BuildSetup(true), new Vector3D(Deg(-2), 0, 0.05));
@@ -378,6 +390,25 @@ namespace VirtualLab.Tests
             foreach (Vector3D p in positions.SelectMany(row => row))
                 Assert.Single(cells, c => c.IsInsideSurfaceRegion(new VectorD(p.X, p.Y)));
             Assert.All(cells, c => Assert.Equal(region.Period, c.Period));
+
+            // the only region on its surface: its cells take the keys from 1 on
+            lpd = BuildSetup(false);
+            layout = ((BoundaryOperatorSurfaceWithGratingLayout)((WaveGuideComponentLPE)lpd[1]).GeometryOfComponent.ListOfBoundarySegments[0].Operator).SurfaceLayoutOfOperator;
+            region = (GratingRegion)layout.SurfaceRegions[3];
+            layout.RemoveSurfaceRegion(1);
+            layout.RemoveSurfaceRegion(2);
+            Set(design, "_regionOutcoupling", region);
+            Call(design, "performSegmentationOfRegion", positions, lpd, TypeOfGratingRegion.OutcouplingRegion);
+            Assert.Equal(new[] { 1, 2, 3 }, layout.SurfaceRegions.Keys);
+
+            // no designed position: no cells, and the region stays
+            lpd = BuildSetup(false);
+            layout = ((BoundaryOperatorSurfaceWithGratingLayout)((WaveGuideComponentLPE)lpd[1]).GeometryOfComponent.ListOfBoundarySegments[0].Operator).SurfaceLayoutOfOperator;
+            region = (GratingRegion)layout.SurfaceRegions[3];
+            Set(design, "_regionOutcoupling", region);
+            var error = Assert.Throws<ArgumentException>(() => Call(design, "updateLPDWithSelectedSegments", new List<double[]>(), lpd, TypeOfGratingRegion.OutcouplingRegion));
+            Assert.Equal("Generation of Voronoi Cells failed", error.Message);
+            Assert.Same(region, layout.SurfaceRegions[3]);
         }
 
         [Fact]

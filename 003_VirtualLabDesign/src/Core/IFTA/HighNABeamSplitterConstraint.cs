@@ -311,9 +311,10 @@ namespace VirtualLab.Design.Core.IFTA
 			ComplexAmplitude desired = new ComplexAmplitude(desiredOutputField.GetSpectralField());
 			if(desired.IsLocallyPolarized)
 				throw new ArgumentException("Desired Output Field must be globally polarized");
-			// Replaces the copy's field with its intensity in the real part, matching the normalized
+			// Replaces the copy's field with its intensity in the real part, normalized like the
 			// intensity it is blended with; the document's desired output stays as given.
 			desired.ModifyComplexPart(ComplexPart.Intensity, true);
+			desired.Normalize();
 			this._desiredIntensityDistribution = desired;
 		}
 

@@ -294,10 +294,11 @@ namespace VirtualLab.Design.Core.IFTA
         /// <returns>The cloned document.</returns>
 		public object Clone()
 		{
-			// The clone always gets a new FFTPropagationOperator whatever operator this document
-			// uses, and stores the desired output in its spectral form. Its current transmission
-			// restarts from the cloned initial transmission.
-			var copyDoc = new IFTADocument(new ComplexAmplitude(this.InputField), this.InitialTransmission.Clone() as Transmission, new DesiredOutputField(new ComplexAmplitude(this.DesiredOutput.GetSpectralField())), new FFTPropagationOperator(), BasicFunctions.CloneSupport.Clone(this._listConstraints));
+			// The clone shares this document's propagation operator and scale freedom, and stores
+			// the desired output in its spectral form. Its current transmission restarts from the
+			// cloned initial transmission.
+			var copyDoc = new IFTADocument(new ComplexAmplitude(this.InputField), this.InitialTransmission.Clone() as Transmission, new DesiredOutputField(new ComplexAmplitude(this.DesiredOutput.GetSpectralField())), this._propagationOperator, BasicFunctions.CloneSupport.Clone(this._listConstraints));
+			copyDoc.AllowScaleFreedom = this.AllowScaleFreedom;
 
 			return copyDoc;
 

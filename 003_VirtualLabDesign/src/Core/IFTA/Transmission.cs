@@ -72,7 +72,7 @@ namespace VirtualLab.Design.Core.IFTA
         {
             return new Transmission()
             {
-                UnwrappedPhase = UnwrappedPhase.Clone() as DataArrayBase,
+                _unwrappedPhase = _unwrappedPhase?.Clone() as DataArrayBase,
             };
         }
 

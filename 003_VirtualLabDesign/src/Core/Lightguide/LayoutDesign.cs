@@ -492,8 +492,8 @@ namespace VirtualLab.Design.Core.Lightguide
             // the left outcoupling edge.
             Position edgePoint = calculateEdgePointForEPE(angle, incouplePosition, new Vector3D(pos_outcoupling.X, pos_outcoupling.Y + _sizeOutcoupling.Y, 0));
             Position edgePoint2 = calculateEdgePointForEPE(angle, incouplePosition, new Vector3D(pos_outcoupling.X, pos_outcoupling.Y, 0));
-            // A null result means the two lines do not intersect within the tolerance. Only this
-            // first pair is checked before the distances are taken.
+            // A null result means the two lines do not intersect within the tolerance. Each pair is
+            // checked before its distances are taken.
             if (edgePoint == null || edgePoint2 == null)
                 throw new ArgumentException("Edges of Eye Pupil Expander could not be determined. Possibly the desired mode density is too small.");
             double dist1 = (edgePoint.Coordinates - incouplePosition).Abs();
@@ -510,6 +510,8 @@ namespace VirtualLab.Design.Core.Lightguide
             incouplePosition = new Vector3D(pos_incoupling.X + _sizeIncoupling.X, pos_incoupling.Y, 0);
             edgePoint = calculateEdgePointForEPE(angle1, incouplePosition, new Vector3D(pos_outcoupling.X, pos_outcoupling.Y + _sizeOutcoupling.Y, 0));
             edgePoint2 = calculateEdgePointForEPE(angle1, incouplePosition, new Vector3D(pos_outcoupling.X, pos_outcoupling.Y, 0));
+            if (edgePoint == null || edgePoint2 == null)
+                throw new ArgumentException("Edges of Eye Pupil Expander could not be determined. Possibly the desired mode density is too small.");
             dist1 = (edgePoint.Coordinates - incouplePosition).Abs();
             dist2 = (edgePoint2.Coordinates - incouplePosition).Abs();
             if (dist1 < dist2)
@@ -523,6 +525,8 @@ namespace VirtualLab.Design.Core.Lightguide
             incouplePosition = new Vector3D(pos_incoupling.X, pos_incoupling.Y, 0);
             edgePoint = calculateEdgePointForEPE(angle2, incouplePosition, new Vector3D(pos_outcoupling.X + _sizeOutcoupling.X, pos_outcoupling.Y + _sizeOutcoupling.Y, 0));
             edgePoint2 = calculateEdgePointForEPE(angle2, incouplePosition, new Vector3D(pos_outcoupling.X + _sizeOutcoupling.X, pos_outcoupling.Y, 0));
+            if (edgePoint == null || edgePoint2 == null)
+                throw new ArgumentException("Edges of Eye Pupil Expander could not be determined. Possibly the desired mode density is too small.");
             dist1 = (edgePoint.Coordinates - incouplePosition).Abs();
             dist2 = (edgePoint2.Coordinates - incouplePosition).Abs();
             if (dist1 < dist2)
@@ -535,6 +539,8 @@ namespace VirtualLab.Design.Core.Lightguide
             incouplePosition = new Vector3D(pos_incoupling.X, pos_incoupling.Y + _sizeIncoupling.Y, 0);
             edgePoint = calculateEdgePointForEPE(angle3, incouplePosition, new Vector3D(pos_outcoupling.X + _sizeOutcoupling.X, pos_outcoupling.Y + _sizeOutcoupling.Y, 0));
             edgePoint2 = calculateEdgePointForEPE(angle3, incouplePosition, new Vector3D(pos_outcoupling.X + _sizeOutcoupling.X, pos_outcoupling.Y, 0));
+            if (edgePoint == null || edgePoint2 == null)
+                throw new ArgumentException("Edges of Eye Pupil Expander could not be determined. Possibly the desired mode density is too small.");
             dist1 = (edgePoint.Coordinates - incouplePosition).Abs();
             dist2 = (edgePoint2.Coordinates - incouplePosition).Abs();
             if (dist1 < dist2)

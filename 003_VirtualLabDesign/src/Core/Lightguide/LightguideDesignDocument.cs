@@ -378,7 +378,7 @@ namespace VirtualLab.Design.Core.Lightguide
             DateTime startTime = DateTime.Now;
 
             // This static switch affects every BoundaryOperatorSurfaceWithGratingLayout while the
-            // design runs. It is reset after a completed run or a logged failure.
+            // design runs. It is reset when the run ends, however it ends.
             BoundaryOperatorSurfaceWithGratingLayout.SuppressReflectionsBesidesTotalReflectionForStandardSurfaceEffect = true;
             WaveguideDesign design = new WaveguideDesign();
             try
@@ -521,9 +521,12 @@ namespace VirtualLab.Design.Core.Lightguide
             }
             catch (Exception ex) when (!(ex is OperationCanceledException))
             {
-                Globals.DataDisplay.LogMessage("Design failed. Please contact support@ralberio.com.");
+                Globals.DataDisplay.LogMessage("Design failed (" + ex.Message + "). Please contact support@ralberio.com.");
             }
-            BoundaryOperatorSurfaceWithGratingLayout.SuppressReflectionsBesidesTotalReflectionForStandardSurfaceEffect = false;
+            finally
+            {
+                BoundaryOperatorSurfaceWithGratingLayout.SuppressReflectionsBesidesTotalReflectionForStandardSurfaceEffect = false;
+            }
         }
 
         /// <summary>

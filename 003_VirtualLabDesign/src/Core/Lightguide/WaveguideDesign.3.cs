@@ -48,7 +48,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                         // Only first-row positions take part in the cascade. With the flag set,
                         // non-deflecting first-row positions are excluded as well.
                         if ((this.Use100PercentageForNonDeflectedBeamsWithinEPE && j == 0 && this._listEPEDeflectionFlag[listSortedMDCIndices[j][k]]) || (!this.Use100PercentageForNonDeflectedBeamsWithinEPE && j == 0)) {
-                            deflectedEfficiency = Math.Min(targetEfficiencyPerMode / remainingPower, 100.0);
+                            deflectedEfficiency = Math.Min(targetEfficiencyPerMode / remainingPower, 1.0);
                             transmittedEfficiency = 1.0 - deflectedEfficiency;
                             remainingPower *= transmittedEfficiency;
                         }
@@ -199,7 +199,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                         // This applies the same cascade as the ideal branch, clamped to 1.
                         double desiredEfficiency = Math.Min(targetEfficiencyPerMode / remainingPower, 1.0);
                         // Non-deflecting modes aim for no out-coupling at all.
-                        if (this.Use100PercentageForNonDeflectedBeamsWithinEPE && !this._listEPEDeflectionFlag[listSortedMDCIndices[passIndex][modeIndex]]) {
+                        if (this.Use100PercentageForNonDeflectedBeamsWithinEPE && !this._listEPEDeflectionFlag[listSortedMDCIndices[passIndex + rowOffset][modeIndex]]) {
                             desiredEfficiency = 0.0;
                         }
                         // Pass 1 overrides the targets above. It aims the zeroth order at 1 minus

@@ -37,9 +37,9 @@ namespace VirtualLab.Design.Core.Lightguide
                     double dblDistanceToDesiredValue = System.Math.Abs(dblCurvalueDes - desiredEfficiencyValue);
                     double dblCurvalueOther = (daEfficienciesOtherOrder as DataArray1D).Data[0][n].Re;
                     // Stray light is whatever neither order carries, e.g. 0.3 working and 0.5
-                    // other gives 0.2. If the two orders sum above 1 the value goes negative, and
-                    // it still counts through its magnitude at the minimum search.
-                    double dblCurvalueStray = 1 - (dblCurvalueDes + dblCurvalueOther);
+                    // other gives 0.2. If the two orders sum above 1 the excess counts through its
+                    // magnitude, so it cannot cancel the distance.
+                    double dblCurvalueStray = System.Math.Abs(1 - (dblCurvalueDes + dblCurvalueOther));
                     cfDes[n, 0] = dblDistanceToDesiredValue;
                     cfOther[n, 0] = dblCurvalueStray;
                 }
@@ -55,7 +55,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         double dblCurvalueDes = (daEfficienciesWorkingOrder as DataArray2D).Data[0][ny, nx].Re;
                         double dblDistanceToDesiredValue = System.Math.Abs(dblCurvalueDes - desiredEfficiencyValue);
                         double dblCurvalueOther = (daEfficienciesOtherOrder as DataArray2D).Data[0][ny, nx].Re;
-                        double dblCurvalueStray = 1 - (dblCurvalueDes + dblCurvalueOther);
+                        double dblCurvalueStray = System.Math.Abs(1 - (dblCurvalueDes + dblCurvalueOther));
                         cfDes[ny, nx] = dblDistanceToDesiredValue;
                         cfOther[ny, nx] = dblCurvalueStray;
                     }

@@ -563,6 +563,12 @@ namespace VirtualLab.Design.Core.Lightguide
                 #endregion
                 break;
             }
+            // This stays null when every rotation failed, or when there were no positions and the
+            // loop never ran; the region is then left in place.
+            if (areas == null)
+            {
+                throw new ArgumentException("Generation of Voronoi Cells failed");
+            }
             BoundaryOperatorSurfaceWithGratingLayout boundaryOperator =
                 (lpdToModify[IndexWaveGuideComponent].GeometryOfElement.ListOfBoundarySegments[SurfaceAndRegionIndex.X - 1].Operator as BoundaryOperatorSurfaceWithGratingLayout);
             //Remove region
@@ -647,8 +653,8 @@ namespace VirtualLab.Design.Core.Lightguide
                 #endregion
 
                 // The new key is one above the current largest key, which avoids clashes with the
-                // remaining regions. Max throws if no region is left after the removal.
-                int index = boundaryOperator.SurfaceLayoutOfOperator.SurfaceRegions.Keys.Max() + 1;
+                // remaining regions; with no region left on the surface the first key is 1.
+                int index = boundaryOperator.SurfaceLayoutOfOperator.SurfaceRegions.Keys.DefaultIfEmpty().Max() + 1;
                 boundaryOperator.SurfaceLayoutOfOperator.AddSurfaceRegion(index, regionToAdd);
 
             }

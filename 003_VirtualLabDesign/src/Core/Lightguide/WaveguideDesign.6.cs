@@ -140,8 +140,8 @@ namespace VirtualLab.Design.Core.Lightguide
                 // example "… #1", "… #2".
                 newRegion.GeometricRegion.Name = strNewNameRegions + " #" + (runVoronoiCell + 1).ToString();
                 // Each cell gets the next key above the largest existing one, so keys already used
-                // by other regions on the surface are never reused.
-                int index = boundaryOperatorVoronoi.SurfaceLayoutOfOperator.SurfaceRegions.Keys.Max() + 1;
+                // by other regions on the surface are never reused; on an empty surface it is 1.
+                int index = boundaryOperatorVoronoi.SurfaceLayoutOfOperator.SurfaceRegions.Keys.DefaultIfEmpty().Max() + 1;
                 boundaryOperatorVoronoi.SurfaceLayoutOfOperator.AddSurfaceRegion(index, newRegion, false);
             }
         }

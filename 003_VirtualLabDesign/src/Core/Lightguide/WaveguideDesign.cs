@@ -510,139 +510,143 @@ namespace VirtualLab.Design.Core.Lightguide
 
             #endregion
 
-            #region Create cartesian direction for the current design angle
-
-            // Design directions are given in degrees and converted here to radians for the
-            // AngleInX_AngleInY plane-wave mode and for the file name. For example, (10, 5)
-            // degrees becomes about (0.1745, 0.0873) rad.
-            VectorD inputDirCartesianVectorRad = new VectorD(MathFunctions.DegreeToRadian(incidentAngle.X), MathFunctions.DegreeToRadian(incidentAngle.Y));
-
-            #endregion
-
-            #region Prepare intermediate (debug) table if needed
-
-            //Intermediate (debug) table
-            string filePath = "";
-            // The header has three rows: column names, the coordinate system of each column, and
-            // the component notation. The second grating-parameter column is always present (rows of
-            // a grating with one parameter leave it empty), and the coordinate-system and notation
-            // rows get an extra separator for it so they stay aligned with the names.
-            if (!PathForIntermediateDataStorage.Equals(""))
+            try
             {
-                filePath = System.IO.Path.Combine(PathForIntermediateDataStorage, "IntermediateData_WaveguideDesign_" + VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(inputDirCartesianVectorRad) + ".csv");
-                _loggingStringIntermediateInformation = "";
+                #region Create cartesian direction for the current design angle
 
-                _loggingStringIntermediateInformation += "Interaction" + separationCharacter + "Position" + separationCharacter + "Direction_in" + separationCharacter + "E_in" + separationCharacter + "Efficiency_in" + separationCharacter + "Grating Parameter 1" + separationCharacter;
-                _loggingStringIntermediateInformation += "GratingParameter 2" + separationCharacter;
-                _loggingStringIntermediateInformation += "Rayleigh Matrix (Working Order)" + separationCharacter + "Direction_out (Working Order)" + separationCharacter + "E_out (Working Order)" + separationCharacter + "Efficiency_out(Working Order)" + separationCharacter + "Desired Efficiency_out (Working Order)" + separationCharacter + "Rayleigh Matrix (0th Order)" + separationCharacter + "Direction_out (0th Order)" + separationCharacter + "E_out (0th Order)" + separationCharacter + "Efficiency_out(0th Order)" + separationCharacter + "Desired Efficiency_out (0th Order)" + "\r\n";
+                // Design directions are given in degrees and converted here to radians for the
+                // AngleInX_AngleInY plane-wave mode and for the file name. For example, (10, 5)
+                // degrees becomes about (0.1745, 0.0873) rad.
+                VectorD inputDirCartesianVectorRad = new VectorD(MathFunctions.DegreeToRadian(incidentAngle.X), MathFunctions.DegreeToRadian(incidentAngle.Y));
 
-                _loggingStringIntermediateInformation += ";" + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + separationCharacter;
-                _loggingStringIntermediateInformation += separationCharacter;
-                _loggingStringIntermediateInformation += "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter;
-                _loggingStringIntermediateInformation += ";" + "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + "\r\n";
+                #endregion
 
-                _loggingStringIntermediateInformation += ";" + "(x|y)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + separationCharacter;
-                _loggingStringIntermediateInformation += separationCharacter;
-                _loggingStringIntermediateInformation += "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter;
-                _loggingStringIntermediateInformation += ";" + "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + "\r\n";
-            }
+                #region Prepare intermediate (debug) table if needed
 
-            #endregion
-
-            #region Find all possible directions and positions and optimize gratings
-
-            logDesignMessage("Design for " + VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(inputDirCartesianVectorRad) + " started …");
-            // Index 0 of the design lightpath is expected to be a light source wrapper holding a
-            // PlaneWaveGenerator. Any other source makes this cast null, and the next line throws.
-            var planeWaveGenerator = (_lpdForDesignProgress[0] as LightSourceWrapperNew).LightSourceOPS as PlaneWaveGenerator;
-            planeWaveGenerator.AchromaticType = PlaneWaveDefinitionModes.AngleInX_AngleInY;
-            planeWaveGenerator.AchromaticValue = inputDirCartesianVectorRad;
-            VirtualLabAPI.Core.Propagation.RayTracingSupportFunction.RayTracingTreeAlgorithm2DNonSequential(_lpdForDesignProgress, VirtualLabAPI.Core.Propagation.PropagationEngine.PT_SCALAR, logger: null, out List<VirtualLabAPI.Core.Propagation.GeometryLightPathTree> resultingTrees, calcOpticalPath: true, cancellationTokenSource:_cancellationTokenSource);
-
-
-            // Only the first resulting tree is read. The chief ray position at incoupling, taken
-            // from the first container, is the reference point for sorting all positions
-            // downstream.
-            readMDCDataFromTree(resultingTrees[0]);
-            Vector3D positionChiefRayIncoupling = _listMDCInAtIncoupleGrating[0].GetMesh().GetNodePosition(_listMDCInAtIncoupleGrating[0].IndexChiefRay);
-            if (Design1DEPE)
-            {
-                List<List<int>> listIDNodesIncomingDirectionForEPE;
-                List<List<Vector3D>> systemPositionsOutcoupleGrating = evaluateAndSortPositionsInRegion(positionChiefRayIncoupling, _listMDCInAtOutcoupleGrating, out listIDNodesIncomingDirectionForEPE);
-
-
-                // In 1D EPE mode the outcoupling positions must form exactly one sorted group. Any
-                // other count aborts the design of this direction with an exception.
-                if (systemPositionsOutcoupleGrating.Count != 1)
-                    throw new ArgumentException("No meaningful information found for outcoupling (1D Eye Pupil Expander).");
-
-                List<double[]> positionsAndEfficiencyDistributionOutcouplingLocal = null;
-                if (PerformOptimizationOfOutcouplingRegion)
+                //Intermediate (debug) table
+                string filePath = "";
+                // The header has three rows: column names, the coordinate system of each column, and
+                // the component notation. The second grating-parameter column is always present (rows of
+                // a grating with one parameter leave it empty), and the coordinate-system and notation
+                // rows get an extra separator for it so they stay aligned with the names.
+                if (!PathForIntermediateDataStorage.Equals(""))
                 {
-                    positionsAndEfficiencyDistributionOutcouplingLocal = new List<double[]>();
-                    logDesignMessage("   Design of outcoupling grating started …");
-                    performDesignForOutcouplingRegion(systemPositionsOutcoupleGrating, listIDNodesIncomingDirectionForEPE, out positionsAndEfficiencyDistributionOutcouplingLocal);
-                    logDesignMessage("   Design of outcoupling grating finished …");
-                }
-                positionsAndEfficiencyDistributionOutcoupling = positionsAndEfficiencyDistributionOutcouplingLocal;
-                positionsAndEfficiencyDistributionEPE = null;
+                    filePath = System.IO.Path.Combine(PathForIntermediateDataStorage, "IntermediateData_WaveguideDesign_" + VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(inputDirCartesianVectorRad) + ".csv");
+                    _loggingStringIntermediateInformation = "";
 
-            }
-            else
-            {
-                List<List<Vector3D>> systemPositionsEPE = null;
-                List<double[]> positionsAndEfficiencyDistributionEPELocal = null;
-                if (PerformOptimizationOfEPEGrating)
+                    _loggingStringIntermediateInformation += "Interaction" + separationCharacter + "Position" + separationCharacter + "Direction_in" + separationCharacter + "E_in" + separationCharacter + "Efficiency_in" + separationCharacter + "Grating Parameter 1" + separationCharacter;
+                    _loggingStringIntermediateInformation += "GratingParameter 2" + separationCharacter;
+                    _loggingStringIntermediateInformation += "Rayleigh Matrix (Working Order)" + separationCharacter + "Direction_out (Working Order)" + separationCharacter + "E_out (Working Order)" + separationCharacter + "Efficiency_out(Working Order)" + separationCharacter + "Desired Efficiency_out (Working Order)" + separationCharacter + "Rayleigh Matrix (0th Order)" + separationCharacter + "Direction_out (0th Order)" + separationCharacter + "E_out (0th Order)" + separationCharacter + "Efficiency_out(0th Order)" + separationCharacter + "Desired Efficiency_out (0th Order)" + "\r\n";
+
+                    _loggingStringIntermediateInformation += ";" + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + separationCharacter;
+                    _loggingStringIntermediateInformation += separationCharacter;
+                    _loggingStringIntermediateInformation += "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter;
+                    _loggingStringIntermediateInformation += ";" + "in Grating CS" + separationCharacter + "in Surface CS" + separationCharacter + "in Surface CS" + separationCharacter + separationCharacter + "\r\n";
+
+                    _loggingStringIntermediateInformation += ";" + "(x|y)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + separationCharacter;
+                    _loggingStringIntermediateInformation += separationCharacter;
+                    _loggingStringIntermediateInformation += "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter;
+                    _loggingStringIntermediateInformation += ";" + "(Rxx|Rxy|Ryx|Ryy)" + separationCharacter + "(Theta|Phi)" + separationCharacter + "(Ex|Ey)" + separationCharacter + separationCharacter + "\r\n";
+                }
+
+                #endregion
+
+                #region Find all possible directions and positions and optimize gratings
+
+                logDesignMessage("Design for " + VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(inputDirCartesianVectorRad) + " started …");
+                // Index 0 of the design lightpath is expected to be a light source wrapper holding a
+                // PlaneWaveGenerator. Any other source makes this cast null, and the next line throws.
+                var planeWaveGenerator = (_lpdForDesignProgress[0] as LightSourceWrapperNew).LightSourceOPS as PlaneWaveGenerator;
+                planeWaveGenerator.AchromaticType = PlaneWaveDefinitionModes.AngleInX_AngleInY;
+                planeWaveGenerator.AchromaticValue = inputDirCartesianVectorRad;
+                VirtualLabAPI.Core.Propagation.RayTracingSupportFunction.RayTracingTreeAlgorithm2DNonSequential(_lpdForDesignProgress, VirtualLabAPI.Core.Propagation.PropagationEngine.PT_SCALAR, logger: null, out List<VirtualLabAPI.Core.Propagation.GeometryLightPathTree> resultingTrees, calcOpticalPath: true, cancellationTokenSource:_cancellationTokenSource);
+
+
+                // Only the first resulting tree is read. The chief ray position at incoupling, taken
+                // from the first container, is the reference point for sorting all positions
+                // downstream.
+                readMDCDataFromTree(resultingTrees[0]);
+                Vector3D positionChiefRayIncoupling = _listMDCInAtIncoupleGrating[0].GetMesh().GetNodePosition(_listMDCInAtIncoupleGrating[0].IndexChiefRay);
+                if (Design1DEPE)
                 {
                     List<List<int>> listIDNodesIncomingDirectionForEPE;
-                    systemPositionsEPE = evaluateAndSortPositionsInRegion(positionChiefRayIncoupling, _listMDCInAtEPEGrating, out listIDNodesIncomingDirectionForEPE);
-                    logDesignMessage("   Design of Eye Pupil Expander grating started …");
-                    positionsAndEfficiencyDistributionEPELocal = new List<double[]>();
-                    performDesignForEPERegion(systemPositionsEPE, listIDNodesIncomingDirectionForEPE, out positionsAndEfficiencyDistributionEPELocal);
-                    logDesignMessage("   Design of Eye Pupil Expander grating finished …");
+                    List<List<Vector3D>> systemPositionsOutcoupleGrating = evaluateAndSortPositionsInRegion(positionChiefRayIncoupling, _listMDCInAtOutcoupleGrating, out listIDNodesIncomingDirectionForEPE);
+
+
+                    // In 1D EPE mode the outcoupling positions must form exactly one sorted group. Any
+                    // other count aborts the design of this direction with an exception.
+                    if (systemPositionsOutcoupleGrating.Count != 1)
+                        throw new ArgumentException("No meaningful information found for outcoupling (1D Eye Pupil Expander).");
+
+                    List<double[]> positionsAndEfficiencyDistributionOutcouplingLocal = null;
+                    if (PerformOptimizationOfOutcouplingRegion)
+                    {
+                        positionsAndEfficiencyDistributionOutcouplingLocal = new List<double[]>();
+                        logDesignMessage("   Design of outcoupling grating started …");
+                        performDesignForOutcouplingRegion(systemPositionsOutcoupleGrating, listIDNodesIncomingDirectionForEPE, out positionsAndEfficiencyDistributionOutcouplingLocal);
+                        logDesignMessage("   Design of outcoupling grating finished …");
+                    }
+                    positionsAndEfficiencyDistributionOutcoupling = positionsAndEfficiencyDistributionOutcouplingLocal;
+                    positionsAndEfficiencyDistributionEPE = null;
+
                 }
-
-
-                List<double[]> positionsAndEfficiencyDistributionOutcouplingLocal = null;
-
-                if (PerformOptimizationOfOutcouplingRegion)
+                else
                 {
-                    List<List<int>> listIDNodesIncomingDirectionForOutcoupling;
-                    //Positions at outcoupling are sorted with respect to the first position within the EPE (if available)
-                    var correctPositionForOutcouplingGrating = positionChiefRayIncoupling;
-                    // In 2D mode the outcoupling positions are sorted relative to the first EPE
-                    // position when the EPE was designed, and relative to the incoupling chief ray
-                    // otherwise. Changing this reference changes the order in which outcoupling
-                    // sample points are optimized.
-                    if (systemPositionsEPE != null)
-                        correctPositionForOutcouplingGrating = systemPositionsEPE[0][0];
+                    List<List<Vector3D>> systemPositionsEPE = null;
+                    List<double[]> positionsAndEfficiencyDistributionEPELocal = null;
+                    if (PerformOptimizationOfEPEGrating)
+                    {
+                        List<List<int>> listIDNodesIncomingDirectionForEPE;
+                        systemPositionsEPE = evaluateAndSortPositionsInRegion(positionChiefRayIncoupling, _listMDCInAtEPEGrating, out listIDNodesIncomingDirectionForEPE);
+                        logDesignMessage("   Design of Eye Pupil Expander grating started …");
+                        positionsAndEfficiencyDistributionEPELocal = new List<double[]>();
+                        performDesignForEPERegion(systemPositionsEPE, listIDNodesIncomingDirectionForEPE, out positionsAndEfficiencyDistributionEPELocal);
+                        logDesignMessage("   Design of Eye Pupil Expander grating finished …");
+                    }
+
+
+                    List<double[]> positionsAndEfficiencyDistributionOutcouplingLocal = null;
+
+                    if (PerformOptimizationOfOutcouplingRegion)
+                    {
+                        List<List<int>> listIDNodesIncomingDirectionForOutcoupling;
+                        //Positions at outcoupling are sorted with respect to the first position within the EPE (if available)
+                        var correctPositionForOutcouplingGrating = positionChiefRayIncoupling;
+                        // In 2D mode the outcoupling positions are sorted relative to the first EPE
+                        // position when the EPE was designed, and relative to the incoupling chief ray
+                        // otherwise. Changing this reference changes the order in which outcoupling
+                        // sample points are optimized.
+                        if (systemPositionsEPE != null)
+                            correctPositionForOutcouplingGrating = systemPositionsEPE[0][0];
                     
-                    List<List<Vector3D>> systemPositionsOutcoupleGrating = evaluateAndSortPositionsInRegion(correctPositionForOutcouplingGrating, _listMDCInAtOutcoupleGrating, out listIDNodesIncomingDirectionForOutcoupling);
+                        List<List<Vector3D>> systemPositionsOutcoupleGrating = evaluateAndSortPositionsInRegion(correctPositionForOutcouplingGrating, _listMDCInAtOutcoupleGrating, out listIDNodesIncomingDirectionForOutcoupling);
                     
-                    positionsAndEfficiencyDistributionOutcouplingLocal = new List<double[]>();
-                    logDesignMessage("   Design of outcoupling grating started …");
-                    performDesignForOutcouplingRegion(systemPositionsOutcoupleGrating, listIDNodesIncomingDirectionForOutcoupling, out positionsAndEfficiencyDistributionOutcouplingLocal);
-                    logDesignMessage("   Design of outcoupling grating finished …");
+                        positionsAndEfficiencyDistributionOutcouplingLocal = new List<double[]>();
+                        logDesignMessage("   Design of outcoupling grating started …");
+                        performDesignForOutcouplingRegion(systemPositionsOutcoupleGrating, listIDNodesIncomingDirectionForOutcoupling, out positionsAndEfficiencyDistributionOutcouplingLocal);
+                        logDesignMessage("   Design of outcoupling grating finished …");
+                    }
+
+                    positionsAndEfficiencyDistributionOutcoupling = positionsAndEfficiencyDistributionOutcouplingLocal;
+                    positionsAndEfficiencyDistributionEPE = positionsAndEfficiencyDistributionEPELocal;
+
                 }
 
-                positionsAndEfficiencyDistributionOutcoupling = positionsAndEfficiencyDistributionOutcouplingLocal;
-                positionsAndEfficiencyDistributionEPE = positionsAndEfficiencyDistributionEPELocal;
+                #endregion
 
+                #region Write intermediate table, delete gratings and reset default efficiency
+
+                // The table is written only once, after the whole direction has finished, so a
+                // direction that throws leaves no CSV behind.
+                if (!PathForIntermediateDataStorage.Equals(""))
+                    VL_Files.WriteToLogFile(filePath, _loggingStringIntermediateInformation);
             }
-
-            #endregion
-
-            #region Write intermediate table, delete gratings and reset default efficiency
-
-            // The table is written only once, after the whole direction has finished, so a
-            // direction that throws leaves no CSV behind.
-            if (!PathForIntermediateDataStorage.Equals(""))
-                VL_Files.WriteToLogFile(filePath, _loggingStringIntermediateInformation);
-
-            // Restores the process-wide default of 0.1 after it was raised to 1 at the start of
-            // this method. If an exception is thrown between the two assignments, the static value
-            // stays at 1 for every later GratingRegion use in the process.
-            GratingRegion.DefaultOrderEfficiencyRealGratings1DGratings = 0.1;
+            finally
+            {
+                // Restores the process-wide default of 0.1 after it was raised to 1 at the start of
+                // this method, also when the design of this direction throws.
+                GratingRegion.DefaultOrderEfficiencyRealGratings1DGratings = 0.1;
+            }
 
             #endregion
 

@@ -46,7 +46,9 @@ namespace VirtualLab.Design.Core.OptiSLang
             {
                 // A missing subkey yields null through the null-conditional, and a missing value
                 // also yields null; both end in the exception below.
-                oslInstallPath = (string)hklmKey.OpenSubKey(oslRegistryEntry)?.GetValue("InstallPath");                
+                using (hklmKey)
+                using (RegistryKey oslKey = hklmKey.OpenSubKey(oslRegistryEntry))
+                    oslInstallPath = (string)oslKey?.GetValue("InstallPath");
             }
 
             // An empty InstallPath string passes this check and is returned as is.

@@ -436,19 +436,30 @@ namespace VirtualLab.Design.UI.Lightguide
             // generator reads them on the worker thread.
             tabControlMain.Enabled = false; //Prevent further user input
 
-            await Task.Run(() =>
-                {
-                    // The generator receives the source itself so it can watch for cancellation
-                    // while it works. A null result produces no document, so nothing is shown.
-                    var kLayout = ActualCalculator.GenerateKLayoutDiagram(_cancellationTokenSource);
-
-                    if (kLayout != null)
+            try
+            {
+                await Task.Run(() =>
                     {
-                        Globals.DataDisplayInternal.ShowDocument(kLayout, "k-Layout", false,
-                            (ListOfSavedViewSettings)null);
-                    }
-                },
-                _cancellationTokenSource.Token);
+                        // The generator receives the source itself so it can watch for cancellation
+                        // while it works. A null result produces no document, so nothing is shown.
+                        var kLayout = ActualCalculator.GenerateKLayoutDiagram(_cancellationTokenSource);
+
+                        if (kLayout != null)
+                        {
+                            Globals.DataDisplayInternal.ShowDocument(kLayout, "k-Layout", false,
+                                (ListOfSavedViewSettings)null);
+                        }
+                    },
+                    _cancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception e)
+            {
+                // A failure of the generation is logged, and the controls are restored below.
+                Globals.DataDisplay.LogMessage("k-Layout generation failed: " + e.Message);
+            }
 
             // Re-enables the button that StopClicked disabled, and switches it back to its start
             // state whether the run finished or was cancelled.

@@ -456,22 +456,30 @@ namespace VirtualLab.Design.UI.Lightguide
 
             // The work runs off the UI thread. After the await, execution returns to the UI
             // thread, so the controls below can be updated directly.
-            await Task.Run(() =>
-                {
-                    try
+            try
+            {
+                await Task.Run(() =>
                     {
-                        // The result is shown as a new document titled "Designed Optical Setup".
-                        var designedLightpath = ActualCalculator.GenerateLightPathBySurfaceLayout();
-                        Globals.DataDisplay.ShowDocument(designedLightpath, "Designed Optical Setup");
-                    }
-                    catch (Exception e)
-                    {
-                        // Any exception from the design is reduced to its message in the log, so
-                        // the panel is always restored afterwards.
-                        Globals.DataDisplay.LogMessage("Design failed: " + e.Message);
-                    }
-                },
-                _cancellationTokenSource.Token);
+                        try
+                        {
+                            // The result is shown as a new document titled "Designed Optical Setup".
+                            var designedLightpath = ActualCalculator.GenerateLightPathBySurfaceLayout();
+                            Globals.DataDisplay.ShowDocument(designedLightpath, "Designed Optical Setup");
+                        }
+                        catch (Exception e)
+                        {
+                            // Any exception from the design is reduced to its message in the log, so
+                            // the panel is always restored afterwards.
+                            Globals.DataDisplay.LogMessage("Design failed: " + e.Message);
+                        }
+                    },
+                    _cancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                // A stop before the work started cancels the task itself. The panel is restored
+                // below as after any other run.
+            }
 
             // Re-enables the button that the stop handler disabled, and resets it to its start
             // state whether the run finished, failed or was stopped.
