@@ -73,8 +73,10 @@ namespace VirtualLab.Tests
             HarmonicFieldsSet spectra = VL_Fields.FourierTransformation(set);
             Assert.Equal(2, spectra.Count);
             Assert.True(spectra[0].IsSpectral && spectra[1].IsSpectral);
+            Assert.True(set[0].IsSpatial);                    // the caller's set is untouched
             HarmonicFieldsSet back = VL_Fields.InverseFourierTransformation(spectra);
             Assert.True(back[1].IsSpatial);
+            Assert.True(spectra[1].IsSpectral);
             Assert.True((back[1][40, 32] - Gaussian(tilt: Tilt)[40, 32]).Abs() < 1e-12);
         }
 
@@ -225,6 +227,8 @@ namespace VirtualLab.Tests
             ComplexField values = VL_Fields.ExtractComplexField(spectrum);
             Assert.Equal(new[] { 2.0, 3.0, 1.0 }, Enumerable.Range(0, 3).Select(i => Math.Round(values[i].Re, 9)));   // sorted by wavelength
             Assert.Equal(2 * Math.PI * 299792458.0 / 550e-9, spectrum.ReferenceAngularFrequency, 0);
+            PulseComponentAtPoint single = VL_Fields.ExtractSpectrumAtPoint(new HarmonicFieldsSet(new[] { Gaussian(32) }), new VectorD(0, 0), VectorialComponent.Ex);
+            Assert.Equal(1.0, VL_Fields.ExtractComplexField(single)[0].Re, 9);
 
             var squared = (DataArray2D)VL_Fields.ExtractSquaredAmplitude(set[0], VectorialComponents.ExEy);
             Assert.Equal(set[0][20, 30].Norm(), squared.Data[0][20, 30].Re, 12);
@@ -287,6 +291,8 @@ namespace VirtualLab.Tests
             var data = (DataArray2D)VL_Fields.ExtractSquaredAmplitude(field, VectorialComponents.Ex);
             var refData = (DataArray2D)VL_Fields.ExtractSquaredAmplitude(reference, VectorialComponents.Ex);
             Assert.Equal(0.6, VL_Detectors.UniformityError(data, 0, refData).Value, 12);
+            field.JonesVector = reference.JonesVector = new VectorC(Complex.Zero, Complex.One);    // both polarized along y
+            Assert.Equal(0.6, VL_Detectors.UniformityError(field, reference, evaluateEy: true, evaluationRegion: fromField).Value, 12);
         }
 
         [Fact]

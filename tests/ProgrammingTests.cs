@@ -216,13 +216,14 @@ namespace VirtualLab.Tests
         }
 
         [Fact]
-        public void P3_EmptyColumnSeparatorOrBadTableIsLoggedAndGivesNull()
+        public void P3_EmptyColumnSeparatorSeparatesAutomatically_BadTableIsLoggedAndGivesNull()
         {
-            string file = WriteFile("bad.txt", "1 2", "3 4 5");
+            string mixed = WriteFile("mixed.txt", "1;2", "3\t 4");
+            Assert.Equal(4.0, VL_Files.ImportTextFileIntoHarmonicField(mixed, 1e-6, columnSeparator: "")[1, 1].Re);
+            Assert.Equal(2.0, ((DataArray2D)VL_Files.ImportTextFileIntoDataArray(mixed, columnSeparator: "")).Data[0][1, 0].Re);
 
-            string output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoHarmonicField(file, 1e-6, columnSeparator: "")));
-            Assert.Contains("An error occurred", output);
-            output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoDataArray(file)));
+            string file = WriteFile("bad.txt", "1 2", "3 4 5");
+            string output = PropagationTests.CaptureConsole(() => Assert.Null(VL_Files.ImportTextFileIntoDataArray(file)));
             Assert.Contains("Line 2 has 3 values, expected 2", output);
         }
 
@@ -250,7 +251,7 @@ namespace VirtualLab.Tests
         }
 
         [Fact]
-        public void ImportRowRangeNeedsBothBoundsInOrder()
+        public void ImportRowRangeTakesMinusOneAsFileStartOrEndAndNeedsOrder()
         {
             string file = WriteFile("rows4.txt", "1 1", "2 2", "3 3", "4 4");
 
@@ -260,7 +261,8 @@ namespace VirtualLab.Tests
             Assert.Equal(3.0, band[1, 1].Re);
 
             Assert.Equal(4, VL_Files.ImportTextFileIntoComplexField(file, false, 2, 1, 0, "#", " ", ".", "", out _).SamplingPoints.Y);
-            Assert.Equal(4, VL_Files.ImportTextFileIntoComplexField(file, false, -1, 2, 0, "#", " ", ".", "", out _).SamplingPoints.Y);
+            Assert.Equal(3, VL_Files.ImportTextFileIntoComplexField(file, false, -1, 2, 0, "#", " ", ".", "", out _).SamplingPoints.Y);
+            Assert.Equal(2, VL_Files.ImportTextFileIntoComplexField(file, false, 2, -1, 0, "#", " ", ".", "", out _).SamplingPoints.Y);
             Assert.Equal(1, VL_Files.ImportTextFileIntoComplexField(file, false, 3, 3, 0, "#", " ", ".", "", out _).SamplingPoints.Y);
         }
 

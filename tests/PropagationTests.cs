@@ -436,6 +436,12 @@ namespace VirtualLab.Tests
             Assert.False(nulls);
             Assert.Equal(3, fields.Count);
             Assert.Equal(fields[2][8, 0].Re, Gauss(16, 1, 1e-6, 3e-5)[8, 0].Re, 12);
+            // the first of two parameter sets failed and gave no result
+            var failed = new ParameterRunResultMatrix(2);
+            failed.SetResult("Power Detector", 1, new ParameterRunResult(new DetectorResultObject(new List<PhysicalValue> { new PhysicalValue(1e-3, PhysicalProperty.Length, "Power") }, "Power Detector")));
+            power = new ParameterRun { ResultMatrix = failed }.GetPhysicalValueResults("power", "pow");
+            Assert.Null(power[0]);
+            Assert.Equal(1e-3, ((PhysicalValue)power[1]).Value);
         }
 
         [Fact]
@@ -471,6 +477,7 @@ namespace VirtualLab.Tests
             Assert.Equal(0.6e-6, reversed.Layers[0].Thickness, 15);
             TransitionPointLayers3D tpl3 = VL_Structures.GenerateTransitionPointLayers3DFromStack(stack, Glass, Air, Lambda);
             Assert.Equal(2, tpl3.Layers.Count);
+            Assert.Equal(0.4e-6, tpl3.Layers[0].Thickness, 15);
             Assert.Equal(new[] { 0, 0.4e-6, 1e-6 }, tpl3.SpecifiedTransitionPointLayers.Select(z => Math.Round(z, 12)));
         }
 

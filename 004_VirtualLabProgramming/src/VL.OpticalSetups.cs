@@ -172,10 +172,11 @@ namespace VirtualLab.Programming
 
             // Need to cast ToList<PhysicalValueBase>() be cause of .ToList() limitations, see https://stackoverflow.com/a/10710228.
             List<PhysicalValueBase> results = null;
-            if (selectedResults[0].DetectorResult.Data is List<PhysicalValueBase>)
-                results = (List<PhysicalValueBase>)(selectedResults[0].DetectorResult.Data);
-            else if (selectedResults[0].DetectorResult.Data is List<PhysicalValue>)
-                results = ((List<PhysicalValue>)(selectedResults[0].DetectorResult.Data)).Cast<PhysicalValueBase>().ToList();
+            ParameterRunResult firstResult = selectedResults.FirstOrDefault(result => result?.DetectorResult?.Data != null);
+            if (firstResult?.DetectorResult.Data is List<PhysicalValueBase>)
+                results = (List<PhysicalValueBase>)(firstResult.DetectorResult.Data);
+            else if (firstResult?.DetectorResult.Data is List<PhysicalValue>)
+                results = ((List<PhysicalValue>)(firstResult.DetectorResult.Data)).Cast<PhysicalValueBase>().ToList();
             else
             {
                 if (!searchVariedParametersFirst)
@@ -184,8 +185,8 @@ namespace VirtualLab.Programming
                     throw new ArgumentException("Given detector does not yield physical values.");
             }
             List<string> comments = results.ConvertAll(x => x.Comment).ToList();
-            // The sub-detector index is found in the first parameter set's list and applied to all
-            // sets, so every set must list its sub-detectors in the same order.
+            // The sub-detector index is found in the list of the first parameter set with a result
+            // and applied to all sets, so every set must list its sub-detectors in the same order.
             int i = comments.FindIndex(x => x.ToUpperInvariant().Contains(partialSubDetectorName));
             if (i == -1)
                 if (!searchVariedParametersFirst)
@@ -198,8 +199,9 @@ namespace VirtualLab.Programming
             for (int j = 0; j < selectedResults.Length; j++)
             {
                 // The data is read through the non-generic IList so that both List<PhysicalValue>
-                // and List<PhysicalValueBase> can be indexed.
-                var res = ((System.Collections.IList)(selectedResults[j].DetectorResult.Data))[i];
+                // and List<PhysicalValueBase> can be indexed; a failed set without the entry gives null.
+                var data = selectedResults[j]?.DetectorResult?.Data as System.Collections.IList;
+                var res = data != null && i < data.Count ? data[i] : null;
                 if (res != null)
                     allResults.Add((PhysicalValueBase)res);
                 else

@@ -356,7 +356,8 @@ namespace VirtualLab.Programming
 
             StandardMeritFunctionsEvaluation standardMeritFunctions = new StandardMeritFunctionsEvaluation
             {
-                UsedIn = SpreadSheetObjectUsedIn.Programming
+                UsedIn = SpreadSheetObjectUsedIn.Programming,
+                EvaluateEy = evaluateEy
             };
 
             for (int j = 0; j < standardMeritFunctions.MeritFunctionSelection.Length; j++)

@@ -55,14 +55,13 @@ namespace VirtualLab.Programming
             // In case of no input data
             CheckData(inputField, "Fourier transform");
 
-            // This reuses the field object from the input set and transforms it in place, so the
-            // input set is also changed. The single-field overload clones first and leaves its
-            // input untouched.
+            // Each field is cloned before the in-place transform, as in the single-field overload,
+            // so the input set is left untouched.
             ComplexAmplitude modifiedField;
             HarmonicFieldsSet harmonicFieldsSet = new HarmonicFieldsSet();
             for (int index = 0; index < inputField.Count; index++)
             {
-                modifiedField = inputField[index];
+                modifiedField = (ComplexAmplitude)inputField[index].Clone();
                 Transformations.Fourier_Physical(modifiedField);
                 harmonicFieldsSet.Add(modifiedField);
             }
@@ -96,13 +95,13 @@ namespace VirtualLab.Programming
             // In case of no input data
             CheckData(inputField, "inverse Fourier transform");
 
-            // Each field of the input set is inverse-transformed in place and placed into the new
-            // set, so the input set changes too.
+            // A clone of each field of the input set is inverse-transformed in place and placed
+            // into the new set, so the input set stays unchanged.
             ComplexAmplitude modifiedField;
             HarmonicFieldsSet harmonicFieldsSet = new HarmonicFieldsSet();
             for (int index = 0; index < inputField.Count; index++)
             {
-                modifiedField = inputField[index];
+                modifiedField = (ComplexAmplitude)inputField[index].Clone();
                 Transformations.InverseFourier_Physical(modifiedField);
                 harmonicFieldsSet.Add(modifiedField);
             }
@@ -536,7 +535,7 @@ namespace VirtualLab.Programming
                         ),
                     new PhysicalProperty[] { PhysicalProperty.SpectrumDensity },
                     new string[] { "Spectrum" }, wavelengthData, wavelengthQuantity, wavelengthComment,
-                    wavelengthData[samplingPoints - 1] + (wavelengthData[samplingPoints - 1] - wavelengthData[samplingPoints - 2])),
+                    wavelengthData[samplingPoints - 1] + (samplingPoints > 1 ? wavelengthData[samplingPoints - 1] - wavelengthData[samplingPoints - 2] : 0)),
                 conversion, 0.0, vectorialComponent);
             // The wavelength axis holds the sorted wavelengths as they are and need not be
             // equidistant, so a method for nonequidistant data is set on the result.

@@ -111,25 +111,24 @@ namespace VirtualLab.Programming
             out List<(bool, bool?, bool?, bool?, int)> possibleCombinations)
         {
             (int, int)? rowsToImport;
-            // Both bounds must be given and ordered to restrict the rows; firstRow = 2, lastRow =
-            // 1 or either at -1 falls back to importing every row. The non-short-circuit &
-            // evaluates both sides, which has no side effect here.
-            if (firstRow >= 0 & lastRow >= firstRow)
+            // A bound of -1 stands for the file's first or last row; given bounds must be ordered
+            // to restrict the rows, so firstRow = 2, lastRow = 1 or both at -1 imports every row.
+            // The non-short-circuit operators evaluate both sides, which has no side effect here.
+            if ((firstRow >= 0 | lastRow >= 0) & (lastRow >= firstRow | lastRow == -1))
             {
-                rowsToImport = (firstRow, lastRow);
+                rowsToImport = (Math.Max(firstRow, 0), lastRow == -1 ? int.MaxValue : lastRow);
             }
             else
             {
                 rowsToImport = null;
             }
             (double[,] DataPart1, double[,] DataPart2)? evaluatedData;
-            // Only the first character of columnSeparator is passed; an empty string, which the
-            // summary describes as automatic separation, makes ToCharArray()[0] throw
-            // IndexOutOfRangeException, which is caught below and turns into a null result.
+            // Only the first character of columnSeparator is passed; an empty string passes '\0',
+            // which the import takes as automatic separation, as the summary describes.
             try
             {
                 evaluatedData = VirtualLabAPI.Core.ExportImport.ASCIIImport.ReadDataStructure(
-                    fileName, expectComplexValues, rowsToImport, numberOfCharactersToSkip, commentIndicator, columnSeparator.ToCharArray()[0], decimalSeparator, groupSeparator,
+                    fileName, expectComplexValues, rowsToImport, numberOfCharactersToSkip, commentIndicator, columnSeparator.FirstOrDefault(), decimalSeparator, groupSeparator,
                     null, null, out _, out _, out possibleCombinations, out _, out _);
             }
             catch(Exception ex)
@@ -223,11 +222,11 @@ namespace VirtualLab.Programming
             VirtualLabAPI.Core.Numerics.PhysicalMeaningType typeOfDA = VirtualLabAPI.Core.Numerics.PhysicalMeaningType.Undefined)
         {
             (int, int)? rowsToImport;
-            // Same row-range rule as in ImportTextFileIntoComplexField: both bounds valid and
-            // ordered, otherwise all rows.
-            if (firstRow >= 0 & lastRow >= firstRow)
+            // Same row-range rule as in ImportTextFileIntoComplexField: -1 for the first or last
+            // row, given bounds ordered, otherwise all rows.
+            if ((firstRow >= 0 | lastRow >= 0) & (lastRow >= firstRow | lastRow == -1))
             {
-                rowsToImport = (firstRow, lastRow);
+                rowsToImport = (Math.Max(firstRow, 0), lastRow == -1 ? int.MaxValue : lastRow);
             }
             else
             {
@@ -238,7 +237,7 @@ namespace VirtualLab.Programming
             try
             {
                 evaluatedData = VirtualLabAPI.Core.ExportImport.ASCIIImport.ReadDataStructure(
-                    fileName, expectComplexValues, rowsToImport, numberOfCharactersToSkip, commentIndicator, columnSeparator.ToCharArray()[0], decimalSeparator, groupSeparator,
+                    fileName, expectComplexValues, rowsToImport, numberOfCharactersToSkip, commentIndicator, columnSeparator.FirstOrDefault(), decimalSeparator, groupSeparator,
                     null, null, out _, out _, out possibleCombinations, out _, out _);
             }
             catch(Exception ex)

@@ -133,11 +133,10 @@ namespace VirtualLab.Programming
             // result.
             List<double> specifiedPoints = new List<double>();
 
-            // The reverse flag is handed over as forwardDirection, so a true value here selects
-            // the generator's forward direction; the specified layer positions returned by the
-            // generator are kept in the result.
+            // The layers run forward unless they are reversed; the specified layer positions
+            // returned by the generator are kept in the result.
             TransitionPointLayers3D tplGenerated = new TransitionPointLayers3D(generator.GenerateTransitionPoints3D(wavelength, doLayersRefractAtInterfaces: true, accuracy: accuracyTPL,
-                    applyAccuracyToDistance: true, setTilts: true, accuracyTilt: accuracyTPL, offsetGlobal: new VectorD(), forwardDirection: reverseLayers, specificCancellationToken, specifiedPoints: out specifiedPoints),
+                    applyAccuracyToDistance: true, setTilts: true, accuracyTilt: accuracyTPL, offsetGlobal: new VectorD(), forwardDirection: !reverseLayers, specificCancellationToken, specifiedPoints: out specifiedPoints),
                     specifiedTansitionPointLayers: specifiedPoints);
 
             return tplGenerated;

@@ -16,8 +16,8 @@ namespace VirtualLabAPI.Core.ExportImport
         /// <summary>
         /// Reads a table of numbers. Rows are the text lines (rowsToImport: 0-based first and last line, both
         /// included; null for all), after skipping numberOfCharactersToSkip characters and cutting off comments.
-        /// Empty lines are skipped. A blank or tab column separator also takes runs of blanks and tabs as one; a
-        /// separator ending a line is ignored.
+        /// Empty lines are skipped. A blank or tab column separator also takes runs of blanks and tabs as one; the
+        /// separator '\0' separates automatically at runs of blanks, tabs and semicolons; a separator ending a line is ignored.
         /// Complex values are written as a+bi (or a+bj). The result is indexed [text column, text row];
         /// DataPart2 holds the imaginary parts (null for real values).
         /// possibleCombinations lists the layouts the table can be read as: (2D, gridded, coordinates coded in
@@ -46,8 +46,8 @@ namespace VirtualLabAPI.Core.ExportImport
                 }
                 if (line.Trim().Length == 0)
                     continue;
-                string[] tokens = char.IsWhiteSpace(columnSeparator)
-                    ? line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)
+                string[] tokens = char.IsWhiteSpace(columnSeparator) || columnSeparator == '\0'
+                    ? line.Split(columnSeparator == '\0' ? new[] { ' ', '\t', ';' } : new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)
                     : line.Trim().TrimEnd(columnSeparator).Split(columnSeparator).Select(t => t.Trim()).ToArray();
                 if (columnsToImport != null)
                     tokens = tokens.Skip(columnsToImport.Value.Item1).Take(columnsToImport.Value.Item2 - columnsToImport.Value.Item1 + 1).ToArray();

@@ -80,7 +80,7 @@ namespace VirtualLabAPI.Core.LightPath
 
     /// <summary>
     /// Merit functions of a field against a signal (reference) field in a signal region: window and conversion
-    /// efficiency, uniformity error, signal-to-noise ratio and stray light.
+    /// efficiency, uniformity error, signal-to-noise ratio and stray light, of the Ex (or Ey) component.
     /// </summary>
     public class StandardMeritFunctionsEvaluation
     {
@@ -93,6 +93,7 @@ namespace VirtualLabAPI.Core.LightPath
         public ComplexAmplitude InputField { get; set; }
         public bool AllowScaleFreedom { get; set; } = true;
         public SignalType SignalType { get; set; }
+        public bool EvaluateEy { get; set; }
         public DetectorResultObject Result { get; private set; }
 
         /// <summary>Evaluates the selected merit functions of the field; the result holds one value per selected function.</summary>
@@ -101,7 +102,8 @@ namespace VirtualLabAPI.Core.LightPath
             if (SignalField == null) throw new ArgumentException("No signal field given to the merit function evaluation.");
             IRegion1D2D region = SignalRegion ?? ComplexAmplitudeOperations.EvaluationRegionFromField(SignalField);
             Vector n = field.SamplingPoints;
-            double[] I = Eval.Intensity(field);
+            ComplexField component = EvaluateEy ? field.FieldY : field.FieldX, signal = EvaluateEy ? SignalField.FieldY : SignalField.FieldX;
+            double[] I = component._v.Select(v => v.Norm()).ToArray();
             double total = I.Sum() * Eval.Area(field);
             double norm = EffRelatedToInputField && InputField != null ? InputField.Power() : total;
             // samples in the region: field intensity u and signal intensity s (signal interpolated at the sample)
@@ -114,8 +116,7 @@ namespace VirtualLabAPI.Core.LightPath
                     if (region.IsInside(px, py))
                     {
                         u.Add(Iu);
-                        s.Add(ComplexAmplitudeInterpolation.ValueAt(SignalField, SignalField.FieldX, px, py).Norm()
-                            + ComplexAmplitudeInterpolation.ValueAt(SignalField, SignalField.FieldY, px, py).Norm());
+                        s.Add(ComplexAmplitudeInterpolation.ValueAt(SignalField, signal, px, py).Norm());
                         maxInside = Math.Max(maxInside, Iu);
                     }
                     else maxOutside = Math.Max(maxOutside, Iu);

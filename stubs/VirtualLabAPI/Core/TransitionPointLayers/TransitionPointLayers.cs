@@ -113,8 +113,8 @@ namespace VirtualLabAPI.Core.TransitionPointLayers
 
         /// <summary>
         /// Layers of a structure periodic in x and y (an infinite period gives one sample). <paramref name="forwardDirection"/>
-        /// lists the layers from the end of the sequence (light coming from the medium after); the z positions of the
-        /// layer boundaries are returned in <paramref name="specifiedPoints"/>.
+        /// lists the layers from the start of the sequence (light coming from the medium before), otherwise from its end; the
+        /// z positions of the layer boundaries are returned in <paramref name="specifiedPoints"/>.
         /// </summary>
         public TransitionPointLayers3D GenerateTransitionPoints3D(double wavelength, bool doLayersRefractAtInterfaces, double accuracy,
             bool applyAccuracyToDistance, bool setTilts, double accuracyTilt, VectorD offsetGlobal, bool forwardDirection,
@@ -142,7 +142,7 @@ namespace VirtualLabAPI.Core.TransitionPointLayers
             }
             result.MediumBefore = _sequence[0].Medium;
             result.MediumAfter = _sequence[_sequence.Count - 1].Medium;
-            if (forwardDirection)
+            if (!forwardDirection)
                 result.Layers.Reverse();
             return result;
         }
