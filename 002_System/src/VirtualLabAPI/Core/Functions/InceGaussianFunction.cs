@@ -3,7 +3,6 @@ using CenterSpace.NMath.Core;
 using VirtualLabAPI.Core.Common;
 using VirtualLabAPI.Core.Numerics;
 using static System.Math;
-using block = VirtualLabAPI.Core.Numerics.MathFunctions;
 
 namespace VirtualLabAPI.Core.Functions
 {
@@ -130,25 +129,25 @@ namespace VirtualLabAPI.Core.Functions
 
             // The Gouy phase of this mode scales with p + 1; for example, p = 2 gives n = 3.
             int n = (P + 1);
-            double rayleighRange = PI * block.Pow(waistRadius, 2) / mediumWavelength;
+            double rayleighRange = PI * MathFunctions.Pow(waistRadius, 2) / mediumWavelength;
             // This is the radius of wavefront curvature. At a waist distance of zero it divides by
             // zero and yields infinity, which makes the radial phase term zero.
-            double distanceToBeamCenter = waistDistance + block.Pow(rayleighRange, 2) / waistDistance;
+            double radiusOfCurvature = waistDistance + MathFunctions.Pow(rayleighRange, 2) / waistDistance;
             // This is the beam radius at the evaluation plane. For example, with a waist distance
             // equal to the Rayleigh range it is the waist radius times √2.
-            double b2 = waistRadius * Sqrt(1 + block.Pow(waistDistance / rayleighRange, 2));
+            double beamRadius = waistRadius * Sqrt(1 + MathFunctions.Pow(waistDistance / rayleighRange, 2));
 
             // Atan2 keeps the sign of the waist distance and stays finite at zero distance, where
             // the offset is 0.
             _phaseOffset = Atan2(waistDistance, rayleighRange);
             _phaseOffset *= -n;
 
-            _preFactorRealPart = -1 / block.Pow(b2, 2);
-            _preFactorImaginaryRadialPart = PI / mediumWavelength / distanceToBeamCenter;
+            _preFactorRealPart = -1 / MathFunctions.Pow(beamRadius, 2);
+            _preFactorImaginaryRadialPart = PI / mediumWavelength / radiusOfCurvature;
 
             // This is the semi-focal distance of the elliptic coordinates. A negative ellipticity
             // makes Sqrt return NaN.
-            _f = Sqrt(ellipticity / 2) * b2;
+            _f = Sqrt(ellipticity / 2) * beamRadius;
         }
 
         /// <summary>
@@ -159,7 +158,7 @@ namespace VirtualLabAPI.Core.Functions
         /// <returns>The value at the given position.</returns>
         public override Complex GetValueWithoutWavefront(double xPosition, double yPosition)
         {
-            double radialComponent = block.Pow(xPosition, 2) + block.Pow(yPosition, 2);
+            double radialComponent = MathFunctions.Pow(xPosition, 2) + MathFunctions.Pow(yPosition, 2);
 
             // Ince mode part.
             VectorD ellipticalCoordinates = SpecialFunctions.ConvertToEllipticalCoordinatesForIncePolynomials(new VectorD(xPosition, yPosition), _f);
@@ -184,7 +183,7 @@ namespace VirtualLabAPI.Core.Functions
         /// <returns>The wavefront phase at the given position.</returns>
         public override double GetWavefrontPhase(double xPosition, double yPosition)
         {
-            double radialComponent = block.Pow(xPosition, 2) + block.Pow(yPosition, 2);
+            double radialComponent = MathFunctions.Pow(xPosition, 2) + MathFunctions.Pow(yPosition, 2);
             double imaginaryRadialPart = radialComponent * _preFactorImaginaryRadialPart;
 
             // The phase is the curvature term πr²/(λR) plus the constant Gouy offset.
@@ -206,7 +205,7 @@ namespace VirtualLabAPI.Core.Functions
         {
             // The parity check comes before the range checks, so a mismatch is reported even when
             // p or m is also out of range.
-            if (block.IsOdd(P) != block.IsOdd(M))
+            if (MathFunctions.IsOdd(P) != MathFunctions.IsOdd(M))
                 throw new ArgumentException("The order p and the degree m of the Ince-Gaussian must either be both odd or both even.");
 
             if (EvenPolynomial)
