@@ -354,10 +354,10 @@ namespace VirtualLab.Design.Core.IFTA
 						// In 2D the radial frequency magnitude is compared, so the cutoff is
 						// circular.
 						VectorD vector = new VectorD(da.CoordinateOfDataPointIndex_X(xIndex).Value, da.CoordinateOfDataPointIndex_Y(yIndex).Value);
-						double lambda = vector.Abs();
-						if(lambda>=_maximumWaveNumber)
+						double frequency = vector.Abs();
+						if(frequency>=_maximumWaveNumber)
 						{
-							da2.Data[0][xIndex, yIndex] *= (_maximumWaveNumber/lambda);
+							da2.Data[0][xIndex, yIndex] *= (_maximumWaveNumber/frequency);
 						}
 					}
 				}
