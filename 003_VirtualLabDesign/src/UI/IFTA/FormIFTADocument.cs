@@ -43,7 +43,7 @@ namespace VirtualLab.Design.UI.IFTA
         {
             get
             {
-                return "IFTA Optimization";
+                return IFTADocument.DefaultDocumentName;
             }
         }
 
