@@ -264,7 +264,7 @@ namespace VirtualLab.Design.Core.Lightguide
             double wavenumberLightGuide = 2 * System.Math.PI * refractiveIndexLightguide / Wavelength;
 
             // Generate light lines accounting for the refractive indices of substraterial and surrounding medium
-            var circleCorrsSurrounding = generateCoordinatesForCircle(wavenumberSurrounding);
+            var circleCoordsSurrounding = generateCoordinatesForCircle(wavenumberSurrounding);
             var circleCoordsLightguide = generateCoordinatesForCircle(wavenumberLightGuide);
 
             var FOVCoordsMaxWindow = generateFOVWindow();
@@ -274,7 +274,7 @@ namespace VirtualLab.Design.Core.Lightguide
             // (b) FOV corner points after grating A
             // (c) FOV corner points after grating B
             // (d) FOV corner points after grating C
-            int numOfDiffractionPoints = circleCorrsSurrounding.Count + circleCoordsLightguide.Count + 4 * FOVCoordsMaxWindow.Count;
+            int numOfDiffractionPoints = circleCoordsSurrounding.Count + circleCoordsLightguide.Count + 4 * FOVCoordsMaxWindow.Count;
             // Row 0 holds kx and row 1 holds ky; each column is one point of the diagram.
             ComplexField collectedKVectorsAfterEachGratings = new ComplexField(new Vector(2, numOfDiffractionPoints));
             // Parallel to the columns, this holds a group label: 1 surrounding circle, 2 light
@@ -286,7 +286,7 @@ namespace VirtualLab.Design.Core.Lightguide
 
 
             // Assemble (a)
-            for (int i = 0; i < circleCorrsSurrounding.Count; i++)
+            for (int i = 0; i < circleCoordsSurrounding.Count; i++)
             {
                 // Cancellation is polled once per point. A cancelled run returns null rather than
                 // a partial diagram.
@@ -295,8 +295,8 @@ namespace VirtualLab.Design.Core.Lightguide
                     return null;
                 }
 
-                collectedKVectorsAfterEachGratings[0, counter] = circleCorrsSurrounding[i].X;
-                collectedKVectorsAfterEachGratings[1, counter] = circleCorrsSurrounding[i].Y;
+                collectedKVectorsAfterEachGratings[0, counter] = circleCoordsSurrounding[i].X;
+                collectedKVectorsAfterEachGratings[1, counter] = circleCoordsSurrounding[i].Y;
                 currentKVectorGratingOrder[counter] = 1;
                 counter++;
             }
@@ -429,16 +429,16 @@ namespace VirtualLab.Design.Core.Lightguide
             // the drawn circle closes. With 501 points the step is 2π/500.
             double deltaPhi = 2 * System.Math.PI / (numberOfPoints - 1);
 
-            var circleCorrs = new List<VectorD>();
+            var circleCoords = new List<VectorD>();
             for (int i = 0; i < numberOfPoints; i++)
             {
                 var phi = i * deltaPhi;
                 var xVal = System.Math.Cos(phi) * radius;
                 var yVal = System.Math.Sin(phi) * radius;
-                circleCorrs.Add(new VectorD(xVal, yVal));
+                circleCoords.Add(new VectorD(xVal, yVal));
             }
 
-            return circleCorrs;
+            return circleCoords;
         }
 
         /// <summary>
@@ -452,7 +452,7 @@ namespace VirtualLab.Design.Core.Lightguide
             List<VectorD> FOVCoords = new List<VectorD>();
             // FOV directions are scaled by the wavenumber of the surrounding medium, as set by
             // this line, and only their x and y parts are kept.
-            var wavenumberLightGuide = 2 * System.Math.PI * SurroundingMedium.GetRealRefractiveIndex(Wavelength) / Wavelength;
+            var wavenumberSurrounding = 2 * System.Math.PI * SurroundingMedium.GetRealRefractiveIndex(Wavelength) / Wavelength;
             if (DrawFilledAreaForFOVBox)
             {
                 // The filled box takes numberOfPoints² samples. The step is extension/(count − 1),
@@ -473,7 +473,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         double beta = startValue.Y + j * deltaBeta;
                         Vector3D unitVector;
                         DirectionConversion.UnitVectorFromCartesianAngles(alpha, beta, out unitVector);
-                        var FOVPoint = unitVector * wavenumberLightGuide;
+                        var FOVPoint = unitVector * wavenumberSurrounding;
                         FOVCoords.Add(new VectorD(FOVPoint.X, FOVPoint.Y));
                     }
                 }
@@ -495,7 +495,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     double y = startValue.Y;
                     Vector3D unitVector;
                     DirectionConversion.UnitVectorFromCartesianAngles(x, y, out unitVector);
-                    var FOVPoint = unitVector * wavenumberLightGuide;
+                    var FOVPoint = unitVector * wavenumberSurrounding;
                     FOVCoords.Add(new VectorD(FOVPoint.X, FOVPoint.Y));
                 }
 
@@ -507,7 +507,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     double y = startValue.Y + i * deltaY;
                     Vector3D unitVector;
                     DirectionConversion.UnitVectorFromCartesianAngles(x, y, out unitVector);
-                    var FOVPoint = unitVector * wavenumberLightGuide;
+                    var FOVPoint = unitVector * wavenumberSurrounding;
                     FOVCoords.Add(new VectorD(FOVPoint.X, FOVPoint.Y));
                 }
 
@@ -519,7 +519,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     double y = startValue.Y;
                     Vector3D unitVector;
                     DirectionConversion.UnitVectorFromCartesianAngles(x, y, out unitVector);
-                    var FOVPoint = unitVector * wavenumberLightGuide;
+                    var FOVPoint = unitVector * wavenumberSurrounding;
                     FOVCoords.Add(new VectorD(FOVPoint.X, FOVPoint.Y));
                 }
 
@@ -531,7 +531,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     double y = startValue.Y - i * deltaY;
                     Vector3D unitVector;
                     DirectionConversion.UnitVectorFromCartesianAngles(x, y, out unitVector);
-                    var FOVPoint = unitVector * wavenumberLightGuide;
+                    var FOVPoint = unitVector * wavenumberSurrounding;
                     FOVCoords.Add(new VectorD(FOVPoint.X, FOVPoint.Y));
                 }
             }
@@ -548,22 +548,22 @@ namespace VirtualLab.Design.Core.Lightguide
 
             string wavelengthOutOfRangeString = "The wavelength does not lie in the allowed wavelength range ({0}) of the {1} medium.";
             // Check reasonable wavelength
-            bool wavelengthInSurrounding = true;
+            bool wavelengthInRangeOfMedia = true;
             var wavelengthRangeSurrounding = SurroundingMedium.GetWavelengthRange();
             if (!wavelengthRangeSurrounding.RangeContainsDoubleValue(Wavelength))
             {
                 retVal.Add(new ConsistenyErrorOrWarning(true, string.Format(wavelengthOutOfRangeString, wavelengthRangeSurrounding, "surrounding")));
-                wavelengthInSurrounding = false;
+                wavelengthInRangeOfMedia = false;
             }
             var wavelengthRangelightguide = LightGuideMedium.GetWavelengthRange();
             if (!wavelengthRangelightguide.RangeContainsDoubleValue(Wavelength))
             {
                 retVal.Add(new ConsistenyErrorOrWarning(true, string.Format(wavelengthOutOfRangeString, wavelengthRangelightguide, "light guide")));
-                wavelengthInSurrounding = false;
+                wavelengthInRangeOfMedia = false;
             }
 
             // Check reasonable refractive indices relation
-            if(wavelengthInSurrounding && LightGuideMedium.GetRealRefractiveIndex(Wavelength) <= SurroundingMedium.GetRealRefractiveIndex(Wavelength))
+            if(wavelengthInRangeOfMedia && LightGuideMedium.GetRealRefractiveIndex(Wavelength) <= SurroundingMedium.GetRealRefractiveIndex(Wavelength))
             {
                 retVal.Add(new ConsistenyErrorOrWarning(true, "Refractive index of surrounding medium has to be less than the refractive index of light guide medium."));
             }
@@ -593,11 +593,11 @@ namespace VirtualLab.Design.Core.Lightguide
             double minFirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Surrounding * wavenumber_Surrounding - kVectorCornerLeftDown_kOfSur.Y * kVectorCornerLeftDown_kOfSur.Y) - kVectorCornerLeftDown_kOfSur.X);
 
             //Where is k-peak located?
-            VectorD CornerTopLeft = new VectorD(-0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
-            Vector3D unitVectorCornerTopLeft;
-            DirectionConversion.UnitVectorFromCartesianAngles(CornerTopLeft.X, CornerTopLeft.Y, out unitVectorCornerTopLeft);
-            var kVectorCornerTopLeft_kOfSur = unitVectorCornerTopLeft * wavenumber_Surrounding;
-            double possiblefirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Surrounding * wavenumber_Surrounding - kVectorCornerTopLeft_kOfSur.Y * kVectorCornerTopLeft_kOfSur.Y) - kVectorCornerTopLeft_kOfSur.X);
+            VectorD CornerBottomLeft = new VectorD(-0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
+            Vector3D unitVectorCornerBottomLeft;
+            DirectionConversion.UnitVectorFromCartesianAngles(CornerBottomLeft.X, CornerBottomLeft.Y, out unitVectorCornerBottomLeft);
+            var kVectorCornerBottomLeft_kOfSur = unitVectorCornerBottomLeft * wavenumber_Surrounding;
+            double possiblefirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Surrounding * wavenumber_Surrounding - kVectorCornerBottomLeft_kOfSur.Y * kVectorCornerBottomLeft_kOfSur.Y) - kVectorCornerBottomLeft_kOfSur.X);
 
             //Where is k-peak located?
             VectorD CornerTopRight = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, 0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
@@ -621,16 +621,16 @@ namespace VirtualLab.Design.Core.Lightguide
 
             // The lower-right corner: with the upper-right one below, both right corners bound the
             // period from below.
-            VectorD CornerTopRight1 = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
-            Vector3D unitVector;
-            DirectionConversion.UnitVectorFromCartesianAngles(CornerTopRight1.X, CornerTopRight1.Y, out unitVector);
-            var kVectorCornerTopRight_kOfSubs = unitVector * wavenumber_Surrounding;
-            double possiblemaxfirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Waveguide * wavenumber_Waveguide - kVectorCornerTopRight_kOfSubs.Y * kVectorCornerTopRight_kOfSubs.Y) - kVectorCornerTopRight_kOfSubs.X);
+            VectorD CornerBottomRight = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, -0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
+            Vector3D unitVectorCornerBottomRight;
+            DirectionConversion.UnitVectorFromCartesianAngles(CornerBottomRight.X, CornerBottomRight.Y, out unitVectorCornerBottomRight);
+            var kVectorCornerBottomRight_kOfSubs = unitVectorCornerBottomRight * wavenumber_Surrounding;
+            double possiblemaxfirstGratingPeriod = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Waveguide * wavenumber_Waveguide - kVectorCornerBottomRight_kOfSubs.Y * kVectorCornerBottomRight_kOfSubs.Y) - kVectorCornerBottomRight_kOfSubs.X);
 
             //Where is k-peak located?
-            VectorD CornerTopLeft1 = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, 0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
+            VectorD CornerTopRight1 = new VectorD(0.5 * FOV_CartesianAngles.X + FOV_Shift.X, 0.5 * FOV_CartesianAngles.Y + FOV_Shift.Y);
             Vector3D unitVector1;
-            DirectionConversion.UnitVectorFromCartesianAngles(CornerTopLeft1.X, CornerTopLeft1.Y, out unitVector1);
+            DirectionConversion.UnitVectorFromCartesianAngles(CornerTopRight1.X, CornerTopRight1.Y, out unitVector1);
             var kVectorCornerup_kOfSubs = unitVector1 * wavenumber_Surrounding;
             double possiblemaxfirstGratingPeriod1 = 2 * System.Math.PI / (System.Math.Sqrt(wavenumber_Waveguide * wavenumber_Waveguide - kVectorCornerup_kOfSubs.Y * kVectorCornerup_kOfSubs.Y) - kVectorCornerup_kOfSubs.X);
 
