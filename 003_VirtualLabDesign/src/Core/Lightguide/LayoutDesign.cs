@@ -587,27 +587,27 @@ namespace VirtualLab.Design.Core.Lightguide
         private Position calculateEdgePointForEPE(VectorD angle, Vector3D incouplePosition, Vector3D outcouplePosition)
         {
             //Diffractions at incupupling
-            Vector3D unitVec = new Vector3D(); DirectionConversion.UnitVectorFromCartesianAngles(angle.X, angle.Y, ref unitVec);
+            Vector3D waveVector = new Vector3D(); DirectionConversion.UnitVectorFromCartesianAngles(angle.X, angle.Y, ref waveVector);
             // The in-plane incident wave vector is rotated into grating coordinates, where the
             // grating adds +1·K along x. The result is then rotated back.
-            unitVec *= _k0n_surrounding;
-            Vector3D tmp = _rotationQuaternionIntoIncoupleGratingCS * new Vector3D(unitVec.X, unitVec.Y, 0);
-            Vector3D tmp2 = new Vector3D(tmp.X + 1 * _gratingVectorIncoupling, tmp.Y, 0);
+            waveVector *= _k0n_surrounding;
+            Vector3D waveVectorInGratingCS = _rotationQuaternionIntoIncoupleGratingCS * new Vector3D(waveVector.X, waveVector.Y, 0);
+            Vector3D diffractedInGratingCS = new Vector3D(waveVectorInGratingCS.X + 1 * _gratingVectorIncoupling, waveVectorInGratingCS.Y, 0);
 
-            unitVec = _rotationQuaternionIntoIncoupleGratingCS_Inverse * tmp2;
-            // The line needs a unit direction. The unnormalized unitVec keeps the wave vector for
+            waveVector = _rotationQuaternionIntoIncoupleGratingCS_Inverse * diffractedInGratingCS;
+            // The line needs a unit direction. waveVector itself stays unnormalized for
             // the next diffraction.
-            Vector3D unitVec2 = unitVec; unitVec2.Normalize();
-            PositionedLine riseLine1 = new PositionedLine(new Position(incouplePosition), unitVec2);
+            Vector3D direction = waveVector; direction.Normalize();
+            PositionedLine riseLine1 = new PositionedLine(new Position(incouplePosition), direction);
 
             // The −1 order of the EPE is applied to the guided wave vector. The resulting
             // direction is anchored at the outcoupling corner, not at the incoupling corner.
-            tmp = _rotationQuaternionIntoEPEGratingCS * new Vector3D(unitVec.X, unitVec.Y, 0);
-            tmp2 = new Vector3D(tmp.X + -1 * _gratingVectorEPE, tmp.Y, 0);
+            waveVectorInGratingCS = _rotationQuaternionIntoEPEGratingCS * new Vector3D(waveVector.X, waveVector.Y, 0);
+            diffractedInGratingCS = new Vector3D(waveVectorInGratingCS.X + -1 * _gratingVectorEPE, waveVectorInGratingCS.Y, 0);
 
-            unitVec = _rotationQuaternionIntoEPEGratingCS_Inverse * tmp2;
-            unitVec2 = unitVec; unitVec2.Normalize();
-            PositionedLine riseLine2 = new PositionedLine(new Position(outcouplePosition), unitVec2);
+            waveVector = _rotationQuaternionIntoEPEGratingCS_Inverse * diffractedInGratingCS;
+            direction = waveVector; direction.Normalize();
+            PositionedLine riseLine2 = new PositionedLine(new Position(outcouplePosition), direction);
             
             
             PositionRelationOfGeometricalObjects position = default(PositionRelationOfGeometricalObjects);
