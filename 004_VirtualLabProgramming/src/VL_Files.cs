@@ -581,8 +581,8 @@ namespace VirtualLab.Programming
                     string descDynVar = "Data";
 
                     (double, double, VirtualLabAPI.Core.Numerics.InterpolationMethod, double, double, VirtualLabAPI.Core.Numerics.InterpolationMethod)? equidistantInterpolationInfo_XY = usePreferredCodedCoordinates ? null :
-                                                        ((double)samplingDistanceX, -0.5 * (nEquidistant.X - 1) * (double)samplingDistanceX, VirtualLabAPI.Core.Numerics.InterpolationMethod.CubicSpline,
-                                                        (double)samplingDistanceY, -0.5 * (nEquidistant.Y - 1) * (double)samplingDistanceY, VirtualLabAPI.Core.Numerics.InterpolationMethod.CubicSpline);
+                                                        (samplingDistanceX, -0.5 * (nEquidistant.X - 1) * samplingDistanceX, VirtualLabAPI.Core.Numerics.InterpolationMethod.CubicSpline,
+                                                        samplingDistanceY, -0.5 * (nEquidistant.Y - 1) * samplingDistanceY, VirtualLabAPI.Core.Numerics.InterpolationMethod.CubicSpline);
 
                     da = DataArray2D.CreateDataArray2D_fromComplexArray(
                         complexMatrixData, !expectComplexValues, varQuant, descDynVar,
