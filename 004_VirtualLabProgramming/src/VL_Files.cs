@@ -263,21 +263,20 @@ namespace VirtualLab.Programming
                 double[,] dataPart2 = evaluatedData.Value.DataPart2;
                 int numXEntry = dataPart1.GetLength(0);
                 int numYEntry = dataPart1.GetLength(1);
-                // Despite the name, this is true when the data could be 2D but 2D is not
-                // preferred; it selects the 1D branch. With prefer2Dover1D = true the 1D branch is
-                // never taken.
-                bool usePreferred1DOr2D = possibleCombinations.Exists(i => i.Item1) & !prefer2Dover1D;
+                // True when the data could be 2D but 2D is not preferred; it selects the 1D branch.
+                // With prefer2Dover1D = true the 1D branch is never taken.
+                bool importAs1D = possibleCombinations.Exists(i => i.Item1) & !prefer2Dover1D;
                 // True selects the gridless branch below: data that could be gridded are imported
                 // gridless only when gridded is not preferred.
-                bool usePreferredGridded = possibleCombinations.Exists(i => i.Item2 is not null && i.Item2.Value) & !preferGriddedOverGridless;
+                bool importAsGridless = possibleCombinations.Exists(i => i.Item2 is not null && i.Item2.Value) & !preferGriddedOverGridless;
                 // Coded coordinates are used only if the caller asks for them and at least one
                 // combination reports Item3 as false.
                 bool usePreferredCodedCoordinates = possibleCombinations.Exists(i => (i.Item3 is not null && !i.Item3.Value)) & coordinatesAreCodedInData;
                 // Row arrangement is used only when the caller does not expect columns and some
                 // combination reports Item4 as false.
-                bool usePreferredInColumns = possibleCombinations.Exists(i => (i.Item4 is not null && !i.Item4.Value)) & !expect1DOrGridlessDataInColumns;
+                bool importInRows = possibleCombinations.Exists(i => (i.Item4 is not null && !i.Item4.Value)) & !expect1DOrGridlessDataInColumns;
 
-                if (usePreferred1DOr2D)
+                if (importAs1D)
                 {
                     // create 1Ds:
                     int numXEntryTemp;
@@ -316,7 +315,7 @@ namespace VirtualLab.Programming
                     double commonXStart = double.NaN;
                     if (!usePreferredCodedCoordinates)
                     {
-                        if (!usePreferredInColumns)
+                        if (!importInRows)
                         {
                             numXEntryTemp = numXEntry;
                             numSubsets = numYEntry;
@@ -335,7 +334,7 @@ namespace VirtualLab.Programming
                     else
                     {
                         // Switch X for easier implementation
-                        if (!usePreferredInColumns)
+                        if (!importInRows)
                         {
                             // Switch Y-entry (=row) to get increasing order in X
                             numXEntryTemp = numXEntry - 1;
@@ -427,7 +426,7 @@ namespace VirtualLab.Programming
                     {
                         // Switch columns to get increasing order in X
                         VirtualLabAPI.Core.Numerics.Complex[,] complexMatrixDataNew = new VirtualLabAPI.Core.Numerics.Complex[numXEntry, numYEntry];
-                        if (!usePreferredInColumns)
+                        if (!importInRows)
                         {
                             for (int iL = 0; iL < numYEntry; iL++)
                             {
@@ -453,11 +452,11 @@ namespace VirtualLab.Programming
                     // coordinate is used instead; values outside the data are extrapolated as the
                     // constant 0.
                     da = VirtualLabAPI.Core.Numerics.DataArray1D.CreateDataArray1D_fromComplexArray(
-                        complexMatrixData, !expectComplexValues, !usePreferredInColumns, varQuants, descDynVarArray, new VirtualLabAPI.Core.Numerics.MeasuredQuantity(VirtualLabAPI.Core.Numerics.PhysicalProperty.Undefined), "X",
+                        complexMatrixData, !expectComplexValues, !importInRows, varQuants, descDynVarArray, new VirtualLabAPI.Core.Numerics.MeasuredQuantity(VirtualLabAPI.Core.Numerics.PhysicalProperty.Undefined), "X",
                         new VirtualLabAPI.Core.Numerics.ExtrapolationInfo(VirtualLabAPI.Core.Numerics.ExtrapolationType.ConstantValue, 0.0), ref equidistantInterpolationInfo_X,
                         usePreferredCodedCoordinates ? (x2Double, VirtualLabAPI.Core.Numerics.InterpolationMethodForNonequidistantData.QuadraticPolynomial) : null);
                 }
-                else if (!usePreferred1DOr2D & !usePreferredGridded)
+                else if (!importAs1D & !importAsGridless)
                 {
                     // Holds the sample counts per axis; the coded-coordinate reordering below
                     // indexes with it.
@@ -590,7 +589,7 @@ namespace VirtualLab.Programming
                         new VirtualLabAPI.Core.Numerics.MeasuredQuantity(VirtualLabAPI.Core.Numerics.PhysicalProperty.Undefined), "Y", new VirtualLabAPI.Core.Numerics.ExtrapolationInfo(VirtualLabAPI.Core.Numerics.ExtrapolationType.ConstantValue, 0.0),
                         ref equidistantInterpolationInfo_XY, usePreferredCodedCoordinates ? (xDouble, VirtualLabAPI.Core.Numerics.InterpolationMethodForNonequidistantData.QuadraticPolynomial, yDouble, VirtualLabAPI.Core.Numerics.InterpolationMethodForNonequidistantData.QuadraticPolynomial) : null);
                 }
-                else if (!usePreferred1DOr2D & usePreferredGridded)
+                else if (!importAs1D & importAsGridless)
                 {
                     // create gridless 2D:
 
@@ -598,7 +597,7 @@ namespace VirtualLab.Programming
 
                     // Does not need switching as there are no coordinates to correctly assign (they are substituted by indizes)
 
-                    if (!usePreferredInColumns)
+                    if (!importInRows)
                     {
                         // Two entries per line are subtracted, taken as the two coordinates of
                         // each gridless point; the rest are data subsets, so 5 rows give 3
@@ -645,7 +644,7 @@ namespace VirtualLab.Programming
 
                     // Prepare gridless 2D arrays
                     da = DataArrayGridLess.CreateDataArrayGridless2D_fromComplexArray(
-                        complexMatrixData, !expectComplexValues, !usePreferredInColumns,
+                        complexMatrixData, !expectComplexValues, !importInRows,
                         varQuants, descDynVarArray, new VirtualLabAPI.Core.Numerics.MeasuredQuantity(VirtualLabAPI.Core.Numerics.PhysicalProperty.Undefined), "X",
                         new VirtualLabAPI.Core.Numerics.MeasuredQuantity(VirtualLabAPI.Core.Numerics.PhysicalProperty.Undefined), "Y");
                 }
