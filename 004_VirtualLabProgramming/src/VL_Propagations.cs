@@ -618,7 +618,7 @@ namespace VirtualLab.Programming
             FieldRepresentationObject retval = (FieldRepresentationObject)field.Clone();
 
             // The field size factor is passed on as the spectral tilt operator's accuracy factor.
-            RotationToTiltedPlaneBySpectralTiltOperator goTiltOperator = new RotationToTiltedPlaneBySpectralTiltOperator()
+            RotationToTiltedPlaneBySpectralTiltOperator spectralTiltOperator = new RotationToTiltedPlaneBySpectralTiltOperator()
             {
                 AccuracyFactor = fieldSizeFactor
             };
@@ -630,7 +630,7 @@ namespace VirtualLab.Programming
                 ComplexAmplitudeOperations.RotationToTiltedPlaneViaRotationOperator(
                                                ref singleField,
                                                targetPlane,
-                                               goTiltOperator,
+                                               spectralTiltOperator,
                                                extractLinearPhaseBeforeRotation,
                                                sampleLinearPhaseAfterRotation);
 
@@ -649,7 +649,7 @@ namespace VirtualLab.Programming
                         ComplexAmplitudeOperations.RotationToTiltedPlaneViaRotationOperator(
                                                        ref tmpField,
                                                        targetPlane,
-                                                       goTiltOperator,
+                                                       spectralTiltOperator,
                                                        extractLinearPhaseBeforeRotation,
                                                        sampleLinearPhaseAfterRotation);
 
