@@ -130,7 +130,7 @@ namespace VirtualLab.Programming
 
             // The returned field comes from the truncation method; inputField is passed as is,
             // without a clone.
-            ComplexAmplitude outputData = inputField.OptimizeFieldSizeWithTruncation(
+            return inputField.OptimizeFieldSizeWithTruncation(
                 useWeightedPower: true,                 // Use weighted power for the calculations
                 powerPortion: powerPortion,             // The remaining power portion.
                 rangeFactor: 1,                         // Multiplies the field size information from the computational domain.
@@ -138,8 +138,6 @@ namespace VirtualLab.Programming
                 analyticVectorForNonparaxialAllowed: allowAnalyticDirectionVectorInNonparaxialCase,
                 cancellationToken: CancellationToken.None,
                 checkPlanarPolarizationFirst: false);
-
-            return outputData;
         }
 
         /// <summary>

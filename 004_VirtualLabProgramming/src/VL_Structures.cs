@@ -71,11 +71,9 @@ namespace VirtualLab.Programming
             // A 2D conversion: the domain spans only PeriodOneD in x and has zero extent in y,
             // matching thicknessY of 0. The same accuracy value drives both sampling and the tilt
             // derivatives.
-            TransitionPointLayers2D tpl2dGenerated = new TransitionPointsGenerator(interfaceMedia, coordinateDomain)
+            return new TransitionPointsGenerator(interfaceMedia, coordinateDomain)
                 .GenerateTransitionPoints2D(true, 0, wavelength, true, accuracyTPL, 1, true, accuracyTPL,
                 thicknessY: 0, setTilts: true, reverseLayers, cancellationToken != null ? (System.Threading.CancellationToken)cancellationToken : System.Threading.CancellationToken.None);
-
-            return tpl2dGenerated;
         }
 
         /// <summary>
@@ -135,11 +133,9 @@ namespace VirtualLab.Programming
 
             // The layers run forward unless they are reversed; the specified layer positions
             // returned by the generator are kept in the result.
-            TransitionPointLayers3D tplGenerated = new TransitionPointLayers3D(generator.GenerateTransitionPoints3D(wavelength, doLayersRefractAtInterfaces: true, accuracy: accuracyTPL,
+            return new TransitionPointLayers3D(generator.GenerateTransitionPoints3D(wavelength, doLayersRefractAtInterfaces: true, accuracy: accuracyTPL,
                     applyAccuracyToDistance: true, setTilts: true, accuracyTilt: accuracyTPL, offsetGlobal: new VectorD(), forwardDirection: !reverseLayers, specificCancellationToken, specifiedPoints: out specifiedPoints),
                     specifiedTansitionPointLayers: specifiedPoints);
-
-            return tplGenerated;
         }
 
         #endregion
@@ -228,8 +224,7 @@ namespace VirtualLab.Programming
             {
                 // Each field is resampled on its own diameter, so fields of different extent yield
                 // grids of different size; null entries throw as in the single-field overload.
-                ComplexAmplitude currentChange = ApplyBoundaryResponse(incidentField[i], boundaryResponse,samplingDistance);
-                resampledFields.Add(currentChange);
+                resampledFields.Add(ApplyBoundaryResponse(incidentField[i], boundaryResponse,samplingDistance));
             }
 
             return resampledFields;
