@@ -671,16 +671,15 @@ namespace VirtualLab.Programming
             // The physical rectangle is converted to pixel coordinates, so the sum covers only the
             // samples inside the rectangle.
             RectangleD region = RectangleD.RectangleDFromCenter(centerPoint, size);
-            Rectangle regioncheck;
-            regioncheck = CoordinateTransformations.RectangleFromPhysicalToPixelCoordinates((RectangleF)region, field.SamplingParameters);
+            Rectangle pixelRegion = CoordinateTransformations.RectangleFromPhysicalToPixelCoordinates((RectangleF)region, field.SamplingParameters);
 
             // sum of the intensity field
             VirtualLabAPI.Core.Numerics.ComplexField EField_x = VL_Fields.ExtractComplexField(field, VectorialComponent.Ex);
             VirtualLabAPI.Core.Numerics.ComplexField EField_y = VL_Fields.ExtractComplexField(field, VectorialComponent.Ey);
 
             FieldQuantity quantity = FieldQuantity.IntensityFactor2;
-            double sumOfField_x = ComplexFieldEvaluation.GetSum(EField_x, quantity.ToComplexPart(), regioncheck).Re;
-            double sumOfField_y = ComplexFieldEvaluation.GetSum(EField_y, quantity.ToComplexPart(), regioncheck).Re;
+            double sumOfField_x = ComplexFieldEvaluation.GetSum(EField_x, quantity.ToComplexPart(), pixelRegion).Re;
+            double sumOfField_y = ComplexFieldEvaluation.GetSum(EField_y, quantity.ToComplexPart(), pixelRegion).Re;
 
             // compute result
             double powerResult = sumOfField_x + sumOfField_y;
