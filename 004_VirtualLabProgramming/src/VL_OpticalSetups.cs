@@ -36,9 +36,9 @@ namespace VirtualLab.Programming
         /// </summary>
         public static List<PhysicalValue> GetParameterValues(this Lightpath opticalSetup, string filterString)
         {
-            var vp = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(opticalSetup).ToList();
+            var variedParameters = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(opticalSetup).ToList();
             var filterStrings = filterString.ToUpperInvariant().SplitIntoWordGroups();
-            return vp.Where(parameter =>
+            return variedParameters.Where(parameter =>
             {
                 string parameterName = parameter.ParameterInfo.Name.ToUpperInvariant();
                 // The parameter name and the filter words are both upper-cased, so the match is
@@ -56,17 +56,17 @@ namespace VirtualLab.Programming
         /// </summary>
         public static void SetParameterValue(this Lightpath opticalSetup, PhysicalValue valueToSet)
         {
-            var vp = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(opticalSetup).ToList();
-            var corresponding_vp = vp.Where(parameter => parameter.ParameterInfo.Name == valueToSet.Comment).ToList();
+            var variedParameters = ParameterExtractionSupport.GetVaryParameterDataFromLightPath(opticalSetup).ToList();
+            var matchingParameters = variedParameters.Where(parameter => parameter.ParameterInfo.Name == valueToSet.Comment).ToList();
             // Exactly one match is required; zero or several matches throw before the light path
             // is changed.
-            if (corresponding_vp.Count == 0)
+            if (matchingParameters.Count == 0)
                 throw new ArgumentException("Comment of given value matches no parameter of the Optical Setup.");
-            if (corresponding_vp.Count > 1)
+            if (matchingParameters.Count > 1)
                 throw new ArgumentException("Comment of given value matches more than one parameter of the Optical Setup.");
             // The setup is passed by ref, but only the local copy of the reference is affected, so
             // a reassignment is not seen by the caller.
-            ParameterExtractionSupport.SetParametersToLightPath(ref opticalSetup, new List<PhysicalValue>() { valueToSet }, corresponding_vp);
+            ParameterExtractionSupport.SetParametersToLightPath(ref opticalSetup, new List<PhysicalValue>() { valueToSet }, matchingParameters);
         }
 
         #endregion
@@ -86,7 +86,7 @@ namespace VirtualLab.Programming
             ParameterRunResultMatrix resultMatrix = parameterRun.ResultMatrix;
 
             // Get all detector names that contain results.
-            List<string> allDetectors = new List<string>();
+            List<string> resultNames = new List<string>();
             // Names already in "detector || sub-detector" form are kept as they are, so they are
             // not split a second time.
             foreach (string name in resultMatrix.NameOfResults)
@@ -94,7 +94,7 @@ namespace VirtualLab.Programming
                 // Append sub-detector result names directly.
                 if (name.Contains(" || "))
                 {
-                    allDetectors.Add(name);
+                    resultNames.Add(name);
                     continue;
                 }
 
@@ -107,12 +107,12 @@ namespace VirtualLab.Programming
                 else if (detector.Data is List<PhysicalValue>)
                     pvs = ((List<PhysicalValue>)detector.Data).Cast<PhysicalValueBase>().ToList();
                 else
-                    allDetectors.Add(name);
+                    resultNames.Add(name);
                 if (pvs != null)
                     foreach (PhysicalValueBase pv in pvs)
-                        allDetectors.Add(name + " || " + pv.Comment);
+                        resultNames.Add(name + " || " + pv.Comment);
             }
-            return allDetectors;
+            return resultNames;
         }
 
         /// <summary>
@@ -187,8 +187,8 @@ namespace VirtualLab.Programming
             List<string> comments = results.ConvertAll(x => x.Comment).ToList();
             // The sub-detector index is found in the list of the first parameter set with a result
             // and applied to all sets, so every set must list its sub-detectors in the same order.
-            int i = comments.FindIndex(x => x.ToUpperInvariant().Contains(partialSubDetectorName));
-            if (i == -1)
+            int subDetectorIndex = comments.FindIndex(x => x.ToUpperInvariant().Contains(partialSubDetectorName));
+            if (subDetectorIndex == -1)
                 if (!searchVariedParametersFirst)
                     return GetPhysicalValueResults(parameterRun, partialDetectorName, partialSubDetectorName, searchVariedParametersFirst: true);
                 else
@@ -201,7 +201,7 @@ namespace VirtualLab.Programming
                 // The data is read through the non-generic IList so that both List<PhysicalValue>
                 // and List<PhysicalValueBase> can be indexed; a failed set without the entry gives null.
                 var data = selectedResults[j]?.DetectorResult?.Data as System.Collections.IList;
-                var res = data != null && i < data.Count ? data[i] : null;
+                var res = data != null && subDetectorIndex < data.Count ? data[subDetectorIndex] : null;
                 if (res != null)
                     allResults.Add((PhysicalValueBase)res);
                 else
