@@ -518,7 +518,7 @@ namespace VirtualLab.Programming
             // Reference angular frequency is 2πc over the middle entry of the sorted wavelength
             // list, index Count / 2. For example, five wavelengths [500, 550, 600, 650, 700] nm
             // give 2π·c / 600 nm ≈ 3.14e15 rad/s. An empty set makes this index throw.
-            double conversion = twoPiTimesSpeedOfLight / waveLengths[waveLengths.Count / 2];
+            double referenceAngularFrequency = twoPiTimesSpeedOfLight / waveLengths[waveLengths.Count / 2];
 
             // Taken from the filled wavelength data, so it equals waveLengths.Count.
             int samplingPoints = ((ComplexField)wavelengthData).SamplingPointsOneD;
@@ -534,7 +534,7 @@ namespace VirtualLab.Programming
                     new PhysicalProperty[] { PhysicalProperty.SpectrumDensity },
                     new string[] { "Spectrum" }, wavelengthData, wavelengthQuantity, wavelengthComment,
                     wavelengthData[samplingPoints - 1] + (samplingPoints > 1 ? wavelengthData[samplingPoints - 1] - wavelengthData[samplingPoints - 2] : 0)),
-                conversion, 0.0, vectorialComponent);
+                referenceAngularFrequency, 0.0, vectorialComponent);
             // The wavelength axis holds the sorted wavelengths as they are and need not be
             // equidistant, so a method for nonequidistant data is set on the result.
             pulseComponentAtPoint.FieldDataAtPoint.InterpolationMethodForNonequidistantSampling = InterpolationMethodForNonequidistantData.Newton;
