@@ -111,11 +111,11 @@ namespace VirtualLab.Programming
         {
             // The value is converted to System.Numerics.Complex because that type provides Acos;
             // real and imaginary parts are copied field by field.
-            System.Numerics.Complex num = new System.Numerics.Complex(complex.Re, complex.Im);
+            System.Numerics.Complex value = new System.Numerics.Complex(complex.Re, complex.Im);
             // Acos is defined for all complex inputs, so arguments with magnitude above 1, such as
             // 2, give a complex result instead of NaN.
-            num = System.Numerics.Complex.Acos(num);
-            return new VirtualLabAPI.Core.Numerics.Complex(num.Real, num.Imaginary);
+            value = System.Numerics.Complex.Acos(value);
+            return new VirtualLabAPI.Core.Numerics.Complex(value.Real, value.Imaginary);
         }
 
         /// <summary>
@@ -125,10 +125,10 @@ namespace VirtualLab.Programming
         /// <returns>Asin(value)</returns>
         public static VirtualLabAPI.Core.Numerics.Complex Asin(this VirtualLabAPI.Core.Numerics.Complex complex)
         {
-            System.Numerics.Complex num = new System.Numerics.Complex(complex.Re, complex.Im);
+            System.Numerics.Complex value = new System.Numerics.Complex(complex.Re, complex.Im);
             // Asin of a real value outside -1..1 yields a nonzero imaginary part.
-            num = System.Numerics.Complex.Asin(num);
-            return new VirtualLabAPI.Core.Numerics.Complex(num.Real, num.Imaginary);
+            value = System.Numerics.Complex.Asin(value);
+            return new VirtualLabAPI.Core.Numerics.Complex(value.Real, value.Imaginary);
         }
 
         #endregion
