@@ -79,7 +79,7 @@ namespace VirtualLab.Design.Core.Lightguide {
             VirtualLabAPI.Core.Numerics.DataArrayBase[] rayleighMatricesFollowingRows = null;
             VirtualLabAPI.Core.Numerics.Quaternion rotationProperties = VirtualLabAPI.Core.Numerics.Quaternion.Identity;
             List<VirtualLabAPI.Core.Numerics.Vector3D> listOfDirections = null;
-            List<VirtualLabAPI.Core.Numerics.VectorD> listOfOperatingPoints = null;
+            List<VirtualLabAPI.Core.Numerics.VectorD> refractiveIndicesInOut = null;
             VirtualLabAPI.Core.Numerics.DataArrayBase[] rayleighMatrices = null;
             int epeCounter = 1;
             int maxModesInFollowingRows = 0;
@@ -99,13 +99,13 @@ namespace VirtualLab.Design.Core.Lightguide {
                 VirtualLabAPI.Core.Numerics.Vector3D directionAtChiefData = meshDataContainer.GetDirectionAtNodeData()[meshDataContainer.IndexChiefRay];
                 VirtualLabAPI.Core.Numerics.VectorC fieldAtChiefData = meshDataContainer.GetFieldAtNodeData()[meshDataContainer.IndexChiefRay];
                 if (passIndex == 0) {
-                    rayleighMatrices = this.calculateRayleighMatrixVariationForRegionAndDirection(this._regionEPE, TypeOfGratingRegion.EPERegion, interfaceOfRegion, directionAtChiefData, listSortedEPEPositions[0][0], meshDataContainer.Wavelength, this._listOrderChannelConfigEPE, this._listOrderNumbersEPE, out rotationProperties, out listOfDirections, out listOfOperatingPoints);
+                    rayleighMatrices = this.calculateRayleighMatrixVariationForRegionAndDirection(this._regionEPE, TypeOfGratingRegion.EPERegion, interfaceOfRegion, directionAtChiefData, listSortedEPEPositions[0][0], meshDataContainer.Wavelength, this._listOrderChannelConfigEPE, this._listOrderNumbersEPE, out rotationProperties, out listOfDirections, out refractiveIndicesInOut);
                 }
                 else {
                     // The matrices for the following rows are computed once, from the first
                     // position of row 1, and then cached.
                     if (rayleighMatricesFollowingRows == null) {
-                        rayleighMatricesFollowingRows = this.calculateRayleighMatrixVariationForRegionAndDirection(this._regionEPE, TypeOfGratingRegion.EPERegion, interfaceOfRegion, directionAtChiefData, listSortedEPEPositions[1][0], meshDataContainer.Wavelength, this._listOrderChannelConfigEPE, this._listOrderNumbersEPE, out rotationProperties, out listOfDirections, out listOfOperatingPoints);
+                        rayleighMatricesFollowingRows = this.calculateRayleighMatrixVariationForRegionAndDirection(this._regionEPE, TypeOfGratingRegion.EPERegion, interfaceOfRegion, directionAtChiefData, listSortedEPEPositions[1][0], meshDataContainer.Wavelength, this._listOrderChannelConfigEPE, this._listOrderNumbersEPE, out rotationProperties, out listOfDirections, out refractiveIndicesInOut);
                     }
                     rayleighMatrices = rayleighMatricesFollowingRows;
                 }
@@ -175,12 +175,12 @@ namespace VirtualLab.Design.Core.Lightguide {
                         // The field scaling matrix is taken at the chief ray of the converted
                         // bundle.
                         VirtualLabAPI.Core.Numerics.Matrix2x2C fieldScalingMatrix = rayDistribution[rayBundleInformation.Wavelength, 0, 0][rayDistribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
-                        VirtualLabAPI.Core.Numerics.DataArrayBase efficiencyZerothOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], listOfOperatingPoints[0].X, listOfOperatingPoints[0].Y);
+                        VirtualLabAPI.Core.Numerics.DataArrayBase efficiencyZerothOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y);
                         VirtualLabAPI.Core.Numerics.DataArrayBase efficiencyFirstOrder = null;
                         // The first-order curve exists only in pass 0. In pass 1 it stays null,
                         // and every later use of it is guarded by passIndex.
                         if (passIndex == 0) {
-                            efficiencyFirstOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], listOfOperatingPoints[1].X, listOfOperatingPoints[1].Y);
+                            efficiencyFirstOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y);
                         }
                         if (WaveguideDesign.ShowEfficiencyCurvesDuringOptimization) {
                             VirtualLabAPI.Core.Common.Globals.DataDisplay.ShowDocument(efficiencyZerothOrder, "Efficiency (Zeroth Order) for " + modeLabel);
@@ -258,7 +258,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                             double angleFirst2 = 0.0;
                             VirtualLabAPI.Core.SupportFunctions.DirectionConversion.SphereAnglesFromVector(listOfDirections[1], ref angleFirst1, ref angleFirst2);
                             VirtualLabAPI.Core.Numerics.Vector3C scatteredFieldFirstOrder;
-                            this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], gratingEfficiencyByTargetValue, listOfOperatingPoints[1].X, listOfOperatingPoints[1].Y, out scatteredFieldFirstOrder);
+                            this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], gratingEfficiencyByTargetValue, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out scatteredFieldFirstOrder);
                             // The scattered field is scaled by the ratio of the z direction
                             // components of the order and the incident chief ray.
                             double scalingFirstOrder = Math.Abs(listOfDirections[1].Z / directionAtChiefData.Z);
@@ -267,7 +267,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                             double angleZeroth2 = 0.0;
                             VirtualLabAPI.Core.SupportFunctions.DirectionConversion.SphereAnglesFromVector(listOfDirections[0], ref angleZeroth1, ref angleZeroth2);
                             VirtualLabAPI.Core.Numerics.Vector3C scatteredFieldZerothOrder;
-                            this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], gratingEfficiencyByTargetValue, listOfOperatingPoints[0].X, listOfOperatingPoints[0].Y, out scatteredFieldZerothOrder);
+                            this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], gratingEfficiencyByTargetValue, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out scatteredFieldZerothOrder);
                             double scalingZerothOrder = Math.Abs(listOfDirections[0].Z / directionAtChiefData.Z);
                             scatteredFieldZerothOrder *= scalingZerothOrder;
                             // One line per position. Inner semicolons become '|' and dots become

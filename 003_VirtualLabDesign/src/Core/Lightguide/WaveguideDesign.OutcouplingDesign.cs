@@ -151,7 +151,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 DataArrayBase[] RayleighMatrices = null;
                 Quaternion qOutcoupling = Quaternion.Identity;
                 List<Vector3D> outcouplingDirectionsRad = null;
-                List<VectorD> diffractionAngles = null;
+                List<VectorD> refractiveIndicesInOut = null;
                 int countMDC = 1;
                 // On a plane interface the incidence geometry is taken to be the same everywhere,
                 // so the Rayleigh coefficients are computed once from the first path's chief ray
@@ -161,7 +161,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 {
                     MeshDataContainer mdcFirst = _listMDCInAtOutcoupleGrating[listSortedMDCIndices[0][0]];
                     Vector3D directionIN = mdcFirst.GetDirectionAtNodeData()[mdcFirst.IndexChiefRay];
-                    RayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, directionIN, listSortedOutcouplingPositions[0][0], mdcFirst.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out diffractionAngles);
+                    RayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, directionIN, listSortedOutcouplingPositions[0][0], mdcFirst.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out refractiveIndicesInOut);
                     if (ShowRayleighCoefficientCurvesDuringOptimization)
                     {
                         Globals.DataDisplay.ShowDocument(RayleighMatrices[0], "Rayleigh Coefficients (Outcoupling Zeroth Order)");
@@ -209,7 +209,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         }
                         else
                         {
-                            curRayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, chiefRayDir, curOutcouplingPos, mdcLP.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out diffractionAngles);
+                            curRayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, chiefRayDir, curOutcouplingPos, mdcLP.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out refractiveIndicesInOut);
                             if (ShowRayleighCoefficientCurvesDuringOptimization)
                             {
                                 Globals.DataDisplay.ShowDocument(curRayleighMatrices[0], "Rayleigh Coefficients (Outcoupling Zeroth Order)");
@@ -230,8 +230,8 @@ namespace VirtualLab.Design.Core.Lightguide
                         distribution.AddCoherentMode(rayBundleInformation.Wavelength, 0, rayBundleInformation);
                         distribution.ResolveSmartHandlingOfFieldValues();
                         Matrix2x2C invFSFM = distribution[rayBundleInformation.Wavelength, 0, 0][distribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
-                        DataArrayBase zeroOrderEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[0], mdcInEfficiency, true, curRayleighMatrices[0], diffractionAngles[0].Y);
-                        DataArrayBase plusOneEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[1], mdcInEfficiency, false, curRayleighMatrices[1], diffractionAngles[1].Y);
+                        DataArrayBase zeroOrderEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[0], mdcInEfficiency, true, curRayleighMatrices[0], refractiveIndicesInOut[0].Y);
+                        DataArrayBase plusOneEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[1], mdcInEfficiency, false, curRayleighMatrices[1], refractiveIndicesInOut[1].Y);
                         if (ShowEfficiencyCurvesDuringOptimization)
                         {
                             Globals.DataDisplay.ShowDocument(zeroOrderEfficiencyArray, "Efficiency (Zeroth Order) of " + pathDescr);
@@ -297,7 +297,7 @@ namespace VirtualLab.Design.Core.Lightguide
                             double phiAtLPD = 0;
                             DirectionConversion.SphereAnglesFromVector(outcouplingDirectionsRad[1], ref thetaAtLPD, ref phiAtLPD);
                             Vector3C electricFieldVectorInScattering;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[1], qOutcoupling, curRayleighMatrices[1], graingsCoordinates, diffractionAngles[1].X, diffractionAngles[1].Y, out electricFieldVectorInScattering);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[1], qOutcoupling, curRayleighMatrices[1], graingsCoordinates, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out electricFieldVectorInScattering);
                             // The scattered field is scaled by |kz_out / kz_in| of the direction
                             // vectors before logging.
                             double zDirRatio = Math.Abs(outcouplingDirectionsRad[1].Z / chiefRayDir.Z);
@@ -306,7 +306,7 @@ namespace VirtualLab.Design.Core.Lightguide
                             double phiOutDiffractionChannelZero = 0;
                             DirectionConversion.SphereAnglesFromVector(outcouplingDirectionsRad[0], ref thetaOutDiffractionChannelZero, ref phiOutDiffractionChannelZero);
                             Vector3C electricFieldVectorOutRotation;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[0], qOutcoupling, curRayleighMatrices[0], graingsCoordinates, diffractionAngles[0].X, diffractionAngles[0].Y, out electricFieldVectorOutRotation);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[0], qOutcoupling, curRayleighMatrices[0], graingsCoordinates, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out electricFieldVectorOutRotation);
                             double zDirRatioZero = Math.Abs(outcouplingDirectionsRad[0].Z / chiefRayDir.Z);
                             electricFieldVectorOutRotation *= (Complex)zDirRatioZero;
                             // This builds one semicolon-separated record per point. Semicolons
