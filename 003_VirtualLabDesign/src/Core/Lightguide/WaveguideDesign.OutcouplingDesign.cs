@@ -76,24 +76,24 @@ namespace VirtualLab.Design.Core.Lightguide
                         // A single simulation at the first point of the path gives the light
                         // arriving there. Every later point on the path is derived from it by
                         // multiplication.
-                        MeshDataContainer MDC_Eff_0_Rot = this.performLPDSimulationAndReadMDCAtSpecificNode(listSortedIN_PositionsCurrentPath[0], TypeOfGratingRegion.OutcouplingRegion);
-                        currentEfficiencyZeroOrder = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, MDC_Eff_0_Rot, _refractiveIndexInputOutcoupling);
+                        MeshDataContainer mdcAtPoint = this.performLPDSimulationAndReadMDCAtSpecificNode(listSortedIN_PositionsCurrentPath[0], TypeOfGratingRegion.OutcouplingRegion);
+                        currentEfficiencyZeroOrder = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, mdcAtPoint, _refractiveIndexInputOutcoupling);
                     }
                     for (int j = 0; j < listSortedIN_PositionsCurrentPath.Count; j++)
                     {
                         if (UseFullFootStepInformationForDesign)
                         {
-                            MeshDataContainer MDC_Eff_0_Rot = this.performLPDSimulationAndReadMDCAtSpecificNode(listSortedIN_PositionsCurrentPath[j], TypeOfGratingRegion.OutcouplingRegion);
+                            MeshDataContainer mdcAtPoint = this.performLPDSimulationAndReadMDCAtSpecificNode(listSortedIN_PositionsCurrentPath[j], TypeOfGratingRegion.OutcouplingRegion);
                             // A point the simulated light does not reach counts as receiving
                             // nothing. The division below then hits the NaN/infinity clamp instead
                             // of throwing.
-                            if (MDC_Eff_0_Rot == null)
+                            if (mdcAtPoint == null)
                             {
                                 currentEfficiencyZeroOrder = 0.0;
                             }
                             else
                             {
-                                currentEfficiencyZeroOrder = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, MDC_Eff_0_Rot, _refractiveIndexInputOutcoupling);
+                                currentEfficiencyZeroOrder = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, mdcAtPoint, _refractiveIndexInputOutcoupling);
                             }
                         }
                         refListPosAndEff[indexCounter][0] = listSortedIN_PositionsCurrentPath[j].X;
@@ -150,7 +150,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 performSegmentationOfRegion(listSortedOutcouplingPositions, ref _lpdForDesignProgress, TypeOfGratingRegion.OutcouplingRegion);
                 DataArrayBase[] RayleighMatrices = null;
                 Quaternion qOutcoupling = Quaternion.Identity;
-                List<Vector3D> outcouplingDirectionsRad = null;
+                List<Vector3D> outcouplingDirections = null;
                 List<VectorD> refractiveIndicesInOut = null;
                 int countMDC = 1;
                 // On a plane interface the incidence geometry is taken to be the same everywhere,
@@ -161,7 +161,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 {
                     MeshDataContainer mdcFirst = _listMDCInAtOutcoupleGrating[listSortedMDCIndices[0][0]];
                     Vector3D directionIN = mdcFirst.GetDirectionAtNodeData()[mdcFirst.IndexChiefRay];
-                    RayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, directionIN, listSortedOutcouplingPositions[0][0], mdcFirst.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out refractiveIndicesInOut);
+                    RayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, directionIN, listSortedOutcouplingPositions[0][0], mdcFirst.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirections, out refractiveIndicesInOut);
                     if (ShowRayleighCoefficientCurvesDuringOptimization)
                     {
                         Globals.DataDisplay.ShowDocument(RayleighMatrices[0], "Rayleigh Coefficients (Outcoupling Zeroth Order)");
@@ -170,14 +170,14 @@ namespace VirtualLab.Design.Core.Lightguide
                 }
                 List<double> listofEfficienciesLP = new List<double>();
                 int maxPathCount = 0;
-                for (int tempIndexAsInt = 0; tempIndexAsInt < listSortedOutcouplingPositions.Count; tempIndexAsInt++)
+                for (int pathIndex = 0; pathIndex < listSortedOutcouplingPositions.Count; pathIndex++)
                 {
-                    maxPathCount = Math.Max(maxPathCount, listSortedOutcouplingPositions[tempIndexAsInt].Count);
+                    maxPathCount = Math.Max(maxPathCount, listSortedOutcouplingPositions[pathIndex].Count);
                 }
                 // The outer loop runs over the point index and the inner loop over paths. All
                 // paths therefore advance by one point per simulation, and every point k is
                 // designed with points 0..k-1 of all paths already set to their chosen gratings.
-                for (int pathCount = 0; pathCount < maxPathCount; pathCount++)
+                for (int pointIndex = 0; pointIndex < maxPathCount; pointIndex++)
                 {
                     if (_cancellationTokenSource.IsCancellationRequested)
                     {
@@ -185,7 +185,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     }
                     // One simulation per point index, run after the previous round's parameters
                     // were applied through SetOptimizedStructureParameterToRegion.
-                    GeometryLightPathTree lightpathTemp = performLPDSimulation();
+                    GeometryLightPathTree lightPathTree = performLPDSimulation();
                     for (int i = 0; i < listSortedMDCIndices.Count; i++)
                     {
                         Vector3D curOutcouplingPos;
@@ -193,7 +193,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         {
                             // Paths have different lengths. A path with no point at this index
                             // throws here and is skipped.
-                            curOutcouplingPos = listSortedOutcouplingPositions[i][pathCount];
+                            curOutcouplingPos = listSortedOutcouplingPositions[i][pointIndex];
                         }
                         catch
                         {
@@ -209,7 +209,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         }
                         else
                         {
-                            curRayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, chiefRayDir, curOutcouplingPos, mdcLP.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirectionsRad, out refractiveIndicesInOut);
+                            curRayleighMatrices = calculateRayleighMatrixVariationForRegionAndDirection(_regionOutcoupling, TypeOfGratingRegion.OutcouplingRegion, segment, chiefRayDir, curOutcouplingPos, mdcLP.Wavelength, _listOrderChannelConfigOutCoupling, _listOrderNumbersOutCoupling, out qOutcoupling, out outcouplingDirections, out refractiveIndicesInOut);
                             if (ShowRayleighCoefficientCurvesDuringOptimization)
                             {
                                 Globals.DataDisplay.ShowDocument(curRayleighMatrices[0], "Rayleigh Coefficients (Outcoupling Zeroth Order)");
@@ -222,16 +222,16 @@ namespace VirtualLab.Design.Core.Lightguide
                         {
                             throw new ArgumentException("For outcoupling more than two orders are handled. This is not expected.");
                         }
-                        string pathDescr = "      Outcoupling Optimization of [Path #" + (i + 1) + " of " + listSortedMDCIndices.Count + "] ==> Outcouple Mode #" + (pathCount + 1) + " of " + listSortedOutcouplingPositions[i].Count;
-                        MeshDataContainer outcouplingMDC1 = readMDCAtSpecificNode(lightpathTemp, curOutcouplingPos, TypeOfGratingRegion.OutcouplingRegion);
+                        string pathDescr = "      Outcoupling Optimization of [Path #" + (i + 1) + " of " + listSortedMDCIndices.Count + "] ==> Outcouple Mode #" + (pointIndex + 1) + " of " + listSortedOutcouplingPositions[i].Count;
+                        MeshDataContainer outcouplingMDC1 = readMDCAtSpecificNode(lightPathTree, curOutcouplingPos, TypeOfGratingRegion.OutcouplingRegion);
                         double mdcInEfficiency = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, outcouplingMDC1, _refractiveIndexInputOutcoupling);
                         RayBundleInformation rayBundleInformation = RayTracingSupportFunction.ConvertMDCToRayBundle(outcouplingMDC1, PropagationEngine.ABCD, new HomogeneousMedium(new StandardMaterial("Material Outcoupling", _refractiveIndexInputOutcoupling)), _mdcSource, false);
                         RayDistribution distribution = new RayDistribution(new List<double> { rayBundleInformation.Wavelength }, 1, new HomogeneousMedium(new StandardMaterial("Material Outcoupling", _refractiveIndexInputOutcoupling)), _coordinateSystemSurfaceOutcoupling);
                         distribution.AddCoherentMode(rayBundleInformation.Wavelength, 0, rayBundleInformation);
                         distribution.ResolveSmartHandlingOfFieldValues();
                         Matrix2x2C invFSFM = distribution[rayBundleInformation.Wavelength, 0, 0][distribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
-                        DataArrayBase zeroOrderEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[0], mdcInEfficiency, true, curRayleighMatrices[0], refractiveIndicesInOut[0].Y);
-                        DataArrayBase plusOneEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirectionsRad[1], mdcInEfficiency, false, curRayleighMatrices[1], refractiveIndicesInOut[1].Y);
+                        DataArrayBase zeroOrderEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirections[0], mdcInEfficiency, true, curRayleighMatrices[0], refractiveIndicesInOut[0].Y);
+                        DataArrayBase plusOneEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirections[1], mdcInEfficiency, false, curRayleighMatrices[1], refractiveIndicesInOut[1].Y);
                         if (ShowEfficiencyCurvesDuringOptimization)
                         {
                             Globals.DataDisplay.ShowDocument(zeroOrderEfficiencyArray, "Efficiency (Zeroth Order) of " + pathDescr);
@@ -244,9 +244,9 @@ namespace VirtualLab.Design.Core.Lightguide
                         {
                             varyingElementsCurrent = new double[4];
                         }
-                        VectorD outcouplingPositionRad = new VectorD(curOutcouplingPos.X, curOutcouplingPos.Y);
-                        varyingElementsCurrent[0] = outcouplingPositionRad.X;
-                        varyingElementsCurrent[1] = outcouplingPositionRad.Y;
+                        VectorD outcouplingPosition = new VectorD(curOutcouplingPos.X, curOutcouplingPos.Y);
+                        varyingElementsCurrent[0] = outcouplingPosition.X;
+                        varyingElementsCurrent[1] = outcouplingPosition.Y;
                         // Same rule as in the ideal mode: a target of 0.1 with 0.2 of the light
                         // arriving needs a diffraction efficiency of 0.5. Unlike the ideal branch,
                         // this one does not test for NaN.
@@ -258,28 +258,28 @@ namespace VirtualLab.Design.Core.Lightguide
                         }
                         // refListPosAndEff already holds the points chosen earlier, and it is
                         // passed in together with the current position for the selection.
-                        Vector graingsCoordinates = this.selectGratingEfficiencyByTargetValueWeightedStrayLight(plusOneEfficiencyArray, zeroOrderEfficiencyArray, ideallyWantedDiffEfficiency, refListPosAndEff, outcouplingPositionRad);
-                        VectorD optimizedParametersOutcoupling = getCoordinatesForDataPoint(plusOneEfficiencyArray, graingsCoordinates);
+                        Vector selectedGratingIndex = this.selectGratingEfficiencyByTargetValueWeightedStrayLight(plusOneEfficiencyArray, zeroOrderEfficiencyArray, ideallyWantedDiffEfficiency, refListPosAndEff, outcouplingPosition);
+                        VectorD optimizedParametersOutcoupling = getCoordinatesForDataPoint(plusOneEfficiencyArray, selectedGratingIndex);
                         double efficiencyOutcouplingOrder;
-                        double efficiencyZeroOrderEPE;
+                        double efficiencyZerothOrder;
                         Matrix2x2C effectiveRayleighmatrixElementLP;
                         Matrix2x2C effectiveRayleighMatrixElementOC;
                         if (plusOneEfficiencyArray is DataArray1D)
                         {
-                            // graingsCoordinates are indices into the efficiency arrays and are
-                            // truncated to long. The Rayleigh arrays are read at the same indices,
+                            // selectedGratingIndex holds indices into the efficiency arrays, read
+                            // as long. The Rayleigh arrays are read at the same indices,
                             // so all these arrays must share one sampling grid.
-                            efficiencyOutcouplingOrder = (plusOneEfficiencyArray as DataArray1D).Data[0][(long)graingsCoordinates.X].Re;
-                            efficiencyZeroOrderEPE = (zeroOrderEfficiencyArray as DataArray1D).Data[0][(long)graingsCoordinates.X].Re;
-                            effectiveRayleighmatrixElementLP = new Matrix2x2C((curRayleighMatrices[1] as DataArray1D).Data[0][(long)graingsCoordinates.X], (curRayleighMatrices[1] as DataArray1D).Data[1][(long)graingsCoordinates.X], (curRayleighMatrices[1] as DataArray1D).Data[2][(long)graingsCoordinates.X], (curRayleighMatrices[1] as DataArray1D).Data[3][(long)graingsCoordinates.X]);
-                            effectiveRayleighMatrixElementOC = new Matrix2x2C((curRayleighMatrices[0] as DataArray1D).Data[0][(long)graingsCoordinates.X], (curRayleighMatrices[0] as DataArray1D).Data[1][(long)graingsCoordinates.X], (curRayleighMatrices[0] as DataArray1D).Data[2][(long)graingsCoordinates.X], (curRayleighMatrices[0] as DataArray1D).Data[3][(long)graingsCoordinates.X]);
+                            efficiencyOutcouplingOrder = (plusOneEfficiencyArray as DataArray1D).Data[0][(long)selectedGratingIndex.X].Re;
+                            efficiencyZerothOrder = (zeroOrderEfficiencyArray as DataArray1D).Data[0][(long)selectedGratingIndex.X].Re;
+                            effectiveRayleighmatrixElementLP = new Matrix2x2C((curRayleighMatrices[1] as DataArray1D).Data[0][(long)selectedGratingIndex.X], (curRayleighMatrices[1] as DataArray1D).Data[1][(long)selectedGratingIndex.X], (curRayleighMatrices[1] as DataArray1D).Data[2][(long)selectedGratingIndex.X], (curRayleighMatrices[1] as DataArray1D).Data[3][(long)selectedGratingIndex.X]);
+                            effectiveRayleighMatrixElementOC = new Matrix2x2C((curRayleighMatrices[0] as DataArray1D).Data[0][(long)selectedGratingIndex.X], (curRayleighMatrices[0] as DataArray1D).Data[1][(long)selectedGratingIndex.X], (curRayleighMatrices[0] as DataArray1D).Data[2][(long)selectedGratingIndex.X], (curRayleighMatrices[0] as DataArray1D).Data[3][(long)selectedGratingIndex.X]);
                         }
                         else
                         {
-                            efficiencyOutcouplingOrder = (plusOneEfficiencyArray as DataArray2D).Data[0][(long)graingsCoordinates.X, (long)graingsCoordinates.Y].Re;
-                            efficiencyZeroOrderEPE = (zeroOrderEfficiencyArray as DataArray2D).Data[0][(long)graingsCoordinates.X, (long)graingsCoordinates.Y].Re;
-                            effectiveRayleighmatrixElementLP = new Matrix2x2C((curRayleighMatrices[1] as DataArray2D).Data[0][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[1] as DataArray2D).Data[1][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[1] as DataArray2D).Data[2][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[1] as DataArray2D).Data[3][(long)graingsCoordinates.X, (long)graingsCoordinates.Y]);
-                            effectiveRayleighMatrixElementOC = new Matrix2x2C((curRayleighMatrices[0] as DataArray2D).Data[0][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[0] as DataArray2D).Data[1][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[0] as DataArray2D).Data[2][(long)graingsCoordinates.X, (long)graingsCoordinates.Y], (curRayleighMatrices[0] as DataArray2D).Data[3][(long)graingsCoordinates.X, (long)graingsCoordinates.Y]);
+                            efficiencyOutcouplingOrder = (plusOneEfficiencyArray as DataArray2D).Data[0][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re;
+                            efficiencyZerothOrder = (zeroOrderEfficiencyArray as DataArray2D).Data[0][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re;
+                            effectiveRayleighmatrixElementLP = new Matrix2x2C((curRayleighMatrices[1] as DataArray2D).Data[0][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[1] as DataArray2D).Data[1][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[1] as DataArray2D).Data[2][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[1] as DataArray2D).Data[3][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]);
+                            effectiveRayleighMatrixElementOC = new Matrix2x2C((curRayleighMatrices[0] as DataArray2D).Data[0][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[0] as DataArray2D).Data[1][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[0] as DataArray2D).Data[2][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], (curRayleighMatrices[0] as DataArray2D).Data[3][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]);
                         }
                         // Stored as light arriving times extraction efficiency, i.e. the actual
                         // output at this point, used for the uniformity figures.
@@ -295,36 +295,36 @@ namespace VirtualLab.Design.Core.Lightguide
                             double mdcOutEfficiency = calculateEfficiency(_mdcSource, _refractiveIndexAtSource, outcouplingMDC1, _refractiveIndexInputOutcoupling);
                             double thetaAtLPD = 0;
                             double phiAtLPD = 0;
-                            DirectionConversion.SphereAnglesFromVector(outcouplingDirectionsRad[1], ref thetaAtLPD, ref phiAtLPD);
+                            DirectionConversion.SphereAnglesFromVector(outcouplingDirections[1], ref thetaAtLPD, ref phiAtLPD);
                             Vector3C electricFieldVectorInScattering;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[1], qOutcoupling, curRayleighMatrices[1], graingsCoordinates, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out electricFieldVectorInScattering);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[1], qOutcoupling, curRayleighMatrices[1], selectedGratingIndex, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out electricFieldVectorInScattering);
                             // The scattered field is scaled by |kz_out / kz_in| of the direction
                             // vectors before logging.
-                            double zDirRatio = Math.Abs(outcouplingDirectionsRad[1].Z / chiefRayDir.Z);
+                            double zDirRatio = Math.Abs(outcouplingDirections[1].Z / chiefRayDir.Z);
                             electricFieldVectorInScattering *= (Complex)zDirRatio;
                             double thetaOutDiffractionChannelZero = 0;
                             double phiOutDiffractionChannelZero = 0;
-                            DirectionConversion.SphereAnglesFromVector(outcouplingDirectionsRad[0], ref thetaOutDiffractionChannelZero, ref phiOutDiffractionChannelZero);
+                            DirectionConversion.SphereAnglesFromVector(outcouplingDirections[0], ref thetaOutDiffractionChannelZero, ref phiOutDiffractionChannelZero);
                             Vector3C electricFieldVectorOutRotation;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirectionsRad[0], qOutcoupling, curRayleighMatrices[0], graingsCoordinates, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out electricFieldVectorOutRotation);
-                            double zDirRatioZero = Math.Abs(outcouplingDirectionsRad[0].Z / chiefRayDir.Z);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[0], qOutcoupling, curRayleighMatrices[0], selectedGratingIndex, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out electricFieldVectorOutRotation);
+                            double zDirRatioZero = Math.Abs(outcouplingDirections[0].Z / chiefRayDir.Z);
                             electricFieldVectorOutRotation *= (Complex)zDirRatioZero;
                             // This builds one semicolon-separated record per point. Semicolons
                             // inside formatted values become '|' and decimal points become ',', so
                             // the record keeps its column structure when a decimal comma is used.
                             // The second-parameter column is always present; it stays empty when
                             // only one parameter is optimized.
-                            this._loggingStringIntermediateInformation += "Outcoupling #" + countMDC + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(outcouplingPositionRad, PhysicalProperty.Distance).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(thetaInAtLP, phiInAtLP), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorIn.X, electricFieldVectorIn.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(mdcOutEfficiency, PhysicalProperty.RelativeQuantity).Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, this.PropertyModifiedParameter1_Out).Replace(".", ",") + ";" + (this.OptimizeOnlyOneParameterForGratings_Out ? ";" :
-                                PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.Y, this.PropertyModifiedParameter2_Out).Replace(".", ",") + ";") + effectiveRayleighmatrixElementLP.ToString().Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(phiAtLPD, thetaAtLPD), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorInScattering.X, electricFieldVectorInScattering.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity).Replace(';', '|').Replace(".", ",") + ";" + effectiveRayleighMatrixElementOC.ToString().Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(phiOutDiffractionChannelZero, thetaOutDiffractionChannelZero), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorOutRotation.X, electricFieldVectorOutRotation.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(efficiencyZeroOrderEPE, PhysicalProperty.RelativeQuantity).Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(1.0 - ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity).Replace(".", ",") + "\r\n";
+                            this._loggingStringIntermediateInformation += "Outcoupling #" + countMDC + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(outcouplingPosition, PhysicalProperty.Distance).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(thetaInAtLP, phiInAtLP), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorIn.X, electricFieldVectorIn.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(mdcOutEfficiency, PhysicalProperty.RelativeQuantity).Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, this.PropertyModifiedParameter1_Out).Replace(".", ",") + ";" + (this.OptimizeOnlyOneParameterForGratings_Out ? ";" :
+                                PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.Y, this.PropertyModifiedParameter2_Out).Replace(".", ",") + ";") + effectiveRayleighmatrixElementLP.ToString().Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(phiAtLPD, thetaAtLPD), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorInScattering.X, electricFieldVectorInScattering.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity).Replace(';', '|').Replace(".", ",") + ";" + effectiveRayleighMatrixElementOC.ToString().Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(phiOutDiffractionChannelZero, thetaOutDiffractionChannelZero), PhysicalProperty.Angle).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(electricFieldVectorOutRotation.X, electricFieldVectorOutRotation.Y), PhysicalProperty.ElectricFieldStrength).Replace(';', '|').Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrder, PhysicalProperty.RelativeQuantity).Replace(".", ",") + ";" + PhysicalUnits.FormatPhysicalUnit(1.0 - ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity).Replace(".", ",") + "\r\n";
                         }
                         countMDC++;
                         if (this.OptimizeOnlyOneParameterForGratings_Out)
                         {
-                            logDesignMessage(pathDescr + "\r\n         Efficiency of Incident Wave: " + PhysicalUnits.FormatPhysicalUnit(mdcInEfficiency, PhysicalProperty.RelativeQuantity) + " @ " + PhysicalUnits.FormatVector3DOfPhysicalUnits(outcouplingMDC1.GetMesh().GetNodePosition(outcouplingMDC1.IndexChiefRay), PhysicalProperty.Distance) + "\r\n         Optimized " + NameOfModifiedParameter1_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, PropertyModifiedParameter1_Out) + "\r\n         Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity) + "\tDesired Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity) + "\r\n         Efficiency 0th Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyZeroOrderEPE, PhysicalProperty.RelativeQuantity));
+                            logDesignMessage(pathDescr + "\r\n         Efficiency of Incident Wave: " + PhysicalUnits.FormatPhysicalUnit(mdcInEfficiency, PhysicalProperty.RelativeQuantity) + " @ " + PhysicalUnits.FormatVector3DOfPhysicalUnits(outcouplingMDC1.GetMesh().GetNodePosition(outcouplingMDC1.IndexChiefRay), PhysicalProperty.Distance) + "\r\n         Optimized " + NameOfModifiedParameter1_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, PropertyModifiedParameter1_Out) + "\r\n         Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity) + "\tDesired Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity) + "\r\n         Efficiency 0th Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrder, PhysicalProperty.RelativeQuantity));
                         }
                         else
                         {
-                            logDesignMessage(pathDescr + "\r\n         Efficiency of Incident Wave: " + PhysicalUnits.FormatPhysicalUnit(mdcInEfficiency, PhysicalProperty.RelativeQuantity) + " @ " + PhysicalUnits.FormatVector3DOfPhysicalUnits(outcouplingMDC1.GetMesh().GetNodePosition(outcouplingMDC1.IndexChiefRay), PhysicalProperty.Distance) + "\r\n         Optimized " + NameOfModifiedParameter1_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, PropertyModifiedParameter1_Out) + " and \r\n                         " + NameOfModifiedParameter2_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.Y, PropertyModifiedParameter2_Out) + "\r\n         Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity) + "\tDesired Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity) + "\r\n         Efficiency 0th Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyZeroOrderEPE, PhysicalProperty.RelativeQuantity));
+                            logDesignMessage(pathDescr + "\r\n         Efficiency of Incident Wave: " + PhysicalUnits.FormatPhysicalUnit(mdcInEfficiency, PhysicalProperty.RelativeQuantity) + " @ " + PhysicalUnits.FormatVector3DOfPhysicalUnits(outcouplingMDC1.GetMesh().GetNodePosition(outcouplingMDC1.IndexChiefRay), PhysicalProperty.Distance) + "\r\n         Optimized " + NameOfModifiedParameter1_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.X, PropertyModifiedParameter1_Out) + " and \r\n                         " + NameOfModifiedParameter2_Out + " = " + PhysicalUnits.FormatPhysicalUnit(optimizedParametersOutcoupling.Y, PropertyModifiedParameter2_Out) + "\r\n         Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyOutcouplingOrder, PhysicalProperty.RelativeQuantity) + "\tDesired Efficiency Outcoupling Order = " + PhysicalUnits.FormatPhysicalUnit(ideallyWantedDiffEfficiency, PhysicalProperty.RelativeQuantity) + "\r\n         Efficiency 0th Order = " + PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrder, PhysicalProperty.RelativeQuantity));
                         }
                         varyingElementsCurrent[2] = optimizedParametersOutcoupling.X;
                         if (!OptimizeOnlyOneParameterForGratings_Out)
