@@ -72,7 +72,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                 return;
             }
             // SurfaceAndRegionIndexEPE.X is one-based.
-            VirtualLabAPI.Core.GeometryDescription.BoundarySegmentOfOpticalInterface interfaceOfRegion = ((VirtualLabAPI.Core.GeometryDescription.Geometry)this._waveguideLPEForDesignProgress.GeometryOfComponent).ListOfBoundarySegments[this.SurfaceAndRegionIndexEPE.X - 1];
+            VirtualLabAPI.Core.GeometryDescription.BoundarySegmentOfOpticalInterface interfaceOfRegion = this._waveguideLPEForDesignProgress.GeometryOfComponent.ListOfBoundarySegments[this.SurfaceAndRegionIndexEPE.X - 1];
             // Segmentation runs before any matrices or simulations, which work on the segmented
             // region.
             this.performSegmentationOfRegion(listSortedEPEPositions, ref this._lpdForDesignProgress, TypeOfGratingRegion.EPERegion);

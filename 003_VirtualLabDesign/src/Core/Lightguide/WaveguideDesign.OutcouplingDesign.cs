@@ -146,7 +146,7 @@ namespace VirtualLab.Design.Core.Lightguide
             }
             else
             {
-                BoundarySegmentOfOpticalInterface segment = ((Geometry)_waveguideLPEForDesignProgress.GeometryOfComponent).ListOfBoundarySegments[(int)this.SurfaceAndRegionIndexOutcoupling.X - 1];
+                BoundarySegmentOfOpticalInterface segment = _waveguideLPEForDesignProgress.GeometryOfComponent.ListOfBoundarySegments[this.SurfaceAndRegionIndexOutcoupling.X - 1];
                 performSegmentationOfRegion(listSortedOutcouplingPositions, ref _lpdForDesignProgress, TypeOfGratingRegion.OutcouplingRegion);
                 DataArrayBase[] RayleighMatrices = null;
                 Quaternion qOutcoupling = Quaternion.Identity;

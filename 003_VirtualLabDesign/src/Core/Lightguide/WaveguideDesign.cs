@@ -451,13 +451,13 @@ namespace VirtualLab.Design.Core.Lightguide
                 // This is not a copy. The final updates write directly into _lpdBaseForDesign,
                 // which is either the caller's clone or the document chosen from the history.
                 var lpdTmp = _lpdBaseForDesign;
-                var region3 = ((lpdTmp[IndexWaveGuideComponent].GeometryOfElement as VirtualLabAPI.Core.GeometryDescription.Geometry).ListOfBoundarySegments[SurfaceAndRegionIndexIncoupling.X - 1].Operator as BoundaryOperatorSurfaceWithGratingLayout).SurfaceLayoutOfOperator.SurfaceRegions[SurfaceAndRegionIndexIncoupling.Y] as GratingRegion;
+                var regionIncoupling = (lpdTmp[IndexWaveGuideComponent].GeometryOfElement.ListOfBoundarySegments[SurfaceAndRegionIndexIncoupling.X - 1].Operator as BoundaryOperatorSurfaceWithGratingLayout).SurfaceLayoutOfOperator.SurfaceRegions[SurfaceAndRegionIndexIncoupling.Y] as GratingRegion;
                 // When real gratings are designed for incoupling, its efficiency mode is switched
                 // to RIGOROUS in the final setup.
                 if (this._designForRealGratingsInCoupling)
                 {
-                    var gratingStackTmp = region3.GratingStack;
-                    region3.EfficiencySpecification = EfficiencySpecificationMode.RIGOROUS;
+                    var gratingStackTmp = regionIncoupling.GratingStack;
+                    regionIncoupling.EfficiencySpecification = EfficiencySpecificationMode.RIGOROUS;
                 }
 
                 if (PerformOptimizationOfOutcouplingRegion)
