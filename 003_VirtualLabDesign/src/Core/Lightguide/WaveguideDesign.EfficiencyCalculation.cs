@@ -257,8 +257,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 // The result is the ratio of weighted fluxes, each scaled by its own refractive
                 // index. _fluxSourceField is computed once and cached, so later calls reuse the
                 // source flux. When the source sum is zero, the result is infinite or NaN.
-                double help = fllux * refractiveIndex2 / _fluxSourceField;
-                return help;
+                return fllux * refractiveIndex2 / _fluxSourceField;
             }
             #endregion
 
@@ -324,7 +323,7 @@ namespace VirtualLab.Design.Core.Lightguide
             // Only x and y are compared. Positions are treated as lying in the grating plane, and
             // z is ignored for distances and alignment.
             VectorD position = new VectorD(referencePosition.X, referencePosition.Y);
-            List<Vector3D> position2 = new List<Vector3D>();
+            List<Vector3D> chiefRayPositions = new List<Vector3D>();
             List<VectorD> directions = new List<VectorD>();
             for (int i = 0; i < listMDCs.Count; i++)
             {
@@ -332,7 +331,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 var chief = mdc.IndexChiefRay;
                 var pos = mdc.GetMesh().GetNodePosition(chief);
                 var dir = mdc.GetDirectionAtNodeData()[chief];
-                position2.Add(pos);
+                chiefRayPositions.Add(pos);
                 directions.Add(new VectorD(dir.X,dir.Y));
             }
 
@@ -348,11 +347,11 @@ namespace VirtualLab.Design.Core.Lightguide
                 int index = -1;
                 double minValue = double.MaxValue;
                 //Check which one is closest reference
-                for (int i = 0; i < position2.Count; i++)
+                for (int i = 0; i < chiefRayPositions.Count; i++)
                 {
                     if (indicesAlreadyUsed.Contains(i) == false)
                     {
-                        double distance = (position - new VectorD(position2[i].X, position2[i].Y)).Abs();
+                        double distance = (position - new VectorD(chiefRayPositions[i].X, chiefRayPositions[i].Y)).Abs();
                         if (distance < minValue)
                         {
                             index = i;
@@ -367,20 +366,20 @@ namespace VirtualLab.Design.Core.Lightguide
                     break;
                 }
                 indicesAlreadyUsed.Add(index);
-                var currentPosition = new VectorD(position2[index].X, position2[index].Y);
+                var currentPosition = new VectorD(chiefRayPositions[index].X, chiefRayPositions[index].Y);
                 var currentDirection = directions[index];
                 List<Vector3D> positionsOnGrating = new List<Vector3D>();
                 List<int> indexOnGrating = new List<int>();
                 List<double> distances = new List<double>();
-                positionsOnGrating.Add(position2[index]);
+                positionsOnGrating.Add(chiefRayPositions[index]);
                 distances.Add(0);
                 indexOnGrating.Add(index);
                 //Go through all positions and sort them .. 
-                for (int l = 0; l < position2.Count; l++)
+                for (int l = 0; l < chiefRayPositions.Count; l++)
                 {
                     if (indicesAlreadyUsed.Contains(l) == false)
                     {
-                        Vector3D posi = position2[l];
+                        Vector3D posi = chiefRayPositions[l];
                         var diff = (new VectorD(posi.X, posi.Y) - currentPosition);
                         bool correctDirectionPosition = false;
                         // A hit is on the line when it shares x with a direction that has no x
@@ -398,9 +397,9 @@ namespace VirtualLab.Design.Core.Lightguide
                         {
                             // When diff.Y is zero here, the slope becomes infinite or NaN, and the
                             // tolerance comparison decides the result.
-                            var v01 = currentDirection.X / currentDirection.Y;
-                            var v02 = diff.X / diff.Y;
-                            if (NumericalChecks.AreEqual(v01, v02, _directionAndPositionToleranceToModeWays))
+                            var directionSlope = currentDirection.X / currentDirection.Y;
+                            var offsetSlope = diff.X / diff.Y;
+                            if (NumericalChecks.AreEqual(directionSlope, offsetSlope, _directionAndPositionToleranceToModeWays))
                             {
                                 correctDirectionPosition = true;
                             }
@@ -509,15 +508,15 @@ namespace VirtualLab.Design.Core.Lightguide
 
             #region Preparation
             //Create Voronoi tesselation and update LPD
-            SimplePolygon regionFudral = null;
+            SimplePolygon regionPolygon = null;
             // Any region type other than a polygon or rectangle leaves the boundary polygon null.
             if (referenceGratingRegion.GeometricRegion.RegionType == Region2DType.SimplePolygon)
             {
-                regionFudral = referenceGratingRegion.GeometricRegion as SimplePolygon;
+                regionPolygon = referenceGratingRegion.GeometricRegion as SimplePolygon;
             }
             else if (referenceGratingRegion.GeometricRegion.RegionType == Region2DType.RectangularRegion)
             {
-                regionFudral = new SimplePolygon(new RectanglePhysical(new VectorD(
+                regionPolygon = new SimplePolygon(new RectanglePhysical(new VectorD(
                     (referenceGratingRegion.GeometricRegion as RectangularRegion).Center.X - (0.5 * (referenceGratingRegion.GeometricRegion as RectangularRegion).Width),
                     (referenceGratingRegion.GeometricRegion as RectangularRegion).Center.Y - (0.5 * (referenceGratingRegion.GeometricRegion as RectangularRegion).Height)),
                     new VectorD((referenceGratingRegion.GeometricRegion as RectangularRegion).Width,
@@ -553,7 +552,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 try
                 {
                 areas = SegmentationSupportFunctions.
-                    GetVoronoiSegmentation(dataSet, regionFudral);
+                    GetVoronoiSegmentation(dataSet, regionPolygon);
                 }
                 catch
                 {
