@@ -68,8 +68,7 @@ namespace VirtualLab.Design.Core.Lightguide
             cfOther *= WeightFactorForStrayLight;
             // The minimum is taken by magnitude over the whole field, including the 1e3-filled
             // samples.
-            Vector vecResult = (cfDes + cfOther).GetMinValuePosition(ComplexPart.Magnitude);
-            return vecResult;
+            return (cfDes + cfOther).GetMinValuePosition(ComplexPart.Magnitude);
         }
 
         /// <summary>
@@ -357,7 +356,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 }
             }
             // Carries the region index and the processed order into op.Apply.
-            Vector3D vecoutEPE2In = new Vector3D(SurfaceAndRegionIndexOutcoupling.Y, iOrderToProcess, 0);
+            Vector3D regionIndexAndOrder = new Vector3D(SurfaceAndRegionIndexOutcoupling.Y, iOrderToProcess, 0);
             DateTime dtimeStart = DateTime.Now;
             Globals.DataDisplay.LogMessage("Calculation of efficiency by flux started …");
 
@@ -391,7 +390,7 @@ namespace VirtualLab.Design.Core.Lightguide
                     // call.
                     op.Apply(opDirMode, _mediumBeforeOperatorForOutcoupling, _mediumAfterOperatorForOutcoupling
                             , _boundarySegmentOutcouplingModified.Interface
-                            , mdcIncident, ref listMeshDataContainerScattered, false, false, PropagationEngine.StrattonChu_LibraryEFie_Numerical, vecoutEPE2In, false);
+                            , mdcIncident, ref listMeshDataContainerScattered, false, false, PropagationEngine.StrattonChu_LibraryEFie_Numerical, regionIndexAndOrder, false);
                     // Exactly one scattered field is expected per call.
                     if(listMeshDataContainerScattered.Count != 1)
                     {
