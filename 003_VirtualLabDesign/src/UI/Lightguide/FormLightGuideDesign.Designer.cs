@@ -291,7 +291,7 @@ namespace VirtualLab.Design.UI.Lightguide {
             this.button_ViewOSForOptimization.TabIndex = 2;
             this.button_ViewOSForOptimization.Text = "S&how";
             this.button_ViewOSForOptimization.UseVisualStyleBackColor = true;
-            this.button_ViewOSForOptimization.Click += new System.EventHandler(this.button_ViewSignalField_Click);
+            this.button_ViewOSForOptimization.Click += new System.EventHandler(this.button_ViewOSForOptimization_Click);
             // 
             // labelOpticalSetup
             // 

@@ -95,7 +95,7 @@ namespace VirtualLab.Design.UI.Lightguide
             {
             get
                 {
-                return "Light Guide Grating Design";
+                return LightGuideDesignDocument.DefaultDocumentName;
                 }
             }
         #endregion
@@ -479,7 +479,7 @@ namespace VirtualLab.Design.UI.Lightguide
                 }
             }
 
-        private void button_ViewSignalField_Click(object sender, EventArgs e)
+        private void button_ViewOSForOptimization_Click(object sender, EventArgs e)
             {
             if(this._designDocument.OpticalSetupForOptimization != null)
                 Globals.DataDisplay.ShowDocument(this._designDocument.OpticalSetupForOptimization, "Stored Optical Setup for Light Guide Grating Design");
