@@ -639,9 +639,9 @@ namespace VirtualLab.Design.Core.Lightguide
             #region configure geometry to fit model
             // For real gratings the period is copied from the stack before the programmable
             // efficiencies take over, so the grating geometry keeps the stack's period.
-            bool tmpFlag = regionToAdapt.UseRealGratings;
+            bool usesRealGratings = regionToAdapt.UseRealGratings;
             regionToAdapt.EfficiencySpecification = EfficiencySpecificationMode.ProgrammableEfficiency;
-            if (tmpFlag)
+            if (usesRealGratings)
             {
                 regionToAdapt.Period = regionToAdapt.GratingStack.Period;
             }

@@ -50,12 +50,12 @@ namespace VirtualLab.Design.Core.Lightguide
                 {
                     for (int k = 0; k < listSortedOutcouplingPositions[j].Count; k++)
                     {
-                        double[] tempStruct = new double[4];
-                        tempStruct[0] = listSortedOutcouplingPositions[j][k].X;
-                        tempStruct[1] = listSortedOutcouplingPositions[j][k].Y;
-                        tempStruct[2] = 1.0;
-                        tempStruct[3] = 1.0;
-                        refListPosAndEff.Add(tempStruct);
+                        double[] entry = new double[4];
+                        entry[0] = listSortedOutcouplingPositions[j][k].X;
+                        entry[1] = listSortedOutcouplingPositions[j][k].Y;
+                        entry[2] = 1.0;
+                        entry[3] = 1.0;
+                        refListPosAndEff.Add(entry);
                     }
                 }
                 // refListPosAndEff was filled in the same path/point order as the loops below, so
@@ -229,7 +229,7 @@ namespace VirtualLab.Design.Core.Lightguide
                         RayDistribution distribution = new RayDistribution(new List<double> { rayBundleInformation.Wavelength }, 1, new HomogeneousMedium(new StandardMaterial("Material Outcoupling", _refractiveIndexInputOutcoupling)), _coordinateSystemSurfaceOutcoupling);
                         distribution.AddCoherentMode(rayBundleInformation.Wavelength, 0, rayBundleInformation);
                         distribution.ResolveSmartHandlingOfFieldValues();
-                        Matrix2x2C invFSFM = distribution[rayBundleInformation.Wavelength, 0, 0][distribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
+                        Matrix2x2C fieldScalingMatrix = distribution[rayBundleInformation.Wavelength, 0, 0][distribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
                         DataArrayBase zeroOrderEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirections[0], mdcInEfficiency, true, curRayleighMatrices[0], refractiveIndicesInOut[0].Y);
                         DataArrayBase plusOneEfficiencyArray = calculateEfficienciesForOutcoupling_Flux(outcouplingMDC1, outcouplingDirections[1], mdcInEfficiency, false, curRayleighMatrices[1], refractiveIndicesInOut[1].Y);
                         if (ShowEfficiencyCurvesDuringOptimization)
@@ -297,7 +297,7 @@ namespace VirtualLab.Design.Core.Lightguide
                             double phiAtLPD = 0;
                             DirectionConversion.SphereAnglesFromVector(outcouplingDirections[1], ref thetaAtLPD, ref phiAtLPD);
                             Vector3C electricFieldVectorInScattering;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[1], qOutcoupling, curRayleighMatrices[1], selectedGratingIndex, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out electricFieldVectorInScattering);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[1], qOutcoupling, curRayleighMatrices[1], selectedGratingIndex, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out electricFieldVectorInScattering);
                             // The scattered field is scaled by |kz_out / kz_in| of the direction
                             // vectors before logging.
                             double zDirRatio = Math.Abs(outcouplingDirections[1].Z / chiefRayDir.Z);
@@ -306,7 +306,7 @@ namespace VirtualLab.Design.Core.Lightguide
                             double phiOutDiffractionChannelZero = 0;
                             DirectionConversion.SphereAnglesFromVector(outcouplingDirections[0], ref thetaOutDiffractionChannelZero, ref phiOutDiffractionChannelZero);
                             Vector3C electricFieldVectorOutRotation;
-                            calculateEfficiencyAndRayleighMatrixForScatteredWave(invFSFM, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[0], qOutcoupling, curRayleighMatrices[0], selectedGratingIndex, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out electricFieldVectorOutRotation);
+                            calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, chiefRayFieldCoordinates, chiefRayDir, outcouplingDirections[0], qOutcoupling, curRayleighMatrices[0], selectedGratingIndex, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out electricFieldVectorOutRotation);
                             double zDirRatioZero = Math.Abs(outcouplingDirections[0].Z / chiefRayDir.Z);
                             electricFieldVectorOutRotation *= (Complex)zDirRatioZero;
                             // This builds one semicolon-separated record per point. Semicolons

@@ -294,9 +294,9 @@ namespace VirtualLab.Design.Core.Lightguide
             if (_regionOutcoupling.UseRealGratings)
             {
                 _boundarySegmentOutcouplingModified = new BoundarySegmentOfOpticalInterface(waveguidelpeBase.GeometryOfComponent.ListOfBoundarySegments[SurfaceAndRegionIndexOutcoupling.X - 1]);
-                var boundaryOperatorOutcoupling2 = new VirtualLabAPI.Core.GeometryDescription.BoundaryOperatorSurfaceWithGratingLayout(boundaryOperatorOutcoupling);
+                var boundaryOperatorOutcouplingCopy = new VirtualLabAPI.Core.GeometryDescription.BoundaryOperatorSurfaceWithGratingLayout(boundaryOperatorOutcoupling);
                 var listKeys = new List<Int32>();
-                foreach(var currentKeyValuePair in boundaryOperatorOutcoupling2.SurfaceLayoutOfOperator.SurfaceRegions)
+                foreach(var currentKeyValuePair in boundaryOperatorOutcouplingCopy.SurfaceLayoutOfOperator.SurfaceRegions)
                 {
                     if (currentKeyValuePair.Key != SurfaceAndRegionIndexOutcoupling.Y)
                         listKeys.Add(currentKeyValuePair.Key);
@@ -304,9 +304,9 @@ namespace VirtualLab.Design.Core.Lightguide
                 // Keys are collected first and removed afterwards, because removing entries while
                 // enumerating SurfaceRegions would break the foreach.
                 for(int i=0; i<listKeys.Count; i++)
-                        boundaryOperatorOutcoupling2.SurfaceLayoutOfOperator.RemoveSurfaceRegion(listKeys[i]);
+                        boundaryOperatorOutcouplingCopy.SurfaceLayoutOfOperator.RemoveSurfaceRegion(listKeys[i]);
 
-                var gratingRegionTmp = boundaryOperatorOutcoupling2.SurfaceLayoutOfOperator.SurfaceRegions[SurfaceAndRegionIndexOutcoupling.Y] as GratingRegion;
+                var gratingRegionTmp = boundaryOperatorOutcouplingCopy.SurfaceLayoutOfOperator.SurfaceRegions[SurfaceAndRegionIndexOutcoupling.Y] as GratingRegion;
                 gratingRegionTmp.SetGeometricRegion(new RectangularRegion(new VectorD(0, 0), _boundarySegmentOutcouplingModified.Interface.DefinitionArea_Size_X, _boundarySegmentOutcouplingModified.Interface.DefinitionArea_Size_Y, 0, flagIterCoordinates: false));
                 // The period is read before the switch to ANALYTICAL efficiency and written back
                 // afterwards, so a period value reset by the mode change does not carry into the
@@ -314,7 +314,7 @@ namespace VirtualLab.Design.Core.Lightguide
                 var periodTmp = gratingRegionTmp.Period;
                 gratingRegionTmp.EfficiencySpecification = EfficiencySpecificationMode.ANALYTICAL;
                 gratingRegionTmp.Period = periodTmp;
-                _boundarySegmentOutcouplingModified.Operator = boundaryOperatorOutcoupling2;
+                _boundarySegmentOutcouplingModified.Operator = boundaryOperatorOutcouplingCopy;
                 // The media in front of and behind the segment are stored so that the isolated
                 // copy can later be evaluated with the same media as the original surface.
                 _mediumBeforeOperatorForOutcoupling = waveguidelpeBase.GeometryOfComponent.MediaList[waveguidelpeBase.GeometryOfComponent.ListOfBoundarySegments[SurfaceAndRegionIndexOutcoupling.X-1].MediumInFront];
