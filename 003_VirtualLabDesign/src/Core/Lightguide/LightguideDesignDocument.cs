@@ -332,13 +332,13 @@ namespace VirtualLab.Design.Core.Lightguide
             this.IndexSelectedRegionIncoupling = 0;
             // By default the EPE region is the middle entry, rounded down. For example, 3 regions
             // give 1, 4 regions give 1, and 1 region gives 0.
-            int tempIndEPE = (numberRegions - 1) / 2;
+            int defaultIndexEPE = (numberRegions - 1) / 2;
             // The EPE setter only reloads the stored grating when the index changes. If the index
             // stays the same, the stored region is refreshed directly here, because it may belong
             // to the previously selected component.
-            if (this.IndexSelectedRegionEPE != tempIndEPE)
+            if (this.IndexSelectedRegionEPE != defaultIndexEPE)
             {
-                this.IndexSelectedRegionEPE = tempIndEPE;
+                this.IndexSelectedRegionEPE = defaultIndexEPE;
             }
             else
             {
