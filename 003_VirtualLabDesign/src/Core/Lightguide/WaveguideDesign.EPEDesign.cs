@@ -1,5 +1,12 @@
 using System;
 using System.Collections.Generic;
+using VirtualLabAPI.Core.Common;
+using VirtualLabAPI.Core.GeometryDescription;
+using VirtualLabAPI.Core.Materials;
+using VirtualLabAPI.Core.Numerics;
+using VirtualLabAPI.Core.OpticalSystems;
+using VirtualLabAPI.Core.Propagation;
+using VirtualLabAPI.Core.SupportFunctions;
 
 namespace VirtualLab.Design.Core.Lightguide {
 
@@ -16,8 +23,8 @@ namespace VirtualLab.Design.Core.Lightguide {
         /// by mode: ideal entries are [x, y, transmitted, deflected], while real entries are [x, y,
         /// parameter 1] or [x, y, parameter 1, parameter 2].
         /// </summary>
-        private void performDesignForEPERegion(System.Collections.Generic.List<System.Collections.Generic.List<VirtualLabAPI.Core.Numerics.Vector3D>> listSortedEPEPositions, System.Collections.Generic.List<System.Collections.Generic.List<int>> listSortedMDCIndices, out System.Collections.Generic.List<double[]> refListPosAndEff) {
-            refListPosAndEff = new System.Collections.Generic.List<double[]>();
+        private void performDesignForEPERegion(List<List<Vector3D>> listSortedEPEPositions, List<List<int>> listSortedMDCIndices, out List<double[]> refListPosAndEff) {
+            refListPosAndEff = new List<double[]>();
             int numberOfModes = 0;
             // With the flag set, only modes flagged as deflecting share the desired efficiency.
             // Otherwise every position of the first row counts. The per-mode target below divides
@@ -72,15 +79,15 @@ namespace VirtualLab.Design.Core.Lightguide {
                 return;
             }
             // SurfaceAndRegionIndexEPE.X is one-based.
-            VirtualLabAPI.Core.GeometryDescription.BoundarySegmentOfOpticalInterface interfaceOfRegion = this._waveguideLPEForDesignProgress.GeometryOfComponent.ListOfBoundarySegments[this.SurfaceAndRegionIndexEPE.X - 1];
+            BoundarySegmentOfOpticalInterface interfaceOfRegion = this._waveguideLPEForDesignProgress.GeometryOfComponent.ListOfBoundarySegments[this.SurfaceAndRegionIndexEPE.X - 1];
             // Segmentation runs before any matrices or simulations, which work on the segmented
             // region.
             this.performSegmentationOfRegion(listSortedEPEPositions, ref this._lpdForDesignProgress, TypeOfGratingRegion.EPERegion);
-            VirtualLabAPI.Core.Numerics.DataArrayBase[] rayleighMatricesFollowingRows = null;
-            VirtualLabAPI.Core.Numerics.Quaternion rotationProperties = VirtualLabAPI.Core.Numerics.Quaternion.Identity;
-            List<VirtualLabAPI.Core.Numerics.Vector3D> listOfDirections = null;
-            List<VirtualLabAPI.Core.Numerics.VectorD> refractiveIndicesInOut = null;
-            VirtualLabAPI.Core.Numerics.DataArrayBase[] rayleighMatrices = null;
+            DataArrayBase[] rayleighMatricesFollowingRows = null;
+            Quaternion rotationProperties = Quaternion.Identity;
+            List<Vector3D> listOfDirections = null;
+            List<VectorD> refractiveIndicesInOut = null;
+            DataArrayBase[] rayleighMatrices = null;
             int epeCounter = 1;
             int maxModesInFollowingRows = 0;
             // Following rows may differ in length. Pass 1 runs its mode index up to the longest of
@@ -95,9 +102,9 @@ namespace VirtualLab.Design.Core.Lightguide {
             for (int passIndex = 0; passIndex < ((listSortedEPEPositions.Count <= 1) ? listSortedEPEPositions.Count : 2); passIndex++) {
                 // The chief-ray direction and field of the row's first mode are reused for every
                 // position in this pass.
-                VirtualLabAPI.Core.Numerics.MeshDataContainer meshDataContainer = this._listMDCInAtEPEGrating[listSortedMDCIndices[passIndex][0]];
-                VirtualLabAPI.Core.Numerics.Vector3D directionAtChiefData = meshDataContainer.GetDirectionAtNodeData()[meshDataContainer.IndexChiefRay];
-                VirtualLabAPI.Core.Numerics.VectorC fieldAtChiefData = meshDataContainer.GetFieldAtNodeData()[meshDataContainer.IndexChiefRay];
+                MeshDataContainer meshDataContainer = this._listMDCInAtEPEGrating[listSortedMDCIndices[passIndex][0]];
+                Vector3D directionAtChiefData = meshDataContainer.GetDirectionAtNodeData()[meshDataContainer.IndexChiefRay];
+                VectorC fieldAtChiefData = meshDataContainer.GetFieldAtNodeData()[meshDataContainer.IndexChiefRay];
                 if (passIndex == 0) {
                     rayleighMatrices = this.calculateRayleighMatrixVariationForRegionAndDirection(this._regionEPE, TypeOfGratingRegion.EPERegion, interfaceOfRegion, directionAtChiefData, listSortedEPEPositions[0][0], meshDataContainer.Wavelength, this._listOrderChannelConfigEPE, this._listOrderNumbersEPE, out rotationProperties, out listOfDirections, out refractiveIndicesInOut);
                 }
@@ -110,13 +117,13 @@ namespace VirtualLab.Design.Core.Lightguide {
                     rayleighMatrices = rayleighMatricesFollowingRows;
                 }
                 if (this.ShowRayleighCoefficientCurvesDuringOptimization) {
-                    VirtualLabAPI.Core.Common.Globals.DataDisplay.ShowDocument(rayleighMatrices[0], "Rayleigh Coefficients (EPE Zeroth Order)");
-                    VirtualLabAPI.Core.Common.Globals.DataDisplay.ShowDocument(rayleighMatrices[1], "Rayleigh Coefficients (EPE First Order)");
+                    Globals.DataDisplay.ShowDocument(rayleighMatrices[0], "Rayleigh Coefficients (EPE Zeroth Order)");
+                    Globals.DataDisplay.ShowDocument(rayleighMatrices[1], "Rayleigh Coefficients (EPE First Order)");
                 }
                 // Index 0 must be the zeroth order and index 1 the first order. Any other count
                 // stops the design. The curves are displayed before this check runs.
                 if (rayleighMatrices.Length != 2) {
-                    throw new System.ArgumentException("For EPE more than two orders are handled. This is not expected.");
+                    throw new ArgumentException("For EPE more than two orders are handled. This is not expected.");
                 }
                 // Both the cascade and the per-mode target restart with every pass.
                 double remainingPower = 1.0;
@@ -127,18 +134,18 @@ namespace VirtualLab.Design.Core.Lightguide {
                 while (modeIndex < ((passIndex == 0) ? listSortedEPEPositions[0].Count : maxModesInFollowingRows)) {
                     // In pass 1, one light path tree is simulated per mode index and shared by all
                     // rows at that index.
-                    VirtualLabAPI.Core.Propagation.GeometryLightPathTree geometryLightPathTree = null;
+                    GeometryLightPathTree geometryLightPathTree = null;
                     int rowOffset = 0;
                     // Pass 0 uses a single row, so this inner loop runs once per mode.
                     while (rowOffset < ((passIndex == 0) ? 1 : (listSortedEPEPositions.Count - 1))) {
                         // Cancellation is checked once per position, before any simulation starts.
                         if (this._cancellationTokenSource.IsCancellationRequested) {
-                            throw new System.OperationCanceledException();
+                            throw new OperationCanceledException();
                         }
                         // In pass 1 the total shown is the length of row 1, not of the row
                         // currently being visited.
                         string modeLabel = "      EPE Mode #" + (modeIndex + 1).ToString() + " of " + listSortedEPEPositions[passIndex].Count.ToString();
-                        VirtualLabAPI.Core.Numerics.Vector3D position;
+                        Vector3D position;
                         if (passIndex == 0) {
                             position = listSortedEPEPositions[passIndex][modeIndex];
                         }
@@ -156,7 +163,7 @@ namespace VirtualLab.Design.Core.Lightguide {
                                 continue;
                             }
                         }
-                        VirtualLabAPI.Core.Numerics.MeshDataContainer mdcAtPosition = null;
+                        MeshDataContainer mdcAtPosition = null;
                         // Pass 0 reruns the simulation for every position, so parameters already
                         // set for earlier positions are in effect. Pass 1 reads from the shared
                         // tree.
@@ -166,26 +173,26 @@ namespace VirtualLab.Design.Core.Lightguide {
                         else {
                             mdcAtPosition = this.readMDCAtSpecificNode(geometryLightPathTree, position, TypeOfGratingRegion.EPERegion);
                         }
-                        VirtualLabAPI.Core.Propagation.RayBundleInformation rayBundleInformation = VirtualLabAPI.Core.Propagation.RayTracingSupportFunction.ConvertMDCToRayBundle(mdcAtPosition, VirtualLabAPI.Core.Propagation.PropagationEngine.Raytracing, new VirtualLabAPI.Core.OpticalSystems.HomogeneousMedium(new VirtualLabAPI.Core.Materials.StandardMaterial("Material EPE", this._refractiveIndexInputEPE)), this._mdcSource, false);
-                        VirtualLabAPI.Core.Propagation.RayDistribution rayDistribution = new VirtualLabAPI.Core.Propagation.RayDistribution(new List<double> {
+                        RayBundleInformation rayBundleInformation = RayTracingSupportFunction.ConvertMDCToRayBundle(mdcAtPosition, PropagationEngine.Raytracing, new HomogeneousMedium(new StandardMaterial("Material EPE", this._refractiveIndexInputEPE)), this._mdcSource, false);
+                        RayDistribution rayDistribution = new RayDistribution(new List<double> {
                             rayBundleInformation.Wavelength
-                        }, 1, new VirtualLabAPI.Core.OpticalSystems.HomogeneousMedium(new VirtualLabAPI.Core.Materials.StandardMaterial("Material EPE", this._refractiveIndexInputEPE)), this._coordinateSystemSurfaceEPE);
+                        }, 1, new HomogeneousMedium(new StandardMaterial("Material EPE", this._refractiveIndexInputEPE)), this._coordinateSystemSurfaceEPE);
                         rayDistribution.AddCoherentMode(rayBundleInformation.Wavelength, 0, rayBundleInformation);
                         rayDistribution.ResolveSmartHandlingOfFieldValues();
                         // The field scaling matrix is taken at the chief ray of the converted
                         // bundle.
-                        VirtualLabAPI.Core.Numerics.Matrix2x2C fieldScalingMatrix = rayDistribution[rayBundleInformation.Wavelength, 0, 0][rayDistribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
-                        VirtualLabAPI.Core.Numerics.DataArrayBase efficiencyZerothOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y);
-                        VirtualLabAPI.Core.Numerics.DataArrayBase efficiencyFirstOrder = null;
+                        Matrix2x2C fieldScalingMatrix = rayDistribution[rayBundleInformation.Wavelength, 0, 0][rayDistribution[rayBundleInformation.Wavelength, 0, 0].IndexOfChiefRay].FieldScalingFactorMatrix;
+                        DataArrayBase efficiencyZerothOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y);
+                        DataArrayBase efficiencyFirstOrder = null;
                         // The first-order curve exists only in pass 0. In pass 1 it stays null,
                         // and every later use of it is guarded by passIndex.
                         if (passIndex == 0) {
                             efficiencyFirstOrder = this.calculateEfficienciesForInputParameters(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y);
                         }
                         if (WaveguideDesign.ShowEfficiencyCurvesDuringOptimization) {
-                            VirtualLabAPI.Core.Common.Globals.DataDisplay.ShowDocument(efficiencyZerothOrder, "Efficiency (Zeroth Order) for " + modeLabel);
+                            Globals.DataDisplay.ShowDocument(efficiencyZerothOrder, "Efficiency (Zeroth Order) for " + modeLabel);
                             if (passIndex == 0) {
-                                VirtualLabAPI.Core.Common.Globals.DataDisplay.ShowDocument(efficiencyFirstOrder, "Efficiency (First Order) for " + modeLabel);
+                                Globals.DataDisplay.ShowDocument(efficiencyFirstOrder, "Efficiency (First Order) for " + modeLabel);
                             }
                         }
                         // Three entries are used when only one parameter is optimized, and four
@@ -210,36 +217,36 @@ namespace VirtualLab.Design.Core.Lightguide {
                         // Pass 0 selects on the first-order curve and pass 1 on the zeroth-order
                         // curve. The chosen index also selects the matching values from the other
                         // arrays.
-                        VirtualLabAPI.Core.Numerics.Vector selectedGratingIndex = this.selectGratingEfficiencyByTargetValue((passIndex > 0) ? efficiencyZerothOrder : efficiencyFirstOrder, desiredEfficiency, new VirtualLabAPI.Core.Numerics.VectorD(positionAndParameters[0], positionAndParameters[1]), refListPosAndEff);
+                        Vector selectedGratingIndex = this.selectGratingEfficiencyByTargetValue((passIndex > 0) ? efficiencyZerothOrder : efficiencyFirstOrder, desiredEfficiency, new VectorD(positionAndParameters[0], positionAndParameters[1]), refListPosAndEff);
                         // The coordinates are read from the axes of the zeroth-order array. This
                         // relies on every efficiency array sharing one parameter grid.
-                        VirtualLabAPI.Core.Numerics.VectorD coordinatesForDataPoint = this.getCoordinatesForDataPoint(efficiencyZerothOrder, selectedGratingIndex);
+                        VectorD coordinatesForDataPoint = this.getCoordinatesForDataPoint(efficiencyZerothOrder, selectedGratingIndex);
                         double efficiencyFirstOrderValue;
                         double efficiencyZerothOrderValue;
-                        VirtualLabAPI.Core.Numerics.Matrix2x2C rayleighMatrixFirstOrder;
-                        VirtualLabAPI.Core.Numerics.Matrix2x2C rayleighMatrixZerothOrder;
+                        Matrix2x2C rayleighMatrixFirstOrder;
+                        Matrix2x2C rayleighMatrixZerothOrder;
                         // One-dimensional data is indexed by X only. Two-dimensional data uses
                         // both X and Y of the selected index.
-                        if (efficiencyZerothOrder is VirtualLabAPI.Core.Numerics.DataArray1D) {
-                            efficiencyFirstOrderValue = ((passIndex > 0) ? 0.0 : ((VirtualLabAPI.Core.Numerics.DataArray1D)efficiencyFirstOrder).Data[0L][(long)selectedGratingIndex.X].Re);
-                            efficiencyZerothOrderValue = ((VirtualLabAPI.Core.Numerics.DataArray1D)efficiencyZerothOrder).Data[0L][(long)selectedGratingIndex.X].Re;
+                        if (efficiencyZerothOrder is DataArray1D) {
+                            efficiencyFirstOrderValue = ((passIndex > 0) ? 0.0 : ((DataArray1D)efficiencyFirstOrder).Data[0L][(long)selectedGratingIndex.X].Re);
+                            efficiencyZerothOrderValue = ((DataArray1D)efficiencyZerothOrder).Data[0L][(long)selectedGratingIndex.X].Re;
                             // Data channels 0 to 3 hold the four entries of the 2x2 Rayleigh
                             // matrix at the selected parameter. In pass 1 the first-order matrix
                             // is all zeros.
-                            rayleighMatrixFirstOrder = ((passIndex > 0) ? new VirtualLabAPI.Core.Numerics.Matrix2x2C(0.0, 0.0, 0.0, 0.0) : new VirtualLabAPI.Core.Numerics.Matrix2x2C(((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[1]).Data[0L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[1]).Data[1L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[1]).Data[2L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[1]).Data[3L][(long)selectedGratingIndex.X]));
-                            rayleighMatrixZerothOrder = new VirtualLabAPI.Core.Numerics.Matrix2x2C(((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[0]).Data[0L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[0]).Data[1L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[0]).Data[2L][(long)selectedGratingIndex.X], ((VirtualLabAPI.Core.Numerics.DataArray1D)rayleighMatrices[0]).Data[3L][(long)selectedGratingIndex.X]);
+                            rayleighMatrixFirstOrder = ((passIndex > 0) ? new Matrix2x2C(0.0, 0.0, 0.0, 0.0) : new Matrix2x2C(((DataArray1D)rayleighMatrices[1]).Data[0L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[1]).Data[1L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[1]).Data[2L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[1]).Data[3L][(long)selectedGratingIndex.X]));
+                            rayleighMatrixZerothOrder = new Matrix2x2C(((DataArray1D)rayleighMatrices[0]).Data[0L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[0]).Data[1L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[0]).Data[2L][(long)selectedGratingIndex.X], ((DataArray1D)rayleighMatrices[0]).Data[3L][(long)selectedGratingIndex.X]);
                         }
                         else {
-                            efficiencyFirstOrderValue = ((passIndex > 0) ? 0.0 : ((VirtualLabAPI.Core.Numerics.DataArray2D)efficiencyFirstOrder).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re);
-                            efficiencyZerothOrderValue = ((VirtualLabAPI.Core.Numerics.DataArray2D)efficiencyZerothOrder).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re;
-                            rayleighMatrixFirstOrder = ((passIndex > 0) ? new VirtualLabAPI.Core.Numerics.Matrix2x2C(0.0, 0.0, 0.0, 0.0) : new VirtualLabAPI.Core.Numerics.Matrix2x2C(((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[1]).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[1]).Data[1L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[1]).Data[2L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[1]).Data[3L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]));
-                            rayleighMatrixZerothOrder = new VirtualLabAPI.Core.Numerics.Matrix2x2C(((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[0]).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[0]).Data[1L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[0]).Data[2L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((VirtualLabAPI.Core.Numerics.DataArray2D)rayleighMatrices[0]).Data[3L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]);
+                            efficiencyFirstOrderValue = ((passIndex > 0) ? 0.0 : ((DataArray2D)efficiencyFirstOrder).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re);
+                            efficiencyZerothOrderValue = ((DataArray2D)efficiencyZerothOrder).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y].Re;
+                            rayleighMatrixFirstOrder = ((passIndex > 0) ? new Matrix2x2C(0.0, 0.0, 0.0, 0.0) : new Matrix2x2C(((DataArray2D)rayleighMatrices[1]).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[1]).Data[1L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[1]).Data[2L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[1]).Data[3L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]));
+                            rayleighMatrixZerothOrder = new Matrix2x2C(((DataArray2D)rayleighMatrices[0]).Data[0L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[0]).Data[1L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[0]).Data[2L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y], ((DataArray2D)rayleighMatrices[0]).Data[3L][(long)selectedGratingIndex.X, (long)selectedGratingIndex.Y]);
                         }
                         positionAndParameters[2] = coordinatesForDataPoint.X;
                         if (!this.OptimizeOnlyOneParameterForGratings_EPE) {
                             positionAndParameters[3] = coordinatesForDataPoint.Y;
                         }
-                        VirtualLabAPI.Core.Numerics.VectorD positionXY = new VirtualLabAPI.Core.Numerics.VectorD(position.X, position.Y);
+                        VectorD positionXY = new VectorD(position.X, position.Y);
                         this.SetOptimizedStructureParameterToRegion(coordinatesForDataPoint, positionXY, TypeOfGratingRegion.EPERegion);
                         // The achieved zeroth-order value is multiplied in, not the target. Any
                         // deviation at one position therefore shifts the targets of the positions
@@ -251,13 +258,13 @@ namespace VirtualLab.Design.Core.Lightguide {
                         if (!this.PathForIntermediateDataStorage.Equals("")) {
                             double angleIn1 = 0.0;
                             double angleIn2 = 0.0;
-                            VirtualLabAPI.Core.SupportFunctions.DirectionConversion.SphereAnglesFromVector(mdcAtPosition.GetDirectionAtNodeData()[mdcAtPosition.IndexChiefRay], ref angleIn1, ref angleIn2);
-                            VirtualLabAPI.Core.Numerics.Vector3C fieldVector = this.calculate3DFieldVector(mdcAtPosition);
+                            DirectionConversion.SphereAnglesFromVector(mdcAtPosition.GetDirectionAtNodeData()[mdcAtPosition.IndexChiefRay], ref angleIn1, ref angleIn2);
+                            Vector3C fieldVector = this.calculate3DFieldVector(mdcAtPosition);
                             double efficiencyAtPosition = this.calculateEfficiency(this._mdcSource, this._refractiveIndexAtSource, mdcAtPosition, this._refractiveIndexInputEPE);
                             double angleFirst1 = 0.0;
                             double angleFirst2 = 0.0;
-                            VirtualLabAPI.Core.SupportFunctions.DirectionConversion.SphereAnglesFromVector(listOfDirections[1], ref angleFirst1, ref angleFirst2);
-                            VirtualLabAPI.Core.Numerics.Vector3C scatteredFieldFirstOrder;
+                            DirectionConversion.SphereAnglesFromVector(listOfDirections[1], ref angleFirst1, ref angleFirst2);
+                            Vector3C scatteredFieldFirstOrder;
                             this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[1], rotationProperties, rayleighMatrices[1], selectedGratingIndex, refractiveIndicesInOut[1].X, refractiveIndicesInOut[1].Y, out scatteredFieldFirstOrder);
                             // The scattered field is scaled by the ratio of the z direction
                             // components of the order and the incident chief ray.
@@ -265,8 +272,8 @@ namespace VirtualLab.Design.Core.Lightguide {
                             scatteredFieldFirstOrder *= scalingFirstOrder;
                             double angleZeroth1 = 0.0;
                             double angleZeroth2 = 0.0;
-                            VirtualLabAPI.Core.SupportFunctions.DirectionConversion.SphereAnglesFromVector(listOfDirections[0], ref angleZeroth1, ref angleZeroth2);
-                            VirtualLabAPI.Core.Numerics.Vector3C scatteredFieldZerothOrder;
+                            DirectionConversion.SphereAnglesFromVector(listOfDirections[0], ref angleZeroth1, ref angleZeroth2);
+                            Vector3C scatteredFieldZerothOrder;
                             this.calculateEfficiencyAndRayleighMatrixForScatteredWave(fieldScalingMatrix, fieldAtChiefData, directionAtChiefData, listOfDirections[0], rotationProperties, rayleighMatrices[0], selectedGratingIndex, refractiveIndicesInOut[0].X, refractiveIndicesInOut[0].Y, out scatteredFieldZerothOrder);
                             double scalingZerothOrder = Math.Abs(listOfDirections[0].Z / directionAtChiefData.Z);
                             scatteredFieldZerothOrder *= scalingZerothOrder;
@@ -280,36 +287,36 @@ namespace VirtualLab.Design.Core.Lightguide {
                                 "EPE #",
                                 epeCounter,
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(positionXY, VirtualLabAPI.Core.Numerics.PhysicalProperty.Length).Replace(';', '|').Replace('.', ','),
+                                PhysicalUnits.FormatVectorDOfPhysicalUnits(positionXY, PhysicalProperty.Length).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorD(angleIn2, angleIn1), VirtualLabAPI.Core.Numerics.PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
+                                PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(angleIn2, angleIn1), PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorCOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorC(fieldVector.X, fieldVector.Y), VirtualLabAPI.Core.Numerics.PhysicalProperty.ElectricFieldStrength, VirtualLabAPI.Core.Numerics.ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
+                                PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(fieldVector.X, fieldVector.Y), PhysicalProperty.ElectricFieldStrength, ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyAtPosition, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency).Replace('.', ','),
+                                PhysicalUnits.FormatPhysicalUnit(efficiencyAtPosition, PhysicalProperty.Efficiency).Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE).Replace('.', ','),
+                                PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE).Replace('.', ','),
                                 ";",
-                                this.OptimizeOnlyOneParameterForGratings_EPE ? ";" : (VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE).Replace('.', ',') + ";"),
+                                this.OptimizeOnlyOneParameterForGratings_EPE ? ";" : (PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE).Replace('.', ',') + ";"),
                                 (passIndex > 0) ? "N/A" : rayleighMatrixFirstOrder.ToString().Replace(';', '|').Replace('.', ','),
                                 ";",
-                                (passIndex > 0) ? "N/A" : VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorD(angleFirst2, angleFirst1), VirtualLabAPI.Core.Numerics.PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
+                                (passIndex > 0) ? "N/A" : PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(angleFirst2, angleFirst1), PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                (passIndex > 0) ? "N/A" : VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorCOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorC(scatteredFieldFirstOrder.X, scatteredFieldFirstOrder.Y), VirtualLabAPI.Core.Numerics.PhysicalProperty.ElectricFieldStrength, VirtualLabAPI.Core.Numerics.ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
+                                (passIndex > 0) ? "N/A" : PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(scatteredFieldFirstOrder.X, scatteredFieldFirstOrder.Y), PhysicalProperty.ElectricFieldStrength, ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                (passIndex > 0) ? "N/A" : VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency).Replace('.', ','),
+                                (passIndex > 0) ? "N/A" : PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, PhysicalProperty.Efficiency).Replace('.', ','),
                                 ";",
-                                (passIndex > 0) ? "N/A" : VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency).Replace('.', ','),
+                                (passIndex > 0) ? "N/A" : PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, PhysicalProperty.Efficiency).Replace('.', ','),
                                 ";",
                                 rayleighMatrixZerothOrder.ToString().Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorDOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorD(angleZeroth2, angleZeroth1), VirtualLabAPI.Core.Numerics.PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
+                                PhysicalUnits.FormatVectorDOfPhysicalUnits(new VectorD(angleZeroth2, angleZeroth1), PhysicalProperty.Angle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatVectorCOfPhysicalUnits(new VirtualLabAPI.Core.Numerics.VectorC(scatteredFieldZerothOrder.X, scatteredFieldZerothOrder.Y), VirtualLabAPI.Core.Numerics.PhysicalProperty.ElectricFieldStrength, VirtualLabAPI.Core.Numerics.ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
+                                PhysicalUnits.FormatVectorCOfPhysicalUnits(new VectorC(scatteredFieldZerothOrder.X, scatteredFieldZerothOrder.Y), PhysicalProperty.ElectricFieldStrength, ComplexToStringConversionFormat.DecimalMagnitudeAndAngle).Replace(';', '|').Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency).Replace('.', ','),
+                                PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, PhysicalProperty.Efficiency).Replace('.', ','),
                                 ";",
-                                VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit((passIndex > 0) ? desiredEfficiency : (1.0 - desiredEfficiency), VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency).Replace('.', ','),
+                                PhysicalUnits.FormatPhysicalUnit((passIndex > 0) ? desiredEfficiency : (1.0 - desiredEfficiency), PhysicalProperty.Efficiency).Replace('.', ','),
                                 "\r\n"
                             });
                         }
@@ -323,13 +330,13 @@ namespace VirtualLab.Design.Core.Lightguide {
                                     "\r\n         Optimized ",
                                     this.NameOfModifiedParameter1_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
                                     "\r\n         Efficiency EPE Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, PhysicalProperty.Efficiency),
                                     "\tDesired Efficiency EPE Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, PhysicalProperty.Efficiency),
                                     "\r\n         Efficiency 0th Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency)
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, PhysicalProperty.Efficiency)
                                 }));
                             }
                             else {
@@ -338,17 +345,17 @@ namespace VirtualLab.Design.Core.Lightguide {
                                     "\r\n         Optimized ",
                                     this.NameOfModifiedParameter1_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
                                     " and \r\n                         ",
                                     this.NameOfModifiedParameter2_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE),
                                     "\r\n         Efficiency EPE Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyFirstOrderValue, PhysicalProperty.Efficiency),
                                     "\tDesired Efficiency EPE Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, PhysicalProperty.Efficiency),
                                     "\r\n         Efficiency 0th Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency)
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, PhysicalProperty.Efficiency)
                                 }));
                             }
                         }
@@ -360,11 +367,11 @@ namespace VirtualLab.Design.Core.Lightguide {
                                     "\r\n\t\tOptimized ",
                                     this.NameOfModifiedParameter1_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
                                     "\tEfficiency Zeroth Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, PhysicalProperty.Efficiency),
                                     "\tDesired Efficiency Zeroth Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency)
+                                    PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, PhysicalProperty.Efficiency)
                                 }));
                             }
                             else {
@@ -374,15 +381,15 @@ namespace VirtualLab.Design.Core.Lightguide {
                                     "\r\n\t\tOptimized ",
                                     this.NameOfModifiedParameter1_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.X, this.PropertyModifiedParameter1_EPE),
                                     " and \r\n                         ",
                                     this.NameOfModifiedParameter2_EPE,
                                     " = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE),
+                                    PhysicalUnits.FormatPhysicalUnit(coordinatesForDataPoint.Y, this.PropertyModifiedParameter2_EPE),
                                     "\r\n         Efficiency Zeroth Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency),
+                                    PhysicalUnits.FormatPhysicalUnit(efficiencyZerothOrderValue, PhysicalProperty.Efficiency),
                                     "\tDesired Zeroth. EPE Order = ",
-                                    VirtualLabAPI.Core.Numerics.PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, VirtualLabAPI.Core.Numerics.PhysicalProperty.Efficiency)
+                                    PhysicalUnits.FormatPhysicalUnit(desiredEfficiency, PhysicalProperty.Efficiency)
                                 }));
                             }
                         }
@@ -399,15 +406,15 @@ namespace VirtualLab.Design.Core.Lightguide {
         /// <param name="daToEvaluateCoordinate">The data array whose coordinates are evaluated.</param>
         /// <param name="indexOfDataPoint">The index of the data point.</param>
         /// <returns>The coordinates of the data point; the y-coordinate is 0 for one-dimensional data.</returns>
-        private VirtualLabAPI.Core.Numerics.VectorD getCoordinatesForDataPoint(VirtualLabAPI.Core.Numerics.DataArrayBase daToEvaluateCoordinate, VirtualLabAPI.Core.Numerics.Vector indexOfDataPoint) {
+        private VectorD getCoordinatesForDataPoint(DataArrayBase daToEvaluateCoordinate, Vector indexOfDataPoint) {
             // One-dimensional data has no second axis, so y is reported as 0.
-            if (daToEvaluateCoordinate is VirtualLabAPI.Core.Numerics.DataArray1D) {
-                double coordinate = ((VirtualLabAPI.Core.Numerics.DataArray1D)daToEvaluateCoordinate).CoordinateOfDataPointIndex((long)indexOfDataPoint.X).Value;
-                return new VirtualLabAPI.Core.Numerics.VectorD(coordinate, 0.0);
+            if (daToEvaluateCoordinate is DataArray1D) {
+                double coordinate = ((DataArray1D)daToEvaluateCoordinate).CoordinateOfDataPointIndex((long)indexOfDataPoint.X).Value;
+                return new VectorD(coordinate, 0.0);
             }
-            double coordinateX = ((VirtualLabAPI.Core.Numerics.DataArray2D)daToEvaluateCoordinate).CoordinateOfDataPointIndex_X((long)indexOfDataPoint.X).Value;
-            double coordinateY = ((VirtualLabAPI.Core.Numerics.DataArray2D)daToEvaluateCoordinate).CoordinateOfDataPointIndex_Y((long)indexOfDataPoint.Y).Value;
-            return new VirtualLabAPI.Core.Numerics.VectorD(coordinateX, coordinateY);
+            double coordinateX = ((DataArray2D)daToEvaluateCoordinate).CoordinateOfDataPointIndex_X((long)indexOfDataPoint.X).Value;
+            double coordinateY = ((DataArray2D)daToEvaluateCoordinate).CoordinateOfDataPointIndex_Y((long)indexOfDataPoint.Y).Value;
+            return new VectorD(coordinateX, coordinateY);
         }
 
         /// <summary>
@@ -416,24 +423,24 @@ namespace VirtualLab.Design.Core.Lightguide {
         /// Two-dimensional data is scanned row by row (Y outer, X inner), so ties resolve to the
         /// lowest Y, then the lowest X. A NaN value is never selected.
         /// </summary>
-        private VirtualLabAPI.Core.Numerics.Vector selectGratingEfficiencyByMaximum(VirtualLabAPI.Core.Numerics.DataArrayBase daEfficiencies) {
-            VirtualLabAPI.Core.Numerics.Vector result = new VirtualLabAPI.Core.Numerics.Vector(-1, -1);
+        private Vector selectGratingEfficiencyByMaximum(DataArrayBase daEfficiencies) {
+            Vector result = new Vector(-1, -1);
             double maxEfficiency = -1.0;
-            if (daEfficiencies is VirtualLabAPI.Core.Numerics.DataArray1D) {
-                for (int i = 0; i < ((VirtualLabAPI.Core.Numerics.DataArray1D)daEfficiencies).NoOfDataPoints; i++) {
-                    double efficiency = ((VirtualLabAPI.Core.Numerics.DataArray1D)daEfficiencies).Data[0L][(long)i].Re;
+            if (daEfficiencies is DataArray1D) {
+                for (int i = 0; i < ((DataArray1D)daEfficiencies).NoOfDataPoints; i++) {
+                    double efficiency = ((DataArray1D)daEfficiencies).Data[0L][(long)i].Re;
                     if (maxEfficiency < efficiency) {
-                        result = new VirtualLabAPI.Core.Numerics.Vector(i, 0);
+                        result = new Vector(i, 0);
                         maxEfficiency = efficiency;
                     }
                 }
             }
             else {
-                for (int j = 0; j < ((VirtualLabAPI.Core.Numerics.DataArray2D)daEfficiencies).NoOfDataPoints_Y; j++) {
-                    for (int k = 0; k < ((VirtualLabAPI.Core.Numerics.DataArray2D)daEfficiencies).NoOfDataPoints_X; k++) {
-                        double efficiency2D = ((VirtualLabAPI.Core.Numerics.DataArray2D)daEfficiencies).Data[0L][(long)k, (long)j].Re;
+                for (int j = 0; j < ((DataArray2D)daEfficiencies).NoOfDataPoints_Y; j++) {
+                    for (int k = 0; k < ((DataArray2D)daEfficiencies).NoOfDataPoints_X; k++) {
+                        double efficiency2D = ((DataArray2D)daEfficiencies).Data[0L][(long)k, (long)j].Re;
                         if (maxEfficiency < efficiency2D) {
-                            result = new VirtualLabAPI.Core.Numerics.Vector(k, j);
+                            result = new Vector(k, j);
                             maxEfficiency = efficiency2D;
                         }
                     }
