@@ -676,8 +676,8 @@ namespace VirtualLab.Design.Core.Lightguide
             iSurface.GeometryOfComponent.MediaList[iSurface.GeometryOfComponent.ListOfBoundarySegments[0].MediumBehind] = 
                 LightGuideMedium.Clone() as HomogeneousMedium;
             (iSurface.GeometryOfComponent.ListOfBoundarySegments[0].Operator as BoundaryOperatorSurfaceWithGratingLayout).SurfaceLayoutOfOperator = surfaceLayout;
-            (iSurface.GeometryOfComponent as Geometry).ListOfBoundarySegments[0].Interface.DefinitionArea.Size = sizeSurface;
-            (iSurface.GeometryOfComponent as Geometry).ListOfBoundarySegments[1].Interface.DefinitionArea.Size = sizeSurface;
+            iSurface.GeometryOfComponent.ListOfBoundarySegments[0].Interface.DefinitionArea.Size = sizeSurface;
+            iSurface.GeometryOfComponent.ListOfBoundarySegments[1].Interface.DefinitionArea.Size = sizeSurface;
             //move plane surface behind
             iSurface.GeometryOfComponent.ListOfBoundarySegments[1].CoordinateSystem.Origin.Coordinates = new Vector3D(0, 0, ThicknessOfLightGuide);
             
