@@ -328,7 +328,7 @@ namespace VirtualLab.Design.Core.Lightguide
             _availableRegionIndices = listInfo.ToArray();
             _availableRegionNames = listInfoText.ToArray();
             int numberRegions = listInfo.Count;
-            // EPE region
+            // Incoupling region: the first entry.
             this.IndexSelectedRegionIncoupling = 0;
             // By default the EPE region is the middle entry, rounded down. For example, 3 regions
             // give 1, 4 regions give 1, and 1 region gives 0.
